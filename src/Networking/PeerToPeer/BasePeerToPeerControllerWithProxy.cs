@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+using Lanvivia.Hierarchy;
+using Lanvivia.Pattern;
+using Lanvivia.Helper;
+
+
+namespace Lanvivia.Networking.PeerToPeer
+{
+    public abstract class BasePeerToPeerControllerWithProxy<TProxy> :
+        BasePeerToPeerObjectWithProxy<TProxy>,
+        IPeerToPeerController
+        where TProxy : IProxy
+    {
+        /// <summary>A wrapper that performs the logic for asynchronous initialisation.</summary>
+        protected ControllerInitialisationWrapper<BasePeerToPeerControllerWithProxy<TProxy>> initialisationWrapper;
+
+        protected BasePeerToPeerControllerWithProxy() : base()
+        {
+            // Do nothing
+        }
+
+        #region IController Implementation
+        public event Action<IController> onInitialisationComplete;
+
+        public bool isInitialised
+        {
+            get { return (initialisationWrapper != null) && initialisationWrapper.isInitialised; }
+            protected set { initialisationWrapper.isInitialised = value; }
+        }
+
+        private void OnInitialised(BasePeerToPeerControllerWithProxy<TProxy> controller)
+        {
+            OnInitialisationComplete();
+            if (onInitialisationComplete != null)
+            {
+                onInitialisationComplete(controller);
+            }
+        }
+        #endregion
+        #region Virtual Methods
+        protected override void Setup(IInitialiser initialiser, TProxy proxy)
+        {
+            base.Setup(initialiser, proxy);
+            initialisationWrapper = new ControllerInitialisationWrapper<BasePeerToPeerControllerWithProxy<TProxy>>(this, GetAsynchronousExecutors(), OnInitialised);
+            return;
+        }
+
+        protected abstract void OnInitialisationComplete();
+
+        protected virtual void Setup(IInitialiser initialiser, TProxy proxy, Action<BasePeerToPeerControllerWithProxy<TProxy>> onInitialised)
+        {
+            Setup(initialiser, proxy);
+            initialisationWrapper.onInitialised += onInitialised;
+
+            return;
+        }
+
+        public override void Reset()
+        {
+            base.Reset();
+            initialisationWrapper.Reset();
+        }
+
+        public override void Dispose()
+        {
+            DisposableHelper.DisposeAndMakeDefault(ref initialisationWrapper);
+            onInitialisationComplete = null;
+
+            base.Dispose();
+        }
+        #endregion
+        #region Static Methods
+        public static TController Create<TController>(IInitialiser initialiser, TProxy proxy, Action<BasePeerToPeerControllerWithProxy<TProxy>> onInitialised)
+            where TController : BasePeerToPeerControllerWithProxy<TProxy>
+        {
+            TController caller = ScriptableObject.CreateInstance<TController>();
+            caller.Setup(initialiser, proxy, onInitialised);
+            return caller;
+        }
+
+        /// <remarks>Uses reflection to create the controller from its class name.</remarks>
+        public static BasePeerToPeerControllerWithProxy<TProxy> Create(string className, IInitialiser initialiser, TProxy proxy, Action<BasePeerToPeerControllerWithProxy<TProxy>> onInitialised)
+        {
+            var caller = (BasePeerToPeerControllerWithProxy<TProxy>)ScriptableObject.CreateInstance(className);
+            caller.Setup(initialiser, proxy, onInitialised);
+            return caller;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Lanvivia.Ui
+{
+    /// <summary>
+    /// Declares no members of its own.
+    /// </summary>
+    public class AddSceneToBuild : UnityBehaviour
+    {}
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Lanvivia.Ui
+{
+    /// <summary>
+    /// This class implements a button-like class that when tapped, will NOT fire the onClick event if any
+    /// other elements in it's hierarchy fire their onClick event. Useful for tappable panels.
+    /// </summary>
+    public class AntiButton : MonoBehaviour
+    {
+        protected virtual void Update()
+        {
+            // If a press and a release land in the same frame and onPressedDown has listeners, the
+            // release is not handled that frame.
+            if (Input.GetMouseButtonDown(0) && onPressedDown != null)
+            {
+                // Check that no children are press down (when we get an up event below we check children are not pressed up).
+                if (!ChildPressed)
+                {
+                    onPressedDown.Invoke();
+                }
+            }
+            else
+            if (Input.GetMouseButtonUp(0))
+            {
+                // Check that no children are press up.
+                Action callback = onPressedUp;
+                if (callback != null && !ChildPressed)
+                {
+                    callback.Invoke();
+                }
+            }
+        }
+
+        public event Action onPressedDown;
+        public event Action onPressedUp;
+
+        /// <summary>
+        /// Raycasts all UI under the pointer. Returns true if any hit is this object or one of its
+        /// descendants. Needs EventSystem.current to be set.
+        /// </summary>
+        private bool ChildPressed
+        {
+            get
+            {
+                EventSystem currentEventSystem = EventSystem.current;
+                PointerEventData pointerEventData = new PointerEventData(currentEventSystem);
+                List<RaycastResult> raycastResults = new List<RaycastResult>();
+
+                pointerEventData.position = Input.mousePosition;
+                currentEventSystem.RaycastAll(pointerEventData, raycastResults);
+
+                foreach (RaycastResult raycast in raycastResults)
+                {
+                    // Find if this child element has a button component in its hierarchy.
+                    if (Array.FindIndex(raycast.gameObject.GetComponentsInParent<AntiButton>(), item => item == this) != -1)
+                    {
+                        return true;
+                    }
+                }
+
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Lanvivia.Ui
+{
+	/// <summary>
+	/// Font size becomes targetFontSize times reference size over targetSize.
+	/// </summary>
+	public class ScaledTextMeshPro : TextMeshProUGUI
+	{
+		public enum Mode
+		{
+			Unscaled,
+			Width,
+			Height
+		}
+
+		public RectTransform referenceTransform;
+		public Mode mode = Mode.Unscaled;
+		public float targetSize = 0f;
+		public int targetFontSize = 0;
+
+		private float Scale
+		{
+			get
+			{
+				if (referenceTransform != null)
+				{
+					switch (mode)
+					{
+						case Mode.Width:
+							{
+								return referenceTransform.rect.width / targetSize;
+							}
+						case Mode.Height:
+							{
+								return referenceTransform.rect.height / targetSize;
+							}
+					}
+				}
+				return 1f;
+			}
+		}
+
+		protected override void GenerateTextMesh()
+		{
+			// Set before the mesh is built so it uses the scaled size. Truncated: 25 at scale 1.3
+			// gives 32.
+			fontSize = (int)(targetFontSize * Scale);
+
+			base.GenerateTextMesh();
+		}
+	}
+}
