@@ -43,7 +43,7 @@ namespace Lanvivia
         /// </summary>
         public void Listen<TNotification>(INotificationListener listener, System.Action<TNotification> action, System.Predicate<TNotification> predicate) where TNotification : INotification
         {
-            Manager.Listen(listener, action, predicate);
+            Manager.Listen<TNotification>(listener, action, predicate);
         }
 
         /// <summary>

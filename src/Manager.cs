@@ -50,7 +50,7 @@ namespace Lanvivia
 
         public void Listen<TNotification>(INotificationListener listener, Action<TNotification> action, Predicate<TNotification> predicate) where TNotification : INotification
         {
-            notificationManager.Listen(listener, action, predicate);
+            notificationManager.Listen<TNotification>(listener, action, predicate);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Lanvivia
         public static readonly string      LogCategory                      = "TouchManager";
         private                Camera      rayCamera;
 
-        private List<TouchData> nonNullTouches = new List<TouchData>();
+        private Collections.Generic.List<TouchData> nonNullTouches = new Collections.Generic.List<TouchData>();
         private InputTiltData   tiltData;
         private InputZoomData   zoomData;
         private InputRotateData rotateData;
@@ -642,7 +642,7 @@ namespace Lanvivia
                 
                 if(doesModeBala)
                 {
-                    NotificationSinglePressureTouch.Mode mode = isExceeded ? NotificationSinglePressureTouch.Mode.Increase : NotificationSinglePressureTouch.Mode.Decrease;
+                    NotificationSinglePressureTouch.Mode mode = isExceeded ? NotificationSinglePressureTouch.Mode.Exceeded : NotificationSinglePressureTouch.Mode.Released;
                     bool onObject = this.CheckForTouchableObjectHit(singleTouch).hasTouchedObject;
                     this.Trigger(new NotificationSinglePressureTouch(singleTouch, mode, onObject, this.pressureThreshold));
                 }
@@ -861,20 +861,20 @@ namespace Lanvivia
                         bool checkPhaseIfPressureTouch =  wasPressureExceeded || wasPressureReleased;
                         bool invalidTouchMode  = false;
 
-                        // On a pressure frame, Continuous objects are skipped and the phase test
+                        // On a pressure frame, NonPressure objects are skipped and the phase test
                         // uses the pressure direction. On other frames, Pressure objects are
                         // skipped.
                         if (checkPhaseIfPressureTouch)
                         {
-                            if (touchableObject.ValidTouchMode == TouchableObject.TouchMode.Continuous)
+                            if (touchableObject.ValidTouchMode == TouchableObject.TouchMode.NonPressure)
                             {
                                 invalidTouchMode = true;
                             }
                             else
                             {
                                 var phase = wasPressureExceeded ? 
-                                            TouchableObject.PressureTouchPhase.MorePressureThanThreshold :
-                                            TouchableObject.PressureTouchPhase.LessPressureThanThreshold;
+                                            TouchableObject.PressureTouchPhase.Began :
+                                            TouchableObject.PressureTouchPhase.Ended;
 
                                 isValidTouchPhaseHit = touchableObject.ValidPressureTouchPhase == phase;
                             }

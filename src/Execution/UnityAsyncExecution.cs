@@ -77,11 +77,21 @@ namespace Lanvivia.Execution
 
 		public Coroutine CreateCoroutineForExecutor(IEnumerator enumerator, CoroutineExecutor executor)
 		{
+			// Stored before starting, because the engine steps the enumerator inside
+			// StartCoroutine and an executor that ends at once looks its coroutine up then.
+			coroutinesByExecutor.Add(executor, null);
+
 			// Calls MonoBehaviour's StartCoroutine directly, because this class hides it with a
 			// throwing version.
 			var unityCoroutine = base.StartCoroutine(enumerator);
 
-			coroutinesByExecutor.Add(executor, unityCoroutine);
+			// An executor that ended at once has removed itself already and gets no coroutine.
+			if (!coroutinesByExecutor.ContainsKey(executor))
+			{
+				return null;
+			}
+
+			coroutinesByExecutor[executor] = unityCoroutine;
 
 			if (maxConcurrentCoroutines < coroutinesByExecutor.Count)
 			{

@@ -70,6 +70,7 @@ namespace Lanvivia.Execution
 			// Throws when not executing, which is why Dispose checks first.
 			if (IsExecuting)
 			{
+				currentUpdateState = UpdateState.Finished;
 				OnCancel();
 
 				return true;

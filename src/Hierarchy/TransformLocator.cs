@@ -69,7 +69,7 @@ namespace Lanvivia.Hierarchy
 
         public GameObject InstantiateChild(GameObject prefab)
         {
-            GameObject gameObject = HierarchyHelper.Instantiate(initialiser, prefab, null);
+            GameObject gameObject = HierarchyHelper.Instantiate(initialiser, prefab, (Transform)null);
             Transform childTransform = gameObject.transform;
             LinkChild(childTransform);
 
@@ -83,7 +83,7 @@ namespace Lanvivia.Hierarchy
         /// </summary>
         public GameObject InstantiateChild(GameObject prefab, Vector3 position, Quaternion rotation)
         {
-            GameObject gameObject = HierarchyHelper.Instantiate(initialiser, prefab, position, rotation, null);
+            GameObject gameObject = HierarchyHelper.Instantiate(initialiser, prefab, position, rotation, (Transform)null);
             Transform childTransform = gameObject.transform;
             LinkChild(childTransform);
 

@@ -1,0 +1,7 @@
+namespace Lanvivia.Execution
+{
+    public interface IExecutable
+    {
+        void Execute();
+    }
+}

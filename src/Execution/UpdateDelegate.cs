@@ -1,0 +1,4 @@
+namespace Lanvivia.Execution
+{
+    public delegate UpdateState UpdateDelegate();
+}

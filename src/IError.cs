@@ -1,0 +1,7 @@
+namespace Lanvivia
+{
+    public interface IError
+    {
+        void Log();
+    }
+}

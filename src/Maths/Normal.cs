@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace Lanvivia.Maths
+{
+    /// <summary>
+    /// A direction of unit length.
+    /// </summary>
+    public struct Normal
+    {
+        public readonly Vector3 vector;
+
+        private Normal(Vector3 vector)
+        {
+            this.vector = vector;
+        }
+
+        /// <summary>
+        /// The vector is taken as already unit length; it is not normalised again.
+        /// </summary>
+        public static Normal FromNormalisedVector(Vector3 normalisedVector)
+        {
+            return new Normal(normalisedVector);
+        }
+    }
+}

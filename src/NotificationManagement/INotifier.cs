@@ -1,0 +1,7 @@
+namespace Lanvivia.NotificationManagement
+{
+    public interface INotifier
+    {
+        void Trigger(INotification notification);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Lanvivia.UnityWrapper
+{
+    public interface IBehaviourEvents : IObjectWrapperEvents
+    {
+    }
+}

@@ -1,0 +1,66 @@
+// A stand-in for the engine's input, not the engine: no device is attached, so there are no touches
+// and every axis reads zero.
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public enum TouchType
+    {
+        Direct,
+        Indirect,
+        Stylus
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 rawPosition { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+        public float pressure { get; set; }
+        public float maximumPossiblePressure { get; set; }
+        public TouchType type { get; set; }
+        public float altitudeAngle { get; set; }
+        public float azimuthAngle { get; set; }
+        public float radius { get; set; }
+        public float radiusVariance { get; set; }
+    }
+
+    public static class Input
+    {
+        public static Touch[] touches
+        {
+            get { return new Touch[0]; }
+        }
+
+        public static int touchCount
+        {
+            get { return 0; }
+        }
+
+        public static bool touchPressureSupported
+        {
+            get { return false; }
+        }
+
+        public static Vector3 mousePosition
+        {
+            get { return Vector3.zero; }
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            return 0f;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// A stand-in for the engine's Color, not the engine: an RGBA colour with components from 0 to 1 and
+// the named colours the project uses.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static Color red
+        {
+            get { return new Color(1f, 0f, 0f, 1f); }
+        }
+
+        public static Color blue
+        {
+            get { return new Color(0f, 0f, 1f, 1f); }
+        }
+
+        public static Color magenta
+        {
+            get { return new Color(1f, 0f, 1f, 1f); }
+        }
+    }
+}

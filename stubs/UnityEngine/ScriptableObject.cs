@@ -1,0 +1,23 @@
+// A stand-in for the engine's scriptable object, not the engine: an object outside any scene that
+// gets Awake and OnEnable when created and OnDisable and OnDestroy when destroyed.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = string.Empty;
+            Host.Send(instance, "Awake");
+            Host.Send(instance, "OnEnable");
+            return instance;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Lanvivia.Hierarchy;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Each test starts from a reset host with its own data folder, and fails if the engine logged
+    /// an error.
+    /// </summary>
+    public abstract class HostTest : IDisposable
+    {
+        protected HostTest()
+        {
+            Host.Reset();
+            Host.DataFolder = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
+        }
+
+        public virtual void Dispose()
+        {
+            Assert.Empty(Host.LoggedErrors);
+            Host.Reset();
+        }
+
+        /// <summary>
+        /// Loads a scene holding one starter, as the example does, and steps a frame so it starts.
+        /// </summary>
+        protected static TInitialiser StartScene<TInitialiser>(string sceneName = "Main") where TInitialiser : Initialiser
+        {
+            Func<TInitialiser> starter = AddStarterScene<TInitialiser>(sceneName);
+            Host.Start(sceneName);
+            Host.Step();
+            return starter();
+        }
+
+        /// <summary>
+        /// Names a scene holding one starter; the function gives the starter once the scene is built.
+        /// </summary>
+        protected static Func<TInitialiser> AddStarterScene<TInitialiser>(string sceneName) where TInitialiser : Initialiser
+        {
+            TInitialiser initialiser = null;
+            Host.AddScene(sceneName, () => initialiser = new GameObject("Initialiser").AddComponent<TInitialiser>());
+            return () => initialiser;
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System.Linq;
+using Game;
+using Lanvivia;
+using Lanvivia.Execution;
+using Lanvivia.Hierarchy;
+using Lanvivia.NotificationManagement;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class ObservedGameInitialiser : GameInitialiser
+    {
+        public int activations;
+        public int deactivations;
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+            activations++;
+        }
+
+        protected override void OnDeactivate()
+        {
+            base.OnDeactivate();
+            deactivations++;
+        }
+    }
+
+    /// <summary>
+    /// A second starter that takes over only the notification manager.
+    /// </summary>
+    public class NotificationOnlyInitialiser : Initialiser
+    {
+        protected override void OnInitialise()
+        {
+            AcquireManager<NotificationManager>();
+        }
+    }
+
+    public class StartTests : HostTest
+    {
+        [Fact]
+        public void StartCreatesTheRootTheManagersAndActivatesTheStarter()
+        {
+            var initialiser = StartScene<ObservedGameInitialiser>();
+
+            Assert.Equal(1, initialiser.activations);
+            Transform root = LanviviaRoot.Instance.transform;
+            Transform managerRoot = root.GetComponentInChildren<ManagerRoot>().transform;
+            Assert.Equal("Lanvivia", root.name);
+            Assert.Equal(new[] { "DebugLoggingConfigurationManager", "ExecutionManager", "NotificationManager" },
+                managerRoot.Cast<Transform>().Select(child => child.name).ToArray());
+            Assert.Same(initialiser.ExecutionManager, managerRoot.GetComponentInChildren<ExecutionManager>());
+            Assert.Same(initialiser, initialiser.NotificationManager.Initialiser);
+        }
+
+        [Fact]
+        public void SecondStarterTakesOverPartOfTheManagers()
+        {
+            var first = StartScene<ObservedGameInitialiser>();
+            NotificationManager notificationManager = first.NotificationManager;
+            ExecutionManager executionManager = first.ExecutionManager;
+            var second = AddStarterScene<NotificationOnlyInitialiser>("Second");
+
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Second", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            Host.Step(2);
+
+            Assert.Equal(1, first.deactivations);
+            Assert.Same(notificationManager, second().GetManager<NotificationManager>());
+            Assert.Same(second(), notificationManager.Initialiser);
+            Assert.True(executionManager == null);
+            ExecutionManager missing;
+            Assert.False(second().TryGetManager(out missing));
+            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => second().GetManager<ExecutionManager>());
+        }
+
+        [Fact]
+        public void ImplementerListsFollowTheAcquiredManagers()
+        {
+            var first = StartScene<ObservedGameInitialiser>();
+
+            Assert.Equal(new Manager[] { first.DebugLoggingConfigurationManager, first.ExecutionManager },
+                first.GetManagerImplementerList<Manager>().ToArray());
+
+            var second = AddStarterScene<NotificationOnlyInitialiser>("Second");
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Second", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            Host.Step(2);
+
+            Assert.Empty(second().GetManagerImplementerList<Manager>());
+        }
+
+        [Fact]
+        public void ManagersAreAcquiredOnlyDuringInitialise()
+        {
+            var initialiser = StartScene<ObservedGameInitialiser>();
+
+            Assert.Throws<System.InvalidOperationException>(() => initialiser.AcquireManager<ExecutionManager>());
+        }
+    }
+}
