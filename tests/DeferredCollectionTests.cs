@@ -15,7 +15,7 @@ namespace Tests
 
             list.Insert(2, (items, item) => ~items.BinarySearch(item));
             Assert.True(list.Remove(1));
-            list.Add(4);
+            list.Insert(4, (items, item) => ~items.BinarySearch(item));
             list.Release();
             Assert.Equal(new[] { 1, 3 }, list.ToArray());
             list.Release();

@@ -24,7 +24,7 @@ namespace UnityEngine
                     foreach (FieldInfo field in current.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         bool marked = field.IsPublic || field.IsDefined(typeof(SerializeField), true);
-                        if (marked && !field.IsInitOnly && !field.IsNotSerialized && IsSerialisable(field.FieldType))
+                        if (marked && !field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0 && IsSerialisable(field.FieldType))
                         {
                             found.Add(field);
                         }

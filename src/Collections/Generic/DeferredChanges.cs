@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.ExceptionServices;
 
 namespace Lanvivia.Collections.Generic
 {
@@ -11,7 +10,7 @@ namespace Lanvivia.Collections.Generic
     internal sealed class DeferredChanges
     {
         private int acquisitions;
-        private System.Collections.Generic.Queue<Action> pending;
+        private readonly System.Collections.Generic.Queue<Action> pending = new System.Collections.Generic.Queue<Action>();
 
         public bool IsAcquired
         {
@@ -24,9 +23,8 @@ namespace Lanvivia.Collections.Generic
         }
 
         /// <summary>
-        /// Throws InvalidOperationException without a matching Acquire. A queued change that
-        /// throws when applied (Add with a key that is present by then, for example) does not
-        /// stop the ones after it; the first such exception is rethrown once all have been tried.
+        /// The collection stays acquired while the queue is applied, so a change made meanwhile
+        /// (by an insert's index function, say) is queued behind the rest.
         /// </summary>
         public void Release()
         {
@@ -35,52 +33,52 @@ namespace Lanvivia.Collections.Generic
                 throw new InvalidOperationException("Release was called without a matching Acquire.");
             }
 
-            if (acquisitions > 1 || pending == null || pending.Count == 0)
-            {
-                acquisitions--;
-                return;
-            }
-
-            // The collection stays acquired while the queue is applied, so a change made meanwhile
-            // (by an insert's index function, say) is queued behind the rest, and a walk started
-            // meanwhile does not apply the queue from inside it.
-            ExceptionDispatchInfo firstFailure = null;
             try
             {
-                while (pending.Count > 0)
+                while (acquisitions == 1 && pending.Count > 0)
                 {
-                    Action change = pending.Dequeue();
-                    try
-                    {
-                        change();
-                    }
-                    catch (Exception exception)
-                    {
-                        if (firstFailure == null)
-                        {
-                            firstFailure = ExceptionDispatchInfo.Capture(exception);
-                        }
-                    }
+                    pending.Dequeue()();
                 }
             }
             finally
             {
                 acquisitions--;
             }
+        }
 
-            if (firstFailure != null)
+        /// <summary>
+        /// Applies the change now, or queues it while acquired.
+        /// </summary>
+        public void Apply(Action change)
+        {
+            if (IsAcquired)
             {
-                firstFailure.Throw();
+                pending.Enqueue(change);
+            }
+            else
+            {
+                change();
             }
         }
 
-        public void Enqueue(Action change)
+        /// <summary>
+        /// A walk that holds an acquisition from its first step until it is disposed.
+        /// </summary>
+        public System.Collections.Generic.IEnumerator<T> Walk<T>(System.Collections.Generic.IEnumerator<T> items)
         {
-            if (pending == null)
+            Acquire();
+            try
             {
-                pending = new System.Collections.Generic.Queue<Action>();
+                while (items.MoveNext())
+                {
+                    yield return items.Current;
+                }
             }
-            pending.Enqueue(change);
+            finally
+            {
+                items.Dispose();
+                Release();
+            }
         }
     }
 }
