@@ -15,7 +15,7 @@ public static class Program
         Host.Step(10);
 
         Transform root = LanviviaRoot.Instance.transform;
-        Console.WriteLine("Started scene " + initialiser.gameObject.scene.name + " with root " + root.name);
+        Console.WriteLine("Started scene " + initialiser.gameObject.scene.name + " with asset scene " + initialiser.AssetScene.Name + " active, and root " + root.name);
         foreach (Transform child in root)
         {
             Console.WriteLine("  " + child.name);

@@ -49,8 +49,7 @@ namespace Tests
             Transform root = LanviviaRoot.Instance.transform;
             Transform managerRoot = root.GetComponentInChildren<ManagerRoot>().transform;
             Assert.Equal("Lanvivia", root.name);
-            Assert.Equal(new[] { "DebugLoggingConfigurationManager", "ExecutionManager", "NotificationManager" },
-                managerRoot.Cast<Transform>().Select(child => child.name).ToArray());
+            Assert.All(managerRoot.GetComponentsInChildren<BaseManager>(), manager => Assert.Same(initialiser, manager.Initialiser));
             Assert.Same(initialiser.ExecutionManager, managerRoot.GetComponentInChildren<ExecutionManager>());
             Assert.Same(initialiser, initialiser.NotificationManager.Initialiser);
         }
@@ -80,14 +79,15 @@ namespace Tests
         {
             var first = StartScene<ObservedGameInitialiser>();
 
-            Assert.Equal(new Manager[] { first.DebugLoggingConfigurationManager, first.ExecutionManager },
-                first.GetManagerImplementerList<Manager>().ToArray());
+            IInputHandlerManager handler = Assert.Single(first.GetManagerImplementerList<IInputHandlerManager>());
+            Assert.Same(first.DebugManager, handler);
+            Assert.False(handler.IsHandlingInput(0));
 
             var second = AddStarterScene<NotificationOnlyInitialiser>("Second");
             UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Second", UnityEngine.SceneManagement.LoadSceneMode.Additive);
             Host.Step(2);
 
-            Assert.Empty(second().GetManagerImplementerList<Manager>());
+            Assert.Empty(second().GetManagerImplementerList<IInputHandlerManager>());
         }
 
         [Fact]

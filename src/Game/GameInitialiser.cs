@@ -3,10 +3,18 @@ using Lanvivia.Hierarchy;
 namespace Game
 {
     /// <summary>
-    /// The first scene's starter: it acquires the managers the game uses.
+    /// The first scene's starter: it loads the game's asset scene and acquires the managers the
+    /// game uses.
     /// </summary>
-    public class GameInitialiser : Initialiser
+    public class GameInitialiser : SceneInitialiser
     {
+        public const string AssetSceneName = "GameAssets";
+
+        public GameInitialiser()
+        {
+            assetSceneName = AssetSceneName;
+        }
+
         protected override void OnInitialise()
         {
             base.OnInitialise();

@@ -35,10 +35,12 @@ namespace Lanvivia.Hierarchy
         public override void Awake()
         {
             base.Awake();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
         }
 
         public override void OnDestroy()
         {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
             base.OnDestroy();
         }
 

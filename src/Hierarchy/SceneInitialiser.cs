@@ -57,7 +57,7 @@ namespace Lanvivia.Hierarchy
             /// </summary>
             public GameObject CreateGameObject(string name)
             {
-                GameObject gameObject = HierarchyHelper.CreateGameObject(name);
+                GameObject gameObject = HierarchyHelper.CreateGameObject(name, (Transform)null);
                 TransferRootGameObjects(gameObject);
                 return gameObject;
             }

@@ -41,7 +41,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<CoroutineState> coroutines = new List<CoroutineState>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
-        private static readonly List<(Action action, AsyncOperation operation)> sceneOperations = new List<(Action, AsyncOperation)>();
+        private static readonly List<(Action action, AsyncOperation operation)> pendingOperations = new List<(Action, AsyncOperation)>();
         private static SceneData dontDestroyOnLoadScene;
         private static SceneData buildingScene;
         private static int nextSceneHandle;
@@ -116,7 +116,8 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             sceneBuilders.Clear();
-            sceneOperations.Clear();
+            pendingOperations.Clear();
+            AssetFiles.Reset();
             loadedScenes.Clear();
             loggedErrors.Clear();
             activeScene = null;
@@ -129,7 +130,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: scene loads, Start, FixedUpdate, Update, coroutines, LateUpdate, then the
+        /// Runs one frame: scene and asset loads, Start, FixedUpdate, Update, coroutines, LateUpdate, then the
         /// destruction of the objects destroyed during the frame.
         /// </summary>
         public static void Step(float deltaTime = DefaultDeltaTime)
@@ -140,8 +141,8 @@ namespace UnityEngine
             }
             Time.Advance(deltaTime);
 
-            var operations = sceneOperations.ToArray();
-            sceneOperations.Clear();
+            var operations = pendingOperations.ToArray();
+            pendingOperations.Clear();
             foreach (var (action, operation) in operations)
             {
                 Guard(action);
@@ -591,9 +592,9 @@ namespace UnityEngine
 
         #region Scenes
 
-        internal static void QueueSceneOperation(Action action, AsyncOperation operation)
+        internal static void QueueOperation(Action action, AsyncOperation operation)
         {
-            sceneOperations.Add((action, operation));
+            pendingOperations.Add((action, operation));
         }
 
         internal static void LoadScene(string name, LoadSceneMode mode)

@@ -91,6 +91,16 @@ namespace UnityEngine
             return (T)Cloning.Clone(original, parent, false, Vector3.zero, Quaternion.identity);
         }
 
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            if (!instantiateInWorldSpace || parent == null)
+            {
+                return Instantiate(original, parent);
+            }
+            Transform source = (original as GameObject)?.transform ?? ((Component)(object)original).transform;
+            return (T)Cloning.Clone(original, parent, true, source.localPosition, source.localRotation);
+        }
+
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Cloning.Clone(original, null, true, position, rotation);

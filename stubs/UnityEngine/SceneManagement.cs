@@ -153,7 +153,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             var operation = new AsyncOperation();
-            Host.QueueSceneOperation(() => Host.LoadScene(sceneName, mode), operation);
+            Host.QueueOperation(() => Host.LoadScene(sceneName, mode), operation);
             return operation;
         }
 
@@ -164,7 +164,7 @@ namespace UnityEngine.SceneManagement
                 return null;
             }
             var operation = new AsyncOperation();
-            Host.QueueSceneOperation(() => Host.UnloadScene(scene.data), operation);
+            Host.QueueOperation(() => Host.UnloadScene(scene.data), operation);
             return operation;
         }
 

@@ -1,0 +1,233 @@
+// A stand-in for the engine's asset database, not the engine: an asset file names the asset's type
+// and its serialised fields; a prefab is a game object with its components and children, and an
+// object a field refers to is written inline with its type named, or as the path of another asset.
+//
+//   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true,
+//     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset" } } ],
+//     "children": [ { "type": "UnityEngine.GameObject", "name": "Child" } ] }
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    internal static class AssetFiles
+    {
+        private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
+        private static readonly Type[] placeholderTypes = { typeof(Material) };
+
+        public static string Folder
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        public static void Reset()
+        {
+            assetsByPath.Clear();
+        }
+
+        public static void Unload(Object asset)
+        {
+            foreach (string path in assetsByPath.Where(pair => pair.Value == asset).Select(pair => pair.Key).ToArray())
+            {
+                assetsByPath.Remove(path);
+            }
+        }
+
+        /// <summary>
+        /// The asset at the path, or the component of that type on a prefab's root; null when
+        /// there is no such asset.
+        /// </summary>
+        public static Object Load(string path, Type type)
+        {
+            Object asset;
+            if (!assetsByPath.TryGetValue(path, out asset))
+            {
+                asset = Read(path, type);
+                if (asset == null)
+                {
+                    return null;
+                }
+                assetsByPath[path] = asset;
+            }
+            if (asset is GameObject gameObject && typeof(Component).IsAssignableFrom(type))
+            {
+                return gameObject.GetComponent(type);
+            }
+            return type.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        private static Object Read(string path, Type type)
+        {
+            string file = Path.Combine(Folder, path + ".json");
+            if (!File.Exists(file))
+            {
+                if (placeholderTypes.Contains(type))
+                {
+                    var placeholder = (Object)Serialisation.CreateInstance(type);
+                    placeholder.name = Path.GetFileName(path);
+                    return placeholder;
+                }
+                return null;
+            }
+
+            var created = new List<object>();
+            Object asset;
+            Host.creatingAsset++;
+            try
+            {
+                using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
+                {
+                    asset = (Object)ReadValue(document.RootElement, typeof(Object), created);
+                }
+            }
+            finally
+            {
+                Host.creatingAsset--;
+            }
+            foreach (ISerializationCallbackReceiver receiver in created.OfType<ISerializationCallbackReceiver>())
+            {
+                receiver.OnAfterDeserialize();
+            }
+            foreach (ScriptableObject scriptableObject in created.OfType<ScriptableObject>())
+            {
+                Host.Send(scriptableObject, "Awake");
+                Host.Send(scriptableObject, "OnEnable");
+            }
+            return asset;
+        }
+
+        private static Type FindType(string name)
+        {
+            Type type;
+            if (!typesByName.TryGetValue(name, out type))
+            {
+                type = AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(name)).FirstOrDefault(found => found != null);
+                if (type == null)
+                {
+                    throw new InvalidDataException("Unknown type in asset file: " + name);
+                }
+                typesByName[name] = type;
+            }
+            return type;
+        }
+
+        private static object ReadValue(JsonElement value, Type type, List<object> created)
+        {
+            if (value.ValueKind == JsonValueKind.Null)
+            {
+                return null;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                return value.ValueKind == JsonValueKind.String ? Load(value.GetString(), type) : ReadObject(value, created);
+            }
+            if (type == typeof(string))
+            {
+                return value.GetString();
+            }
+            if (type.IsEnum)
+            {
+                return value.ValueKind == JsonValueKind.String ? Enum.Parse(type, value.GetString()) : Enum.ToObject(type, value.GetInt64());
+            }
+            if (type == typeof(bool))
+            {
+                return value.GetBoolean();
+            }
+            if (type.IsPrimitive)
+            {
+                return Convert.ChangeType(value.GetDouble(), type);
+            }
+            if (type.IsArray)
+            {
+                Type elementType = type.GetElementType();
+                object[] elements = value.EnumerateArray().Select(element => ReadValue(element, elementType, created)).ToArray();
+                Array array = Array.CreateInstance(elementType, elements.Length);
+                Array.Copy(elements, array, elements.Length);
+                return array;
+            }
+            if (typeof(IList).IsAssignableFrom(type))
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (JsonElement element in value.EnumerateArray())
+                {
+                    list.Add(ReadValue(element, type.GetGenericArguments()[0], created));
+                }
+                return list;
+            }
+            object instance = Serialisation.CreateInstance(type);
+            ReadFields(value, instance, created);
+            return instance;
+        }
+
+        private static Object ReadObject(JsonElement value, List<object> created)
+        {
+            Type type = FindType(value.GetProperty("type").GetString());
+            JsonElement name;
+            string objectName = value.TryGetProperty("name", out name) ? name.GetString() : type.Name;
+            if (type == typeof(GameObject))
+            {
+                return ReadGameObject(value, objectName, created);
+            }
+            var instance = (Object)Serialisation.CreateInstance(type);
+            instance.name = objectName;
+            created.Add(instance);
+            JsonElement fields;
+            if (value.TryGetProperty("fields", out fields))
+            {
+                ReadFields(fields, instance, created);
+            }
+            return instance;
+        }
+
+        private static GameObject ReadGameObject(JsonElement value, string name, List<object> created)
+        {
+            var gameObject = new GameObject(name);
+            JsonElement property;
+            if (value.TryGetProperty("active", out property))
+            {
+                gameObject.SetActive(property.GetBoolean());
+            }
+            if (value.TryGetProperty("components", out property))
+            {
+                foreach (JsonElement componentValue in property.EnumerateArray())
+                {
+                    Component component = gameObject.AddComponentInstance(FindType(componentValue.GetProperty("type").GetString()));
+                    created.Add(component);
+                    JsonElement fields;
+                    if (componentValue.TryGetProperty("fields", out fields))
+                    {
+                        ReadFields(fields, component, created);
+                    }
+                }
+            }
+            if (value.TryGetProperty("children", out property))
+            {
+                foreach (JsonElement childValue in property.EnumerateArray())
+                {
+                    var child = (GameObject)ReadObject(childValue, created);
+                    child.transform.parentValue = gameObject.transform;
+                    gameObject.transform.children.Add(child.transform);
+                }
+            }
+            return gameObject;
+        }
+
+        private static void ReadFields(JsonElement fields, object target, List<object> created)
+        {
+            foreach (FieldInfo field in Serialisation.Fields(target.GetType()))
+            {
+                JsonElement value;
+                if (fields.TryGetProperty(field.Name, out value))
+                {
+                    field.SetValue(target, ReadValue(value, field.FieldType, created));
+                }
+            }
+        }
+    }
+}
