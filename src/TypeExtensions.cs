@@ -45,6 +45,19 @@ namespace Lanvivia
         }
 
         /// <summary>
+        /// The fields the binding flags find that carry the attribute, inherited ones included.
+        /// </summary>
+        public static FieldInfo[] GetFieldsWithAttribute(this Type type, Type attributeType, BindingFlags bindingFlags)
+        {
+            return type.GetFields(bindingFlags).Where(field => field.IsDefined(attributeType, true)).ToArray();
+        }
+
+        public static PropertyInfo[] GetPropertiesWithAttribute(this Type type, Type attributeType, BindingFlags bindingFlags)
+        {
+            return type.GetProperties(bindingFlags).Where(property => property.IsDefined(attributeType, true)).ToArray();
+        }
+
+        /// <summary>
         /// A class or struct that can be constructed and is assignable to the given type; open
         /// generic types only when asked for.
         /// </summary>

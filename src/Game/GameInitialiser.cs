@@ -1,4 +1,6 @@
 using Lanvivia.Hierarchy;
+using Lanvivia.StatusManagement;
+using Lanvivia.Timing;
 
 namespace Game
 {
@@ -10,6 +12,9 @@ namespace Game
     {
         public const string AssetSceneName = "GameAssets";
 
+        public TimingManager TimingManager { get; private set; }
+        public StatusLoggingManager StatusLoggingManager { get; private set; }
+
         public GameInitialiser()
         {
             assetSceneName = AssetSceneName;
@@ -18,6 +23,9 @@ namespace Game
         protected override void OnInitialise()
         {
             base.OnInitialise();
+
+            TimingManager = AcquireManager<TimingManager>();
+            StatusLoggingManager = AcquireManager<StatusLoggingManager>();
         }
     }
 }

@@ -338,10 +338,10 @@ namespace Lanvivia.Linq
 		}
 
 		/// <summary>
-		/// Not an extension method. It copies eagerly, and an element that is not a TResult throws
+		/// It copies eagerly, and an element that is not a TResult throws
 		/// InvalidCastException, so no list is returned.
 		/// </summary>
-		public static Lanvivia.Collections.Generic.IEnumerable<TResult> Cast<TResult>(System.Collections.IEnumerable source)
+		public static Lanvivia.Collections.Generic.IEnumerable<TResult> Cast<TResult>(this System.Collections.IEnumerable source)
 		{
 			var newEnumerable = new Lanvivia.Collections.Generic.List<TResult>();
 

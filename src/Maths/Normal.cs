@@ -1,3 +1,4 @@
+using Lanvivia.Networking.PeerToPeer;
 using UnityEngine;
 
 namespace Lanvivia.Maths
@@ -5,13 +6,23 @@ namespace Lanvivia.Maths
     /// <summary>
     /// A direction of unit length.
     /// </summary>
-    public struct Normal
+    public struct Normal : IPeerToPeerSerialisation, IPeerToPeerDeserialisation
     {
         public readonly Vector3 vector;
 
         private Normal(Vector3 vector)
         {
             this.vector = vector;
+        }
+
+        public Normal(IPeerToPeerDeserialiser deserialiser)
+        {
+            vector = deserialiser.Deserialise<Vector3>();
+        }
+
+        public void Serialise(IPeerToPeerSerialiser serialiser)
+        {
+            serialiser.Serialise(vector);
         }
 
         /// <summary>

@@ -49,6 +49,17 @@ namespace Lanvivia.Pattern
             initialisationWrapper = new ControllerInitialisationWrapper<BaseNotificationController>(this, GetAsynchronousExecutors(), OnInitialised);
         }
 
+        /// <summary>
+        /// The initialisation starts over, so the controller completes again once it next reports
+        /// itself initialised.
+        /// </summary>
+        public override void Reset()
+        {
+            initialisationWrapper.Reset();
+
+            base.Reset();
+        }
+
         public override void Dispose()
         {
             // The wrapper is disposed first, which cancels any pending completion so it cannot
@@ -97,6 +108,13 @@ namespace Lanvivia.Pattern
             base.Setup(initialiser, proxy);
 
             initialisationWrapper = new ControllerInitialisationWrapper<BaseNotificationController<TProxy>>(this, GetAsynchronousExecutors(), OnInitialised);
+        }
+
+        public override void Reset()
+        {
+            initialisationWrapper.Reset();
+
+            base.Reset();
         }
 
         public override void Dispose()

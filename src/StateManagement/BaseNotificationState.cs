@@ -67,7 +67,7 @@ namespace Lanvivia.StateManagement
 
 		public void Listen<TNotification>(INotificationListener listener, Action<TNotification> action, Predicate<TNotification> predicate) where TNotification : INotification
 		{
-			notificationManager.Listen(listener, action, predicate);
+			notificationManager.Listen<TNotification>(listener, action, predicate);
 		}
 
 		public void Listen<TActionNotification, TPredicateNotification>(INotificationListener listener, Action<TActionNotification> action, Predicate<TPredicateNotification> predicate)

@@ -87,7 +87,7 @@ namespace Lanvivia.Timing
         public UnixTime ToUnix()
         {
             double totalSeconds = this.timespan.TotalSeconds;
-            return UnixTime.FromSeconds(totalSeconds);
+            return SteadyTime.ToUnixTime(totalSeconds);
         }
 
         /// <summary>

@@ -200,9 +200,9 @@ namespace Lanvivia.Timing
             {
                 BaseTimer baseTimer = (BaseTimer)timer;
                 bool actionOccurred = CheckForTimerExpiry(currentTime, baseTimer);
-                // The first timer that is not due ends the scan, because every later timer expires
-                // no earlier.
-                if (!actionOccurred) break; /* No expiry has occurred and the list is sorted */
+                // A timer that is not due does not end the scan: an update-dependent timer's expiry
+                // moves while it is paused, so a later timer can be due after it.
+                if (!actionOccurred) continue;
             }
         }
     }

@@ -14,7 +14,10 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public const float DefaultDeltaTime = 1f / 60f;
+        /// <summary>
+        /// A power of two, so that time summed over frames stays exact.
+        /// </summary>
+        public const float DefaultDeltaTime = 1f / 64f;
 
         internal sealed class SceneData
         {
@@ -498,6 +501,40 @@ namespace UnityEngine
             {
                 pendingDestroys.Add(value);
             }
+        }
+
+        /// <summary>
+        /// The game object or component with this instance id that is not destroyed and sits in a
+        /// loaded scene or among the objects kept on load, or null. The network reader uses it.
+        /// </summary>
+        internal static Object FindLiveObject(int instanceId)
+        {
+            var scenes = new List<SceneData>(loadedScenes);
+            if (dontDestroyOnLoadScene != null)
+            {
+                scenes.Add(dontDestroyOnLoadScene);
+            }
+            foreach (SceneData scene in scenes)
+            {
+                foreach (GameObject root in scene.roots)
+                {
+                    foreach (GameObject current in Subtree(root))
+                    {
+                        if (current.GetInstanceID() == instanceId)
+                        {
+                            return current.isDestroyed ? null : current;
+                        }
+                        foreach (Component component in current.components)
+                        {
+                            if (component.GetInstanceID() == instanceId)
+                            {
+                                return component.isDestroyed ? null : component;
+                            }
+                        }
+                    }
+                }
+            }
+            return null;
         }
 
         private static void ProcessDestroys()

@@ -19,6 +19,10 @@ namespace UnityEngine
             if (!fieldsByType.TryGetValue(type, out fields))
             {
                 var found = new List<FieldInfo>();
+                if (type.IsValueType && type.Assembly == typeof(Object).Assembly)
+                {
+                    found.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
+                }
                 for (Type current = type; current != null && current.Assembly != typeof(Object).Assembly && current != typeof(object); current = current.BaseType)
                 {
                     foreach (FieldInfo field in current.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -7,10 +7,10 @@ namespace UnityEngine
     [Serializable]
     public struct Rect
     {
-        private float x;
-        private float y;
-        private float width;
-        private float height;
+        public float x;
+        public float y;
+        public float width;
+        public float height;
 
         public Rect(float x, float y, float width, float height)
         {

@@ -68,7 +68,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		}
 
 		/// <summary>
-		/// Packed encoding, the counterpart of UnetSerialiser.SerialiseAsUint.
+		/// Packed encoding, the counterpart of UnetSerialiser.Serialise(uint).
 		/// </summary>
 		protected override uint DeserialiseAsUint()
 		{
@@ -104,7 +104,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
 		/// <summary>
 		/// The stream holds no length here, so numBytes must equal the count written by
-		/// SerialiseBytesNoCount.
+		/// SerialiseSpecifiedNumberOfBytes.
 		/// </summary>
 		public override byte[] DeserialiseSpecifiedNumberOfBytes(int numBytes)
 		{

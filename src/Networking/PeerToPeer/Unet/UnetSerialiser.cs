@@ -57,6 +57,11 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			this.writer = new NetworkWriter();
 		}
 
+		public UnetSerialiser(NetworkWriter writer)
+		{
+			this.writer = writer;
+		}
+
 		/// <summary>
 		/// Copies out the bytes written so far.
 		/// </summary>
@@ -65,7 +70,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			return this.writer.ToArray();
 		}
 
-		protected override void SerialiseAsUint(uint value)
+		protected override void Serialise(uint value)
 		{
 			this.writer.WritePackedUInt32(value);
 		}
@@ -73,8 +78,9 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		/// <summary>
 		/// The lookup uses the exact type, and anything not in the table goes to PeerToPeerHelper.
 		/// </summary>
-		protected override void WritePrimitiveType(Type type, object value)
+		protected override void SerialiseAsPrimitiveType(object value)
 		{
+			Type type = value.GetType();
 			NetworkWriterObjectDelegate writer;
 			if (UnetSerialiser.networkWriterObjectDelegatesByType.TryGetValue(type, out writer))
 			{
@@ -93,10 +99,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			this.writer.WriteBytesAndSize(bytes, bytes.Length);
 		}
 
-		public override void SerialiseBytesNoCount(byte[] bytes)
+		public override void SerialiseSpecifiedNumberOfBytes(byte[] bytes, int numBytes)
 		{
 			// No length is written, so the reader must already know how many bytes to read.
-			this.writer.WriteBytesFull(bytes);
+			this.writer.Write(bytes, numBytes);
 		}
 	}
 }

@@ -1,0 +1,9 @@
+// Namespaces that the code imports and that hold nothing it uses yet.
+
+namespace Lanvivia.Networking.PeerToPeer.Serialisation
+{
+}
+
+namespace NeonPlay.Managers
+{
+}

@@ -1,0 +1,44 @@
+namespace Lanvivia.Networking.PeerToPeer
+{
+    /// <summary>
+    /// A message sent between peers, which writes itself for sending.
+    /// </summary>
+    public interface IPeerToPeerMessage : IPeerToPeerSerialisation
+    {
+    }
+
+    /// <summary>
+    /// A message that tells peers to change a state machine's state, by the state's type id.
+    /// </summary>
+    public interface IStateChangedMessage : IPeerToPeerMessage
+    {
+        uint stateId { get; }
+
+        byte[] extraData { get; set; }
+
+        bool hasExtraData { get; }
+    }
+
+    /// <summary>
+    /// Identifies a networked object on every peer.
+    /// </summary>
+    public interface IPeerToPeerInstanceId
+    {
+    }
+
+    /// <summary>
+    /// How a message travels between peers.
+    /// </summary>
+    public enum PeerToPeerSocket
+    {
+        Reliable
+    }
+
+    /// <summary>
+    /// Something that sends messages to the other peers.
+    /// </summary>
+    public interface IPeerToPeerSender
+    {
+        void SendToAllClients(IPeerToPeerMessage message, PeerToPeerSocket socket);
+    }
+}

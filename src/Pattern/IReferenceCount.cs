@@ -1,0 +1,6 @@
+namespace Lanvivia.Pattern
+{
+    public interface IReferenceCount
+    {
+    }
+}
