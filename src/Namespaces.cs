@@ -7,3 +7,11 @@ namespace Lanvivia.Networking.PeerToPeer.Serialisation
 namespace NeonPlay.Managers
 {
 }
+
+namespace Lanvivia.Views
+{
+}
+
+namespace Lanvivia.Asynchronous.Operations
+{
+}

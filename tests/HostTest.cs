@@ -38,6 +38,20 @@ namespace Tests
         }
 
         /// <summary>
+        /// Steps frames until the condition holds, for work that finishes on other threads.
+        /// </summary>
+        protected static void StepUntil(Func<bool> condition)
+        {
+            DateTime giveUp = DateTime.UtcNow.AddSeconds(10);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < giveUp, "Timed out");
+                System.Threading.Thread.Sleep(1);
+                Host.Step();
+            }
+        }
+
+        /// <summary>
         /// Names a scene holding one starter; the function gives the starter once the scene is built.
         /// </summary>
         protected static Func<TInitialiser> AddStarterScene<TInitialiser>(string sceneName) where TInitialiser : Initialiser

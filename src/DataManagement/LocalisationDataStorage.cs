@@ -18,7 +18,7 @@ namespace Lanvivia.DataManagement
 
         private Dictionary<string, Dictionary<string, string>> cachedMap;
 
-        private string language;
+        private string language = Locale.Language;
 
         public override Type AssetType
         {

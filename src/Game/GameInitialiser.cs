@@ -1,4 +1,5 @@
 using Lanvivia.Hierarchy;
+using Lanvivia.Io;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -14,6 +15,8 @@ namespace Game
 
         public TimingManager TimingManager { get; private set; }
         public StatusLoggingManager StatusLoggingManager { get; private set; }
+        public GameDataManager DataManager { get; private set; }
+        public FileManager FileManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -26,6 +29,8 @@ namespace Game
 
             TimingManager = AcquireManager<TimingManager>();
             StatusLoggingManager = AcquireManager<StatusLoggingManager>();
+            DataManager = AcquireManager<GameDataManager>();
+            FileManager = AcquireManager<FileManager>();
         }
     }
 }

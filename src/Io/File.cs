@@ -25,7 +25,7 @@ namespace Lanvivia.Io
         {
             try {
                 System.IO.File.SetAttributes(Lanvivia.Io.Path.BasePath.Manipulator.GetAsString(path), ConvertToSystemFileAttributes(attributes));
-            } catch (FileNotFoundException ex) {
+            } catch (System.IO.FileNotFoundException ex) {
                 throw new FileNotFoundException(ex);
             }
         }
@@ -35,7 +35,7 @@ namespace Lanvivia.Io
             try {
                 return ConvertToFileAttributes(System.IO.File.GetAttributes(Lanvivia.Io.Path.BasePath.Manipulator.GetAsString(path)));
             }
-            catch (FileNotFoundException ex) {
+            catch (System.IO.FileNotFoundException ex) {
                 throw new FileNotFoundException(ex);
             }
         }

@@ -147,13 +147,13 @@ namespace Lanvivia.Io {
             PersistManagedObject(operation);
             operation.asynchronousOperation = asynchronousOperation;
             System.Threading.ThreadPool.QueueUserWorkItem((stateInfo) => {
+                try {
                 var data = JsonDotNetHelper.SerialiseObject(jsonObject, false, JsonTypeHandling.Auto, false);
                 // Skips touching the disk when the operation was cancelled during serialisation.
                 // This check takes no lock, so the locked check below is still needed.
                 if (operation.State == OperationState.Cancelled || operation.State == OperationState.Released) {
                     return;
                 }
-                try {
                     var temporaryPath = path.CreateTemporary();
                     Directory.CreateDirectory(path.GetDirectory());
                     File.WriteAllText(temporaryPath, data);
@@ -399,11 +399,11 @@ namespace Lanvivia.Io {
     }
 
     /// <summary>
-    /// Takes an instance of this same type and copies its message, file name and inner exception.
-    /// Inside Lanvivia.Io it shadows System.IO.FileNotFoundException.
+    /// Takes a System.IO.FileNotFoundException and copies its message, file name and inner
+    /// exception. Inside Lanvivia.Io it shadows System.IO.FileNotFoundException.
     /// </summary>
     public class FileNotFoundException : System.IO.FileNotFoundException {
-        public FileNotFoundException(FileNotFoundException exception) : base(exception.Message, exception.FileName, exception.InnerException) {}
+        public FileNotFoundException(System.IO.FileNotFoundException exception) : base(exception.Message, exception.FileName, exception.InnerException) {}
     }
 
     #endregion

@@ -18,6 +18,7 @@ namespace UnityEngine
     internal static class AssetFiles
     {
         private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, List<object>> objectsByPath = new Dictionary<string, List<object>>();
         private static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
         private static readonly Type[] placeholderTypes = { typeof(Material) };
 
@@ -29,13 +30,18 @@ namespace UnityEngine
         public static void Reset()
         {
             assetsByPath.Clear();
+            objectsByPath.Clear();
         }
 
+        /// <summary>
+        /// Drops the file the asset was read from, so the next load reads it again.
+        /// </summary>
         public static void Unload(Object asset)
         {
-            foreach (string path in assetsByPath.Where(pair => pair.Value == asset).Select(pair => pair.Key).ToArray())
+            foreach (string path in objectsByPath.Where(pair => pair.Value.Contains(asset)).Select(pair => pair.Key).ToArray())
             {
                 assetsByPath.Remove(path);
+                objectsByPath.Remove(path);
             }
         }
 
@@ -48,12 +54,14 @@ namespace UnityEngine
             Object asset;
             if (!assetsByPath.TryGetValue(path, out asset))
             {
-                asset = Read(path, type);
+                var created = new List<object>();
+                asset = Read(path, type, created);
                 if (asset == null)
                 {
                     return null;
                 }
                 assetsByPath[path] = asset;
+                objectsByPath[path] = created;
             }
             if (asset is GameObject gameObject && typeof(Component).IsAssignableFrom(type))
             {
@@ -62,7 +70,7 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
-        private static Object Read(string path, Type type)
+        private static Object Read(string path, Type type, List<object> created)
         {
             string file = Path.Combine(Folder, path + ".json");
             if (!File.Exists(file))
@@ -71,12 +79,12 @@ namespace UnityEngine
                 {
                     var placeholder = (Object)Serialisation.CreateInstance(type);
                     placeholder.name = Path.GetFileName(path);
+                    created.Add(placeholder);
                     return placeholder;
                 }
                 return null;
             }
 
-            var created = new List<object>();
             Object asset;
             Host.creatingAsset++;
             try
