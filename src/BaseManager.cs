@@ -59,13 +59,14 @@ namespace Lanvivia
             }
 
             /// <summary>
-            /// Ends the pass; a manager shut down in it no longer belongs to a starter.
+            /// Ends the pass; a manager shut down in it runs none of its pending updates or
+            /// deferred work before it is destroyed.
             /// </summary>
             public void Complete()
             {
                 if (shutdown)
                 {
-                    manager.Initialiser = null;
+                    manager.Reset();
                 }
             }
         }

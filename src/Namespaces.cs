@@ -15,3 +15,11 @@ namespace Lanvivia.Views
 namespace Lanvivia.Asynchronous.Operations
 {
 }
+
+namespace Lanvivia.Utilities
+{
+}
+
+namespace Lanvivia.Utilities.Collections
+{
+}

@@ -41,7 +41,7 @@ namespace Tests
             Assert.Equal("audio", data.ShowSettingsToUserData["audio"].id);
 
             var localisation = data.GetComponentInChildren<LocalisationDataStorage>();
-            Assert.Equal(4, localisation.GetDataStorage<LocalisationDataStorageNode>().Count);
+            Assert.Equal(7, localisation.GetDataStorage<LocalisationDataStorageNode>().Count);
             Assert.Throws<InvalidOperationException>(() => localisation.GetSingleDataStorage<LocalisationDataStorageNode>());
             Assert.Throws<InvalidOperationException>(() => localisation.GetSingleDataStorage<GameLocalisationNode>());
             Assert.Throws<ArgumentException>(() => data.GetSingleApplicationDataStorage<TestOnlyNode>());

@@ -22,7 +22,7 @@ namespace Tests
 
         public virtual void Dispose()
         {
-            Assert.Empty(Host.LoggedErrors);
+            Assert.True(Host.LoggedErrors.Count == 0, string.Join("\n", Host.LoggedErrors));
             Host.Reset();
         }
 

@@ -16,7 +16,7 @@ namespace Tests
     {
         public string greeting;
         [SerialiseIgnore] public int hidden = 3;
-        [Lanvivia.Networking.PeerToPeer.StateSyncVar] private int synced = 1;
+        [Lanvivia.Networking.PeerToPeer.StateSyncVar] private int synced;
         [Lanvivia.Networking.PeerToPeer.StateSyncVar] public string Label { get; set; }
 
         public Greeter(string greeting)

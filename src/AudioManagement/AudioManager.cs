@@ -165,9 +165,9 @@ namespace Lanvivia.AudioManagement
 
 			bool changed = muteReasons.SetReason(reason, muted);
 			
-			if (instance != null)
+			if (instance != null && instance.mixerParameterControls != null && instance.mixerParameterControls.ContainsKey(MasterMixerName))
 			{
-				instance.UpdateMasterMixerMute(category, muted);
+				instance.UpdateMasterMixerMute(category, muteReasons.isMuted);
 			}
 			
 			return changed;

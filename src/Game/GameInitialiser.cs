@@ -1,5 +1,8 @@
+using Lanvivia;
+using Lanvivia.AudioManagement;
 using Lanvivia.Hierarchy;
 using Lanvivia.Io;
+using Lanvivia.LocalNotifications;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -17,6 +20,9 @@ namespace Game
         public StatusLoggingManager StatusLoggingManager { get; private set; }
         public GameDataManager DataManager { get; private set; }
         public FileManager FileManager { get; private set; }
+        public AudioManager AudioManager { get; private set; }
+        public KeyboardManager KeyboardManager { get; private set; }
+        public LocalNotificationManager LocalNotificationManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -31,6 +37,9 @@ namespace Game
             StatusLoggingManager = AcquireManager<StatusLoggingManager>();
             DataManager = AcquireManager<GameDataManager>();
             FileManager = AcquireManager<FileManager>();
+            AudioManager = AcquireManager<AudioManager>();
+            KeyboardManager = AcquireManager<KeyboardManager>();
+            LocalNotificationManager = AcquireManager<LocalNotificationManager>();
         }
     }
 }

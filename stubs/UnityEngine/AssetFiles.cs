@@ -1,9 +1,11 @@
 // A stand-in for the engine's asset database, not the engine: an asset file names the asset's type
 // and its serialised fields; a prefab is a game object with its components and children, and an
-// object a field refers to is written inline with its type named, or as the path of another asset.
+// object a field refers to is written inline with its type named, as the path of another asset, or
+// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root).
 //
 //   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true,
-//     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset" } } ],
+//     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset",
+//                                                        "target": { "path": "Child" } } } ],
 //     "children": [ { "type": "UnityEngine.GameObject", "name": "Child" } ] }
 using System;
 using System.Collections;
@@ -17,10 +19,19 @@ namespace UnityEngine
 {
     internal static class AssetFiles
     {
+        /// <summary>
+        /// What reading one file has made so far.
+        /// </summary>
+        private sealed class Reading
+        {
+            public readonly List<object> created = new List<object>();
+            public readonly List<(object target, FieldInfo field, string path)> references = new List<(object, FieldInfo, string)>();
+        }
+
         private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
         private static readonly Dictionary<string, List<object>> objectsByPath = new Dictionary<string, List<object>>();
         private static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
-        private static readonly Type[] placeholderTypes = { typeof(Material) };
+        private static readonly Type[] placeholderTypes = { typeof(Material), typeof(Sprite), typeof(AudioClip) };
 
         public static string Folder
         {
@@ -54,14 +65,14 @@ namespace UnityEngine
             Object asset;
             if (!assetsByPath.TryGetValue(path, out asset))
             {
-                var created = new List<object>();
-                asset = Read(path, type, created);
+                var reading = new Reading();
+                asset = Read(path, type, reading);
                 if (asset == null)
                 {
                     return null;
                 }
                 assetsByPath[path] = asset;
-                objectsByPath[path] = created;
+                objectsByPath[path] = reading.created;
             }
             if (asset is GameObject gameObject && typeof(Component).IsAssignableFrom(type))
             {
@@ -70,7 +81,7 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
-        private static Object Read(string path, Type type, List<object> created)
+        private static Object Read(string path, Type type, Reading reading)
         {
             string file = Path.Combine(Folder, path + ".json");
             if (!File.Exists(file))
@@ -79,7 +90,7 @@ namespace UnityEngine
                 {
                     var placeholder = (Object)Serialisation.CreateInstance(type);
                     placeholder.name = Path.GetFileName(path);
-                    created.Add(placeholder);
+                    reading.created.Add(placeholder);
                     return placeholder;
                 }
                 return null;
@@ -91,18 +102,19 @@ namespace UnityEngine
             {
                 using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
                 {
-                    asset = (Object)ReadValue(document.RootElement, typeof(Object), created);
+                    asset = (Object)ReadValue(document.RootElement, typeof(Object), reading);
+                    ResolvePrefabReferences((asset as GameObject)?.transform, reading);
                 }
             }
             finally
             {
                 Host.creatingAsset--;
             }
-            foreach (ISerializationCallbackReceiver receiver in created.OfType<ISerializationCallbackReceiver>())
+            foreach (ISerializationCallbackReceiver receiver in reading.created.OfType<ISerializationCallbackReceiver>())
             {
                 receiver.OnAfterDeserialize();
             }
-            foreach (ScriptableObject scriptableObject in created.OfType<ScriptableObject>())
+            foreach (ScriptableObject scriptableObject in reading.created.OfType<ScriptableObject>())
             {
                 Host.Send(scriptableObject, "Awake");
                 Host.Send(scriptableObject, "OnEnable");
@@ -125,7 +137,7 @@ namespace UnityEngine
             return type;
         }
 
-        private static object ReadValue(JsonElement value, Type type, List<object> created)
+        private static object ReadValue(JsonElement value, Type type, Reading reading)
         {
             if (value.ValueKind == JsonValueKind.Null)
             {
@@ -133,7 +145,7 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
-                return value.ValueKind == JsonValueKind.String ? Load(value.GetString(), type) : ReadObject(value, created);
+                return value.ValueKind == JsonValueKind.String ? Load(value.GetString(), type) : ReadObject(value, reading);
             }
             if (type == typeof(string))
             {
@@ -154,7 +166,7 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type elementType = type.GetElementType();
-                object[] elements = value.EnumerateArray().Select(element => ReadValue(element, elementType, created)).ToArray();
+                object[] elements = value.EnumerateArray().Select(element => ReadValue(element, elementType, reading)).ToArray();
                 Array array = Array.CreateInstance(elementType, elements.Length);
                 Array.Copy(elements, array, elements.Length);
                 return array;
@@ -164,36 +176,36 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (JsonElement element in value.EnumerateArray())
                 {
-                    list.Add(ReadValue(element, type.GetGenericArguments()[0], created));
+                    list.Add(ReadValue(element, type.GetGenericArguments()[0], reading));
                 }
                 return list;
             }
             object instance = Serialisation.CreateInstance(type);
-            ReadFields(value, instance, created);
+            ReadFields(value, instance, reading);
             return instance;
         }
 
-        private static Object ReadObject(JsonElement value, List<object> created)
+        private static Object ReadObject(JsonElement value, Reading reading)
         {
             Type type = FindType(value.GetProperty("type").GetString());
             JsonElement name;
             string objectName = value.TryGetProperty("name", out name) ? name.GetString() : type.Name;
             if (type == typeof(GameObject))
             {
-                return ReadGameObject(value, objectName, created);
+                return ReadGameObject(value, objectName, reading);
             }
             var instance = (Object)Serialisation.CreateInstance(type);
             instance.name = objectName;
-            created.Add(instance);
+            reading.created.Add(instance);
             JsonElement fields;
             if (value.TryGetProperty("fields", out fields))
             {
-                ReadFields(fields, instance, created);
+                ReadFields(fields, instance, reading);
             }
             return instance;
         }
 
-        private static GameObject ReadGameObject(JsonElement value, string name, List<object> created)
+        private static GameObject ReadGameObject(JsonElement value, string name, Reading reading)
         {
             var gameObject = new GameObject(name);
             JsonElement property;
@@ -206,11 +218,11 @@ namespace UnityEngine
                 foreach (JsonElement componentValue in property.EnumerateArray())
                 {
                     Component component = gameObject.AddComponentInstance(FindType(componentValue.GetProperty("type").GetString()));
-                    created.Add(component);
+                    reading.created.Add(component);
                     JsonElement fields;
                     if (componentValue.TryGetProperty("fields", out fields))
                     {
-                        ReadFields(fields, component, created);
+                        ReadFields(fields, component, reading);
                     }
                 }
             }
@@ -218,7 +230,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement childValue in property.EnumerateArray())
                 {
-                    var child = (GameObject)ReadObject(childValue, created);
+                    var child = (GameObject)ReadObject(childValue, reading);
                     child.transform.parentValue = gameObject.transform;
                     gameObject.transform.children.Add(child.transform);
                 }
@@ -226,15 +238,45 @@ namespace UnityEngine
             return gameObject;
         }
 
-        private static void ReadFields(JsonElement fields, object target, List<object> created)
+        private static bool IsPrefabReference(JsonElement value)
+        {
+            return value.ValueKind == JsonValueKind.Object && value.TryGetProperty("path", out _);
+        }
+
+        private static void ReadFields(JsonElement fields, object target, Reading reading)
         {
             foreach (FieldInfo field in Serialisation.Fields(target.GetType()))
             {
                 JsonElement value;
-                if (fields.TryGetProperty(field.Name, out value))
+                if (!fields.TryGetProperty(field.Name, out value))
                 {
-                    field.SetValue(target, ReadValue(value, field.FieldType, created));
+                    continue;
                 }
+                if (IsPrefabReference(value))
+                {
+                    reading.references.Add((target, field, value.GetProperty("path").GetString()));
+                }
+                else
+                {
+                    field.SetValue(target, ReadValue(value, field.FieldType, reading));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the fields that refer to objects of the same prefab, once the whole prefab is read.
+        /// </summary>
+        private static void ResolvePrefabReferences(Transform prefab, Reading reading)
+        {
+            foreach (var (target, field, path) in reading.references)
+            {
+                Transform found = prefab;
+                foreach (string name in path.Split('/').Where(name => name != "."))
+                {
+                    found = found?.children.Find(child => child.name == name);
+                }
+                object referenced = field.FieldType == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(field.FieldType);
+                field.SetValue(target, referenced);
             }
         }
     }

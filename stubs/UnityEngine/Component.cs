@@ -99,6 +99,13 @@ namespace UnityEngine
         {
             get { return enabledValue && awoken && gameObjectValue.activeInHierarchy; }
         }
+
+        /// <summary>
+        /// The engine's own per-frame work for its built-in components.
+        /// </summary>
+        internal virtual void EngineUpdate()
+        {
+        }
     }
 
     public class MonoBehaviour : Behaviour

@@ -86,11 +86,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// A transform of another kind (a RectTransform) replaces the object's transform.
+        /// </summary>
         internal Component AddComponentInstance(Type type)
         {
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObjectValue = this;
-            components.Add(component);
+            if (component is Transform replacement && components.Count > 0)
+            {
+                replacement.TakeOver(transform);
+                components[0] = replacement;
+            }
+            else
+            {
+                components.Add(component);
+            }
             return component;
         }
 

@@ -42,6 +42,7 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> messageMethods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        private static readonly List<Behaviour> engineBehaviours = new List<Behaviour>();
         private static readonly List<CoroutineState> coroutines = new List<CoroutineState>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly List<(Action action, AsyncOperation operation)> pendingOperations = new List<(Action, AsyncOperation)>();
@@ -117,10 +118,13 @@ namespace UnityEngine
             }
             ProcessDestroys();
             behaviours.Clear();
+            engineBehaviours.Clear();
             coroutines.Clear();
             sceneBuilders.Clear();
             pendingOperations.Clear();
             AssetFiles.Reset();
+            iOS.NotificationServices.Reset();
+            TouchScreenKeyboard.current = null;
             loadedScenes.Clear();
             loggedErrors.Clear();
             activeScene = null;
@@ -133,8 +137,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: scene and asset loads, Start, FixedUpdate, Update, coroutines, LateUpdate, then the
-        /// destruction of the objects destroyed during the frame.
+        /// Runs one frame: scene and asset loads, Start, FixedUpdate, Update, the engine's own
+        /// components (audio), coroutines, LateUpdate, then the destruction of the objects destroyed
+        /// during the frame.
         /// </summary>
         public static void Step(float deltaTime = DefaultDeltaTime)
         {
@@ -167,6 +172,13 @@ namespace UnityEngine
                 SendToStarted("FixedUpdate");
             }
             SendToStarted("Update");
+            foreach (Behaviour behaviour in engineBehaviours.ToArray())
+            {
+                if (behaviour.isActiveAndEnabled)
+                {
+                    Guard(behaviour.EngineUpdate);
+                }
+            }
             ResumeCoroutines(false);
             SendToStarted("LateUpdate");
             ResumeCoroutines(true);
@@ -210,6 +222,40 @@ namespace UnityEngine
             }
             ProcessDestroys();
             HasQuit = true;
+        }
+
+        /// <summary>
+        /// Types into the open on-screen keyboard, replacing its text.
+        /// </summary>
+        public static void TypeOnKeyboard(string text)
+        {
+            TouchScreenKeyboard.current.text = text;
+        }
+
+        /// <summary>
+        /// Closes the open on-screen keyboard, done or cancelled.
+        /// </summary>
+        public static void CloseKeyboard(bool done)
+        {
+            TouchScreenKeyboard.current.done = done;
+            TouchScreenKeyboard.current.wasCanceled = !done;
+            TouchScreenKeyboard.current = null;
+        }
+
+        /// <summary>
+        /// Calls the method with the argument on every live behaviour that has it, as an outside
+        /// library's answer arrives by message.
+        /// </summary>
+        public static void Broadcast(string methodName, object argument)
+        {
+            foreach (MonoBehaviour behaviour in behaviours.ToArray())
+            {
+                MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { argument.GetType() }, null);
+                if (behaviour.awoken && method != null)
+                {
+                    method.Invoke(behaviour, new[] { argument });
+                }
+            }
         }
 
         #region Messages
@@ -317,12 +363,21 @@ namespace UnityEngine
             return scene;
         }
 
-        internal static void OnComponentAdded(Component component)
+        private static void Register(Component component)
         {
             if (component is MonoBehaviour behaviour)
             {
                 behaviours.Add(behaviour);
             }
+            else if (component is Behaviour engineBehaviour)
+            {
+                engineBehaviours.Add(engineBehaviour);
+            }
+        }
+
+        internal static void OnComponentAdded(Component component)
+        {
+            Register(component);
             if (buildingScene == null && component.gameObject.activeInHierarchy)
             {
                 Awaken(component);
@@ -399,6 +454,7 @@ namespace UnityEngine
             foreach (GameObject gameObject in objects)
             {
                 gameObject.isAsset = false;
+                gameObject.components.ForEach(Register);
             }
             if (parent == null)
             {
@@ -610,6 +666,10 @@ namespace UnityEngine
                 Guard(() => Send(component, "OnDestroy"));
             }
             component.isDestroyed = true;
+            if (component is Behaviour engineBehaviour)
+            {
+                engineBehaviours.Remove(engineBehaviour);
+            }
             if (component is MonoBehaviour monoBehaviour)
             {
                 behaviours.Remove(monoBehaviour);

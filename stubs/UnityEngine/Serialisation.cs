@@ -19,11 +19,12 @@ namespace UnityEngine
             if (!fieldsByType.TryGetValue(type, out fields))
             {
                 var found = new List<FieldInfo>();
-                if (type.IsValueType && type.Assembly == typeof(Object).Assembly)
+                bool isEngineValue = type.IsValueType && type.Assembly == typeof(Object).Assembly;
+                if (isEngineValue)
                 {
-                    found.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
+                    found.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Reverse());
                 }
-                for (Type current = type; current != null && current.Assembly != typeof(Object).Assembly && current != typeof(object); current = current.BaseType)
+                for (Type current = type; !isEngineValue && current != null && current != typeof(object); current = current.BaseType)
                 {
                     foreach (FieldInfo field in current.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {

@@ -18,6 +18,20 @@ namespace UnityEngine
         {
         }
 
+        internal void TakeOver(Transform previous)
+        {
+            parentValue = previous.parentValue;
+            if (parentValue != null)
+            {
+                parentValue.children[parentValue.children.IndexOf(previous)] = this;
+            }
+            children.AddRange(previous.children);
+            children.ForEach(child => child.parentValue = this);
+            localPositionValue = previous.localPositionValue;
+            localRotationValue = previous.localRotationValue;
+            localScaleValue = previous.localScaleValue;
+        }
+
         public Transform parent
         {
             get { return parentValue; }

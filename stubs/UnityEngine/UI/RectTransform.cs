@@ -1,0 +1,26 @@
+// A stand-in for the engine's rectangle transform, not the engine: the layout values the UI sets,
+// kept as given; no layout is computed.
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        [SerializeField] private Vector2 sizeDeltaValue;
+        [SerializeField] private Vector2 anchoredPositionValue;
+
+        protected RectTransform()
+        {
+        }
+
+        public Vector2 sizeDelta
+        {
+            get { return sizeDeltaValue; }
+            set { sizeDeltaValue = value; }
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get { return anchoredPositionValue; }
+            set { anchoredPositionValue = value; }
+        }
+    }
+}
