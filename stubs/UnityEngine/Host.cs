@@ -108,15 +108,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (SceneData scene in loadedScenes.ToArray())
-            {
-                DestroyRoots(scene);
-            }
-            if (dontDestroyOnLoadScene != null)
-            {
-                DestroyRoots(dontDestroyOnLoadScene);
-            }
-            ProcessDestroys();
+            DestroyEverything();
             behaviours.Clear();
             engineBehaviours.Clear();
             coroutines.Clear();
@@ -212,15 +204,7 @@ namespace UnityEngine
                 }
             }
             PlayerPrefs.Save();
-            foreach (SceneData scene in loadedScenes.ToArray())
-            {
-                DestroyRoots(scene);
-            }
-            if (dontDestroyOnLoadScene != null)
-            {
-                DestroyRoots(dontDestroyOnLoadScene);
-            }
-            ProcessDestroys();
+            DestroyEverything();
             HasQuit = true;
         }
 
@@ -565,12 +549,7 @@ namespace UnityEngine
         /// </summary>
         internal static Object FindLiveObject(int instanceId)
         {
-            var scenes = new List<SceneData>(loadedScenes);
-            if (dontDestroyOnLoadScene != null)
-            {
-                scenes.Add(dontDestroyOnLoadScene);
-            }
-            foreach (SceneData scene in scenes)
+            foreach (SceneData scene in AllScenes())
             {
                 foreach (GameObject root in scene.roots)
                 {
@@ -675,6 +654,23 @@ namespace UnityEngine
                 behaviours.Remove(monoBehaviour);
                 coroutines.RemoveAll(coroutine => coroutine.owner == monoBehaviour && Finish(coroutine));
             }
+        }
+
+        /// <summary>
+        /// The loaded scenes and the scene of the objects kept on load.
+        /// </summary>
+        private static SceneData[] AllScenes()
+        {
+            return dontDestroyOnLoadScene == null ? loadedScenes.ToArray() : loadedScenes.Append(dontDestroyOnLoadScene).ToArray();
+        }
+
+        private static void DestroyEverything()
+        {
+            foreach (SceneData scene in AllScenes())
+            {
+                DestroyRoots(scene);
+            }
+            ProcessDestroys();
         }
 
         private static void DestroyRoots(SceneData scene)
