@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public static class Host
+    public static partial class Host
     {
         /// <summary>
         /// A power of two, so that time summed over frames stays exact.
