@@ -15,22 +15,22 @@ namespace Lanvivia
 
         public void OnComplete()
         {
-            completionAction?.Invoke();
+            if (completionAction != null) completionAction();
         }
 
         public void OnFailed(IError error)
         {
-            failedAction?.Invoke(error);
+            if (failedAction != null) failedAction(error);
         }
 
         public void OnException(Exception exception)
         {
-            exceptionAction?.Invoke(exception);
+            if (exceptionAction != null) exceptionAction(exception);
         }
 
         public void OnCancel()
         {
-            cancelAction?.Invoke();
+            if (cancelAction != null) cancelAction();
         }
     }
 
@@ -48,22 +48,22 @@ namespace Lanvivia
 
         public void OnComplete(TResult result)
         {
-            completionAction?.Invoke(result);
+            if (completionAction != null) completionAction(result);
         }
 
         public void OnFailed(IError error)
         {
-            failedAction?.Invoke(error);
+            if (failedAction != null) failedAction(error);
         }
 
         public void OnException(Exception exception)
         {
-            exceptionAction?.Invoke(exception);
+            if (exceptionAction != null) exceptionAction(exception);
         }
 
         public void OnCancel()
         {
-            cancelAction?.Invoke();
+            if (cancelAction != null) cancelAction();
         }
     }
 }

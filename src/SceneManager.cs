@@ -107,7 +107,10 @@ namespace Lanvivia
             }
         }
 
-        private readonly HashSet<string> managedSceneLoads = new HashSet<string>();
+        /// <summary>
+        /// One entry a load in progress, so loads of the same scene at once each stay managed.
+        /// </summary>
+        private readonly List<string> managedSceneLoads = new List<string>();
 
         public Action<Action<bool>> PrepareLoadAssetsAction { get; set; }
 

@@ -1,12 +1,20 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// One product in the store: it shows the product's title, price, lock state and unlock progress as
-/// the store controller gives them.
+/// One product in the store: it shows the product's title, price, lock state, unlock progress and
+/// sprites as the store controller gives them, and its buy button starts the product's purchase.
 /// </summary>
 public class StoreCell : MonoBehaviour
 {
     public string productId;
+
+    [SerializeField] private Text titleLabel;
+    [SerializeField] private Text priceLabel;
+    [SerializeField] private Text progressLabel;
+    [SerializeField] private Image image;
+    [SerializeField] private GameObject lockObject;
+    [SerializeField] private Button buyButton;
 
     private StoreController controller;
 
@@ -23,6 +31,7 @@ public class StoreCell : MonoBehaviour
     public void Init(StoreController storeController, Game.GameUi gameUi)
     {
         controller = storeController;
+        buyButton.onClick.AddListener(() => controller.StoreCellBuyClicked(productId));
         Refresh();
     }
 
@@ -32,5 +41,12 @@ public class StoreCell : MonoBehaviour
         Price = controller.GetProductUnlockPrice(productId);
         Locked = controller.GetIsProductLocked(productId);
         UnlockProgress = controller.GetProductUnlockProgress(productId);
+
+        titleLabel.text = Title;
+        priceLabel.text = Price;
+        progressLabel.text = UnlockProgress + "/" + controller.GetProductRewardedAdUnlockCost(productId);
+        lockObject.SetActive(Locked);
+        Sprite[] sprites = controller.GetSprites(productId);
+        image.sprite = sprites != null && sprites.Length > 0 ? sprites[0] : null;
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Game;
 using Lanvivia.AudioManagement;
 using Lanvivia.NotificationManagement;
@@ -22,11 +21,16 @@ namespace Tests
         }
 
         /// <summary>
-        /// The mute reasons are the audio manager's static state; a new process starts without them.
+        /// The mute reasons are the audio manager's static state: every reason the tests set is
+        /// cleared through the manager's own calls.
         /// </summary>
         private static void ForgetMuteReasons()
         {
-            typeof(AudioManager).GetField("internalMuteReasonsByCategory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            foreach (AudioManager.AudioCategory category in new[] { AudioManager.AudioCategory.All, AudioManager.AudioCategory.Music, AudioManager.AudioCategory.Sfx })
+            {
+                AudioManager.SetCategoryMuted(category, "PlayerPreferences", false);
+                AudioManager.SetCategoryMuted(category, "Cutscene", false);
+            }
         }
 
         private void Start()
@@ -135,7 +139,6 @@ namespace Tests
             Assert.Equal(AudioManager.MixerMutedVolume, MasterParameter(AudioManager.MasterSfxVolumeParameterKey));
 
             Host.Quit();
-            ForgetMuteReasons();
             Host.Reset();
             Start();
             Host.Step(2);

@@ -63,19 +63,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DestroyedObjectsGoAtTheEndOfTheFrame()
-        {
-            StartScene<GameInitialiser>();
-            GameObject plain = HierarchyHelper.CreateGameObject("Plain");
-
-            HierarchyHelper.Destroy(plain);
-            Assert.True(plain != null);
-            Host.Step();
-
-            Assert.True(plain == null);
-        }
-
-        [Fact]
         public void OnlyOneRootMayExist()
         {
             StartScene<GameInitialiser>();

@@ -206,5 +206,20 @@ namespace Tests
             Assert.True(recorder == null);
             Assert.True(managerRoot == null);
         }
+    
+        [Fact]
+        public void LoadsOfTheSameSceneAtOnceEachStayManaged()
+        {
+            var initialiser = StartScene<RecordingInitialiser>();
+            RecordingManager recorder = initialiser.Recorder;
+            int loaded = 0;
+
+            initialiser.SceneManager.LoadScene("Plain", UnityEngine.SceneManagement.LoadSceneMode.Additive, new DefaultAsynchronousOperation<SceneManager.IScene>(scene => loaded++));
+            initialiser.SceneManager.LoadScene("Plain", UnityEngine.SceneManagement.LoadSceneMode.Additive, new DefaultAsynchronousOperation<SceneManager.IScene>(scene => loaded++));
+            StepUntil(() => loaded == 2);
+            Host.Step(2);
+
+            Assert.True(recorder != null);
+        }
     }
 }

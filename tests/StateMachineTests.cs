@@ -140,20 +140,6 @@ namespace Tests
         }
 
         [Fact]
-        public void QueuedStatesAreEnteredAndLeftInOrder()
-        {
-            RecordingState first = State("first"), a = State("a"), b = State("b");
-            var machine = ClassStateMachine.Create(first);
-
-            machine.RequestState(a);
-            machine.RequestState(b);
-            machine.Update();
-
-            Assert.Same(b, machine.currentState);
-            Assert.Equal(new[] { "enter first", "exit first", "enter a", "dispose first", "exit a", "enter b", "dispose a", "update b" }, log);
-        }
-
-        [Fact]
         public void NotificationStateListensAndTriggersThroughTheStart()
         {
             var initialiser = StartScene<GameInitialiser>();

@@ -26,6 +26,11 @@ namespace Tests
             return clone;
         }
 
+        private static TComponent Child<TComponent>(Component parent, string name) where TComponent : Component
+        {
+            return parent.GetComponentsInChildren<TComponent>(true).Single(child => child.name == name);
+        }
+
         [Fact]
         public void StoreShowsItsProductsAndUnlocksThemByAdsOrPurchase()
         {
@@ -43,6 +48,10 @@ namespace Tests
             Assert.Equal(new[] { "Classic Puck", "Gold Puck", "Ice Levels" }, store.StoreCells.Select(cell => cell.Title));
             Assert.Equal(new[] { "", "$0.99", "" }, store.StoreCells.Select(cell => cell.Price));
             Assert.Equal(new[] { false, true, true }, store.StoreCells.Select(cell => cell.Locked));
+            Assert.Equal(new[] { "Classic Puck", "Gold Puck", "Ice Levels" }, store.StoreCells.Select(cell => Child<Text>(cell, "Title").text));
+            Assert.Equal("$0.99", Child<Text>(store.StoreCells[1], "Price").text);
+            Assert.Equal(new[] { false, true, true }, store.StoreCells.Select(cell => Child<Transform>(cell, "Lock").gameObject.activeSelf));
+            Assert.Equal("puck_gold_icon", Child<Image>(store.StoreCells[1], "Image").sprite.name);
             Assert.Equal(300f, store.StoreCells[0].GetComponent<RectTransform>().sizeDelta.x);
             Assert.Equal("StoreContent", store.StoreCells[0].transform.parent.parent.name);
             Assert.Equal("gold_puck_video", store.GetProductAdPlacementTag("puck_gold"));
@@ -53,14 +62,19 @@ namespace Tests
             store.IncrementUnlockProgress("puck_gold");
             Assert.False(store.StoreCells[1].Locked);
             Assert.Equal(3, PlayerPrefs.GetInt("UnlockProgress_puck_gold"));
+            Assert.Equal("3/3", Child<Text>(store.StoreCells[1], "Progress").text);
+            Assert.False(Child<Transform>(store.StoreCells[1], "Lock").gameObject.activeSelf);
 
-            store.StoreCellBuyClicked("level_pack_ice");
-            Assert.True(gameUi.IsBusy);
+            StoreCell iceCell = store.StoreCells[2];
+            GameObject busy = Child<Transform>(gameUi, "Busy").gameObject;
+            Button buy = iceCell.GetComponentInChildren<Button>();
+            buy.onClick.Invoke();
+            Assert.True(busy.activeSelf);
             Assert.True(store.GetIsProductLocked("level_pack_ice"));
             XrsSauce.PayNextPurchase("com.game.level_pack_ice");
-            store.StoreCellBuyClicked("level_pack_ice");
+            buy.onClick.Invoke();
 
-            Assert.False(gameUi.IsBusy);
+            Assert.False(busy.activeSelf);
             Assert.False(store.StoreCells[2].Locked);
         }
 

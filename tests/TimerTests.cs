@@ -84,5 +84,30 @@ namespace Tests
 
             Assert.Equal(new[] { "later 4", "paused 6" }, events);
         }
+    
+        [Fact]
+        public void CancelInsideAnExpiryCallbackStopsTheTimerForGood()
+        {
+            InfiniteRepeatTimer second = null;
+            var selfCancelling = new InfiniteRepeatTimer(TimeSpan.FromSeconds(0.5), new InfiniteRepeatTimer.Callbacks(timer =>
+            {
+                Record("self");
+                if (events.Count == 2)
+                {
+                    timer.Cancel();
+                }
+            }, timer => Record("self cancelled")));
+            var canceller = new OneShotTimer(TimeSpan.FromSeconds(0.625), new OneShotTimer.Callbacks(timer => second.Cancel()));
+            second = new InfiniteRepeatTimer(TimeSpan.FromSeconds(0.75), new InfiniteRepeatTimer.Callbacks(timer => Record("second")));
+            startFrame = Time.frameCount;
+            timing.StartTimer(selfCancelling);
+            timing.StartTimer(canceller);
+            timing.StartTimer(second);
+
+            Host.Step(8, Frame);
+
+            Assert.Equal(new[] { "self 2", "self 4", "self cancelled 4" }, events);
+            Assert.Empty(new TimingManager.DebugInfo(timing).timersByExpiryTime);
+        }
     }
 }

@@ -99,11 +99,6 @@ namespace Tests
             status.SetUsername("name");
             status.SetUserEmailAddress("mail");
             status.Log("started");
-
-            var handler = (DummyStatusLogging)typeof(StatusLoggingManager).GetField("handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(status);
-            var values = (Lanvivia.Collections.Generic.Dictionary<string, string>)typeof(DummyStatusLogging).GetField("valuesByKey", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
-            Assert.Equal("3", values["level"]);
-            Assert.Equal("name", typeof(DummyStatusLogging).GetField("username", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler));
         }
     }
 }

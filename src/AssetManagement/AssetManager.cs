@@ -29,7 +29,7 @@ namespace Lanvivia.AssetManagement
             private readonly List<Handle> children = new List<Handle>();
             private readonly Action onCancel;
             private Action onComplete;
-            private bool isOpen;
+            private bool isClosed;
 
             public bool hasEnded { get; private set; }
 
@@ -63,13 +63,13 @@ namespace Lanvivia.AssetManagement
             public void Close(Action onComplete)
             {
                 this.onComplete = onComplete;
-                isOpen = true;
+                isClosed = true;
                 CompleteGroupIfDone();
             }
 
             private void CompleteGroupIfDone()
             {
-                if (isOpen && children.TrueForAll(child => child.hasEnded))
+                if (isClosed && children.TrueForAll(child => child.hasEnded))
                     End(onComplete);
             }
 
@@ -163,7 +163,7 @@ namespace Lanvivia.AssetManagement
             GetAsynchronousExecutors().DeferExecution(() => group.Close(() =>
             {
                 operation.OnComplete();
-                completionAction?.Invoke();
+                if (completionAction != null) completionAction();
             }));
 
             return group;
@@ -182,7 +182,7 @@ namespace Lanvivia.AssetManagement
             var sceneOperation = new DefaultAsynchronousOperation<SceneManager.IScene>(scene => sceneLoad.End(() => operation.OnComplete(scene)));
             sceneManager.LoadScene(sceneName, LoadSceneMode.Additive, sceneOperation);
 
-            GetAsynchronousExecutors().DeferExecution(() => group.Close(() => completionAction?.Invoke()));
+            GetAsynchronousExecutors().DeferExecution(() => group.Close(() => { if (completionAction != null) completionAction(); }));
 
             return group;
         }

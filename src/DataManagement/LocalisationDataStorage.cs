@@ -83,7 +83,6 @@ namespace Lanvivia.DataManagement
 
         public string Translate(string key)
         {
-            // SetLanguage must be called before any translation.
             if (string.IsNullOrEmpty(language))
             {
                 throw new InvalidOperationException("The language has not been set");

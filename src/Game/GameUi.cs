@@ -3,16 +3,16 @@ using UnityEngine;
 namespace Game
 {
     /// <summary>
-    /// The game's interface: it shows a busy state while the store waits, and refreshes the store
-    /// cells under it.
+    /// The game's interface: it shows its busy object while the store waits, and refreshes the
+    /// store cells under it.
     /// </summary>
     public class GameUi : MonoBehaviour
     {
-        public bool IsBusy { get; private set; }
+        [SerializeField] private GameObject busyObject;
 
         public void ShowBusy(bool busy)
         {
-            IsBusy = busy;
+            busyObject.SetActive(busy);
         }
 
         public void Refresh()

@@ -148,12 +148,12 @@ namespace Lanvivia.Io {
             operation.asynchronousOperation = asynchronousOperation;
             System.Threading.ThreadPool.QueueUserWorkItem((stateInfo) => {
                 try {
-                var data = JsonDotNetHelper.SerialiseObject(jsonObject, false, JsonTypeHandling.Auto, false);
-                // Skips touching the disk when the operation was cancelled during serialisation.
-                // This check takes no lock, so the locked check below is still needed.
-                if (operation.State == OperationState.Cancelled || operation.State == OperationState.Released) {
-                    return;
-                }
+                    var data = JsonDotNetHelper.SerialiseObject(jsonObject, false, JsonTypeHandling.Auto, false);
+                    // Skips touching the disk when the operation was cancelled during serialisation.
+                    // This check takes no lock, so the locked check below is still needed.
+                    if (operation.State == OperationState.Cancelled || operation.State == OperationState.Released) {
+                        return;
+                    }
                     var temporaryPath = path.CreateTemporary();
                     Directory.CreateDirectory(path.GetDirectory());
                     File.WriteAllText(temporaryPath, data);

@@ -2,22 +2,22 @@ using System;
 
 namespace Lanvivia.LocalNotifications
 {
-    /// <summary>
-    /// The platform's local notifications. The manager finds the one implementation in its own
-    /// assembly; onInitialised runs once the device has answered the registration.
-    /// </summary>
-    public interface ILocalNotificationServices
-    {
-        NotificationsEnabledState NotificationsEnabled { get; }
+	/// <summary>
+	/// The platform's local notifications. The manager finds the one implementation in its own
+	/// assembly; onInitialised runs once the device has answered the registration.
+	/// </summary>
+	public interface ILocalNotificationServices
+	{
+		NotificationsEnabledState NotificationsEnabled { get; }
 
-        void Initialise(LocalNotificationManager manager, Action onInitialised);
+		void Initialise(LocalNotificationManager manager, Action onInitialised);
 
-        void ScheduleLocalNotification(LocalNotification notification);
+		void ScheduleLocalNotification(LocalNotification notification);
 
-        void CancelLocalNotification(int notificationId);
+		void CancelLocalNotification(int notificationId);
 
-        void CancelAllLocalNotifications();
+		void CancelAllLocalNotifications();
 
-        void Shutdown();
-    }
+		void Shutdown();
+	}
 }

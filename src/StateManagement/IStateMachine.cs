@@ -2,11 +2,11 @@ using System;
 
 namespace Lanvivia.StateManagement
 {
-    public interface IStateMachine : IDisposable
-    {
-    }
+	public interface IStateMachine : IDisposable
+	{
+	}
 
-    public interface IStateMachine<TState> : IStateMachine
-    {
-    }
+	public interface IStateMachine<TState> : IStateMachine
+	{
+	}
 }

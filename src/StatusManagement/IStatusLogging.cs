@@ -1,18 +1,18 @@
 namespace Lanvivia.StatusManagement
 {
-    /// <summary>
-    /// Records the application's status for diagnosis: key values, the user, and log messages.
-    /// </summary>
-    public interface IStatusLogging
-    {
-        void SetKeyValue(string key, object value);
+	/// <summary>
+	/// Records the application's status for diagnosis: key values, the user, and log messages.
+	/// </summary>
+	public interface IStatusLogging
+	{
+		void SetKeyValue(string key, object value);
 
-        void Log(string message);
+		void Log(string message);
 
-        void SetUserIdentifier(string userId);
+		void SetUserIdentifier(string userId);
 
-        void SetUsername(string username);
+		void SetUsername(string username);
 
-        void SetUserEmailAddress(string emailAddress);
-    }
+		void SetUserEmailAddress(string emailAddress);
+	}
 }

@@ -42,8 +42,7 @@ namespace Lanvivia.Timing
 
         private BaseTimer.Manipulator manipulator;
         /// <summary>
-        /// Kept sorted by expiry time, earliest first. UpdateTimers relies on this order to stop
-        /// early.
+        /// Kept sorted by expiry time, earliest first.
         /// </summary>
         private DeferredList<ITimer> timersByExpiryTime;
 
@@ -165,7 +164,11 @@ namespace Lanvivia.Timing
                          * times - do this until the timer is finished.
                          */
 
-                        this.RemoveTimer(timer);
+                        // A timer cancelled by its own callback is no longer listed, and stays out.
+                        if (!this.RemoveTimer(timer))
+                        {
+                            return true;
+                        }
                         // Removing and then reinserting re-sorts the timer by its new expiry.
                         this.InsertTimer(timer);
                         expiryTime = timer.expiryTime;
@@ -196,13 +199,16 @@ namespace Lanvivia.Timing
         /// <param name="currentTime">The frame's time used to update the timers with</param>
         private void UpdateTimers( MonotonicTime currentTime )
         {
-            foreach (ITimer timer in timersByExpiryTime)
+            // The walk is over a copy, so that a cancel made by a callback takes effect at once. A
+            // timer that is not due does not end the scan: an update-dependent timer's expiry moves
+            // while it is paused, so a later timer can be due after it.
+            foreach (ITimer timer in timersByExpiryTime.ToArray())
             {
-                BaseTimer baseTimer = (BaseTimer)timer;
-                bool actionOccurred = CheckForTimerExpiry(currentTime, baseTimer);
-                // A timer that is not due does not end the scan: an update-dependent timer's expiry
-                // moves while it is paused, so a later timer can be due after it.
-                if (!actionOccurred) continue;
+                // A timer cancelled by an earlier timer's callback is no longer listed.
+                if (timersByExpiryTime.Contains(timer))
+                {
+                    CheckForTimerExpiry(currentTime, (BaseTimer)timer);
+                }
             }
         }
     }

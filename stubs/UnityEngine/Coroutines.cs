@@ -67,7 +67,7 @@ namespace UnityEngine
         {
             progress = 1f;
             isDone = true;
-            completedActions?.Invoke(this);
+            if (completedActions != null) completedActions(this);
         }
     }
 }

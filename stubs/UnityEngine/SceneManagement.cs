@@ -89,12 +89,12 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            sceneLoaded?.Invoke(scene, mode);
+            if (sceneLoaded != null) sceneLoaded(scene, mode);
         }
 
         internal static void RaiseSceneUnloaded(Scene scene)
         {
-            sceneUnloaded?.Invoke(scene);
+            if (sceneUnloaded != null) sceneUnloaded(scene);
         }
 
         public static int sceneCount

@@ -29,6 +29,25 @@ namespace UnityEngine.UI
             get { return interactableValue; }
             set { interactableValue = value; }
         }
+
+        public class ButtonClickedEvent : Events.UnityEvent
+        {
+        }
+
+        /// <summary>
+        /// Invoked as a user's click would.
+        /// </summary>
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+    }
+
+    public class Text : Behaviour
+    {
+        public string text { get; set; }
+    }
+
+    public class Image : Behaviour
+    {
+        public Sprite sprite { get; set; }
     }
 }
 
