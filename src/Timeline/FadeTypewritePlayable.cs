@@ -72,8 +72,8 @@ namespace Lanvivia.Timeline
             {
                 float time = (float)playable.GetTime();
 
-                // Typing advances by frame time, not clip time, so it does not follow scrubbing.
-                typewrite.Update(Time.deltaTime);
+                // Typing follows clip time, so scrubbing shows the text typed by that time.
+                typewrite.Update(time - typewrite.ElapsedTime);
 
                 textUi.text = typewrite.Text;
 

@@ -31,6 +31,20 @@ namespace UnityEngine
     public abstract class PropertyAttribute : Attribute
     {
     }
+
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
+
+    public sealed class TextAreaAttribute : PropertyAttribute
+    {
+        public TextAreaAttribute(int minLines, int maxLines)
+        {
+        }
+    }
 }
 
 namespace UnityEngine.Serialization

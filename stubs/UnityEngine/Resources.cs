@@ -43,6 +43,17 @@ namespace UnityEngine
         {
             AssetFiles.Unload(assetToUnload);
         }
+
+        /// <summary>
+        /// Nothing is held that no object uses, so the operation completes on the next frame the
+        /// host steps having done nothing.
+        /// </summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var operation = new AsyncOperation();
+            Host.QueueOperation(() => { }, operation);
+            return operation;
+        }
     }
 }
 

@@ -1,5 +1,6 @@
 // A stand-in for the engine's rectangle transform, not the engine: the layout values the UI sets,
-// kept as given; no layout is computed.
+// kept as given; no layout is computed, so the rectangle is the size delta around the pivot at the
+// centre.
 namespace UnityEngine
 {
     public class RectTransform : Transform
@@ -21,6 +22,11 @@ namespace UnityEngine
         {
             get { return anchoredPositionValue; }
             set { anchoredPositionValue = value; }
+        }
+
+        public Rect rect
+        {
+            get { return new Rect(-sizeDeltaValue.x * 0.5f, -sizeDeltaValue.y * 0.5f, sizeDeltaValue.x, sizeDeltaValue.y); }
         }
     }
 }

@@ -39,16 +39,6 @@ namespace UnityEngine.UI
         /// </summary>
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
-
-    public class Text : Behaviour
-    {
-        public string text { get; set; }
-    }
-
-    public class Image : Behaviour
-    {
-        public Sprite sprite { get; set; }
-    }
 }
 
 namespace UnityEngine

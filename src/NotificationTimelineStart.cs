@@ -1,0 +1,15 @@
+using Lanvivia.NotificationManagement;
+
+/// <summary>
+/// Sent by a timeline's notification trigger clip, which finds this class by its name in the global
+/// namespace.
+/// </summary>
+public class NotificationTimelineStart : BaseNotification
+{
+    public readonly string TimelineName;
+
+    public NotificationTimelineStart(string timelineName)
+    {
+        TimelineName = timelineName;
+    }
+}
