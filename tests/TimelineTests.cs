@@ -256,19 +256,26 @@ namespace Tests
         {
             Animator door = null;
             Animator hatch = null;
+            Animator lid = null;
             Animation flag = null;
             PlayableDirector director = StartWithDirector(built =>
             {
                 door = new GameObject("Door").AddComponent<Animator>();
                 hatch = new GameObject("Hatch").AddComponent<Animator>();
                 hatch.gameObject.SetActive(false);
+                lid = new GameObject("Lid").AddComponent<Animator>();
                 flag = new GameObject("Flag").AddComponent<Animation>();
                 var states = ScriptableObject.CreateInstance<SetAnimatorStatePlayableAsset>();
-                var state = new SetAnimatorStatePlayableAsset.AnimatorStateReference { stateName = "Open", setAndDisable = true };
-                state.animator.exposedName = "hatch";
-                states.animatorStates = new List<SetAnimatorStatePlayableAsset.AnimatorStateReference> { state };
+                states.animatorStates = new List<SetAnimatorStatePlayableAsset.AnimatorStateReference>();
+                foreach (string name in new[] { "hatch", "lid" })
+                {
+                    var state = new SetAnimatorStatePlayableAsset.AnimatorStateReference { layer = 1, stateName = "Open", setAndDisable = name == "hatch" };
+                    state.animator.exposedName = name;
+                    states.animatorStates.Add(state);
+                }
                 built.SetReferenceValue("door", door);
                 built.SetReferenceValue("hatch", hatch);
+                built.SetReferenceValue("lid", lid);
                 built.SetReferenceValue("flag", flag);
                 Host.AddTimelineClip(built, Resources.Load<PlayableAsset>("Timeline/DisableDoor"), 0, 1);
                 Host.AddTimelineClip(built, states, 0, 1);
@@ -280,8 +287,12 @@ namespace Tests
             Assert.False(door.enabled);
             Assert.True(hatch.gameObject.activeSelf);
             Assert.False(hatch.enabled);
-            Assert.True(hatch.GetCurrentAnimatorStateInfo(0).IsName("Open"));
-            Assert.Equal(1f, hatch.GetCurrentAnimatorStateInfo(0).normalizedTime);
+            Assert.True(lid.enabled);
+            foreach (Animator animator in new[] { hatch, lid })
+            {
+                Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("Open"));
+                Assert.Equal(1f, animator.GetCurrentAnimatorStateInfo(1).normalizedTime);
+            }
             Assert.True(flag.IsPlaying("Wave"));
         }
 
@@ -322,6 +333,7 @@ namespace Tests
             var sent = new List<string>();
             PlayableDirector director = StartWithDirector(built =>
             {
+                // The start clip plays from 0 s and the end clip from 1 s.
                 foreach (var notification in new[] { NotificationTriggerPlayableAsset.NotificationType.TimelineStart, NotificationTriggerPlayableAsset.NotificationType.TimelineEnd })
                 {
                     var clip = ScriptableObject.CreateInstance<NotificationTriggerPlayableAsset>();

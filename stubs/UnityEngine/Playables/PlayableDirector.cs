@@ -37,7 +37,7 @@ namespace UnityEngine.Playables
             }
         }
 
-        public double duration
+        private double duration
         {
             get { return clips.Count == 0 ? 0 : clips.Max(clip => clip.start + clip.duration); }
         }
