@@ -23,3 +23,7 @@ namespace Lanvivia.Utilities
 namespace Lanvivia.Utilities.Collections
 {
 }
+
+namespace Lanvivia.Exceptions
+{
+}

@@ -176,14 +176,20 @@ namespace Lanvivia
             HasBeenIntentionallyMovedDuringLifespan = magnitudeInInches > intentionalMovementThresholdInInches;
         }
 
+        /// <summary>
+        /// True on the update where the pressure rose above the threshold.
+        /// </summary>
         public bool WasPressureExceeded(float pressureThreshold)
         {
-            return false;
+            return previousPressure <= pressureThreshold && Pressure > pressureThreshold;
         }
 
+        /// <summary>
+        /// True on the update where the pressure fell back to the threshold or below.
+        /// </summary>
         public bool WasPressureReleased(float pressureThreshold)
         {
-            return false;
+            return previousPressure > pressureThreshold && Pressure <= pressureThreshold;
         }
 
         /// <summary>

@@ -272,6 +272,7 @@ namespace Lanvivia
             // Touches beyond maxTouches are ignored. For example, seven fingers give a
             // touchesCount of 5.
             this.touchesCount = Mathf.Min(Input.touchCount, TouchManager.maxTouches);
+            var previousTouches = (TouchData[])this.touches.Clone();
 
             for (var i = this.touchesCount - 1; i >= 0; i--)
             {
@@ -279,14 +280,14 @@ namespace Lanvivia
                 TouchData   touchData = null;
                 var         uiTouch   = this.IsUiTouched(rawData.fingerId);
 
-                // All slots are searched for this finger's existing TouchData before slot i is
-                // overwritten. Reusing it keeps per-touch state, such as intentional movement,
-                // across frames.
-                for (var j = 0; j < this.touches.Length; j++)
+                // Last frame's slots are searched for this finger's existing TouchData, so slots
+                // already overwritten this frame do not hide it. Reusing it keeps per-touch state,
+                // such as intentional movement, across frames.
+                for (var j = 0; j < previousTouches.Length; j++)
                 {
-                    if (this.touches[j] != null && this.touches[j].FingerId == rawData.fingerId)
+                    if (previousTouches[j] != null && previousTouches[j].FingerId == rawData.fingerId)
                     {
-                        touchData = this.touches[j];
+                        touchData = previousTouches[j];
                         break;
                     }
                 }

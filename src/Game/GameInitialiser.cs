@@ -23,6 +23,7 @@ namespace Game
         public AudioManager AudioManager { get; private set; }
         public KeyboardManager KeyboardManager { get; private set; }
         public LocalNotificationManager LocalNotificationManager { get; private set; }
+        public TouchManager TouchManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -40,6 +41,7 @@ namespace Game
             AudioManager = AcquireManager<AudioManager>();
             KeyboardManager = AcquireManager<KeyboardManager>();
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
+            TouchManager = AcquireManager<TouchManager>();
         }
     }
 }

@@ -18,6 +18,7 @@ namespace Lanvivia.Gui
 		protected override bool RenderElement(Rect position)
 		{
 			// Assigning value fires onValueChanged only when the toggle actually flipped.
+			valueHasChanged = false;
 			value = GUI.Toggle(position, value, label, style);
 
 			// Reporting the change lets the parent group raise onElementsChanged.

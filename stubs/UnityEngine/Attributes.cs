@@ -31,6 +31,13 @@ namespace UnityEngine
     public abstract class PropertyAttribute : Attribute
     {
     }
+
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
 }
 
 namespace UnityEngine.Serialization

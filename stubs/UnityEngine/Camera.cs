@@ -1,30 +1,70 @@
-// A stand-in for the engine's camera and screen, not the engine: no renderer draws here.
+// A stand-in for the engine's camera and screen, not the engine: no renderer draws here. The screen
+// has the size and density Host gives it, and a camera casts rays by its projection from its
+// transform.
+using System.Linq;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        public float fieldOfView { get; set; } = 60f;
+
+        public float orthographicSize { get; set; } = 5f;
+
+        public bool orthographic { get; set; }
+
+        public float nearClipPlane { get; set; } = 0.3f;
+
+        /// <summary>
+        /// The first enabled camera whose game object is tagged MainCamera, or null.
+        /// </summary>
         public static Camera main
         {
-            get { return null; }
+            get { return Host.LiveComponents<Camera>().FirstOrDefault(camera => camera.isActiveAndEnabled && camera.CompareTag("MainCamera")); }
         }
 
+        public int pixelWidth
+        {
+            get { return Screen.width; }
+        }
+
+        public int pixelHeight
+        {
+            get { return Screen.height; }
+        }
+
+        /// <summary>
+        /// A ray from the near plane through the screen point (pixels from the bottom left): from
+        /// the camera's position for a perspective camera, straight ahead for an orthographic one.
+        /// </summary>
         public Ray ScreenPointToRay(Vector3 position)
         {
-            return new Ray(position, Vector3.forward);
+            float aspect = (float)pixelWidth / pixelHeight;
+            float x = position.x / pixelWidth * 2f - 1f;
+            float y = position.y / pixelHeight * 2f - 1f;
+            Quaternion rotation = transform.rotation;
+            if (orthographic)
+            {
+                var offset = new Vector3(x * orthographicSize * aspect, y * orthographicSize, nearClipPlane);
+                return new Ray(transform.position + rotation * offset, rotation * Vector3.forward);
+            }
+            float tangent = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            var direction = new Vector3(x * tangent * aspect, y * tangent, 1f);
+            return new Ray(transform.position + rotation * (direction * nearClipPlane), rotation * direction);
         }
     }
 
     public static class Screen
     {
-        public static int width
-        {
-            get { return 0; }
-        }
+        public const int DefaultWidth = 1920;
+        public const int DefaultHeight = 1080;
+        public const float DefaultDpi = 96f;
 
-        public static float dpi
-        {
-            get { return 96f; }
-        }
+        public static int width { get; internal set; } = DefaultWidth;
+
+        public static int height { get; internal set; } = DefaultHeight;
+
+        public static float dpi { get; internal set; } = DefaultDpi;
     }
 
     public class Material : Object
@@ -34,13 +74,30 @@ namespace UnityEngine
 
 namespace UnityEngine.EventSystems
 {
+    /// <summary>
+    /// The current event system is the last one enabled. A pointer is over its interface when Host
+    /// says so.
+    /// </summary>
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
 
+        private void OnEnable()
+        {
+            current = this;
+        }
+
+        private void OnDisable()
+        {
+            if (current == this)
+            {
+                current = null;
+            }
+        }
+
         public bool IsPointerOverGameObject(int pointerId)
         {
-            return false;
+            return Host.pointersOverUi.Contains(pointerId);
         }
     }
 }

@@ -117,6 +117,7 @@ namespace UnityEngine
             AssetFiles.Reset();
             iOS.NotificationServices.Reset();
             TouchScreenKeyboard.current = null;
+            ResetInput();
             loadedScenes.Clear();
             loggedErrors.Clear();
             activeScene = null;
@@ -130,8 +131,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs one frame: scene and asset loads, Start, FixedUpdate, Update, the engine's own
-        /// components (audio), coroutines, LateUpdate, then the destruction of the objects destroyed
-        /// during the frame.
+        /// components (audio), coroutines, LateUpdate, OnGUI, then the destruction of the objects
+        /// destroyed during the frame.
         /// </summary>
         public static void Step(float deltaTime = DefaultDeltaTime)
         {
@@ -173,6 +174,7 @@ namespace UnityEngine
             }
             ResumeCoroutines(false);
             SendToStarted("LateUpdate");
+            SendGui();
             ResumeCoroutines(true);
             ProcessDestroys();
 

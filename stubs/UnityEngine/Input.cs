@@ -1,5 +1,5 @@
-// A stand-in for the engine's input, not the engine: no device is attached, so there are no touches
-// and every axis reads zero.
+// A stand-in for the engine's input, not the engine: the touches are the ones Host was last given,
+// no other device is attached, and every axis reads zero.
 namespace UnityEngine
 {
     public enum TouchPhase
@@ -40,17 +40,17 @@ namespace UnityEngine
     {
         public static Touch[] touches
         {
-            get { return new Touch[0]; }
+            get { return (Touch[])Host.touches.Clone(); }
         }
 
         public static int touchCount
         {
-            get { return 0; }
+            get { return Host.touches.Length; }
         }
 
         public static bool touchPressureSupported
         {
-            get { return false; }
+            get { return Host.TouchPressureSupported; }
         }
 
         public static Vector3 mousePosition
