@@ -1,13 +1,15 @@
 // A stand-in for what the engine does for input and the screen that has no API of its own, not the
-// engine: it holds the frame's touches, the screen's size and density, and the pointers over the
-// interface, and finds the live components that ray casts and the main camera look through.
+// engine: it holds the touches given for a frame, the screen's size and density, and the pointers
+// over the interface, and finds the live components that ray casts and the main camera look through.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public static partial class Host
     {
-        internal static Touch[] touches = new Touch[0];
+        private static Touch[] touches = new Touch[0];
+        private static int touchesFrame;
         internal static readonly HashSet<int> pointersOverUi = new HashSet<int>();
 
         /// <summary>
@@ -16,11 +18,30 @@ namespace UnityEngine
         public static bool TouchPressureSupported { get; set; }
 
         /// <summary>
-        /// Sets the touches that Input reports from now on, each a finger id, phase, screen
+        /// The touches as given for the next frame. In later frames the fingers that ended are gone
+        /// and the others are held still.
+        /// </summary>
+        internal static Touch[] Touches
+        {
+            get
+            {
+                if (Time.frameCount > touchesFrame)
+                {
+                    touches = touches.Where(touch => touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
+                        .Select(touch => { touch.phase = TouchPhase.Stationary; return touch; }).ToArray();
+                    touchesFrame = Time.frameCount;
+                }
+                return touches;
+            }
+        }
+
+        /// <summary>
+        /// Sets the touches that Input reports in the next frame, each a finger id, phase, screen
         /// position and pressure; none means no finger is down.
         /// </summary>
         public static void SetTouches(params (int fingerId, TouchPhase phase, Vector2 position, float pressure)[] fingers)
         {
+            touchesFrame = Time.frameCount + 1;
             touches = new Touch[fingers.Length];
             for (int i = 0; i < fingers.Length; ++i)
             {
@@ -53,6 +74,7 @@ namespace UnityEngine
         private static void ResetInput()
         {
             touches = new Touch[0];
+            touchesFrame = 0;
             TouchPressureSupported = false;
             pointersOverUi.Clear();
             SetScreen(Screen.DefaultWidth, Screen.DefaultHeight, Screen.DefaultDpi);

@@ -1,5 +1,6 @@
-// A stand-in for the engine's input, not the engine: the touches are the ones Host was last given,
-// no other device is attached, and every axis reads zero.
+// A stand-in for the engine's input, not the engine: the touches are the ones Host gave for the
+// frame, held still in later frames until they are lifted; no other device is attached, and every
+// axis reads zero.
 namespace UnityEngine
 {
     public enum TouchPhase
@@ -40,12 +41,12 @@ namespace UnityEngine
     {
         public static Touch[] touches
         {
-            get { return (Touch[])Host.touches.Clone(); }
+            get { return (Touch[])Host.Touches.Clone(); }
         }
 
         public static int touchCount
         {
-            get { return Host.touches.Length; }
+            get { return Host.Touches.Length; }
         }
 
         public static bool touchPressureSupported
