@@ -1,5 +1,5 @@
 // The host's part: it builds the first scene with the game's starter, runs frames until the start
-// has settled, prints what it reached, quits and exits.
+// has settled, prints what it reached, plays a finger across the screen, quits and exits.
 using System;
 using Game;
 using Lanvivia.Hierarchy;
@@ -23,6 +23,13 @@ public static class Program
             {
                 Console.WriteLine("    " + manager.name);
             }
+        }
+
+        initialiser.TouchManager.OnTouchEnd += touch => Console.WriteLine("Finger " + touch.FingerId + " lifted, moved " + touch.DeltaPositionFromTouchStart);
+        foreach (var (phase, x) in new[] { (TouchPhase.Began, 100f), (TouchPhase.Moved, 160f), (TouchPhase.Ended, 160f) })
+        {
+            Host.SetTouches((0, phase, new Vector2(x, 100f), 0f));
+            Host.Step();
         }
 
         Host.Quit();
