@@ -1,5 +1,6 @@
-// A stand-in for the engine's input, not the engine: no device is attached, so there are no touches
-// and every axis reads zero.
+// A stand-in for the engine's input, not the engine: the touches are the ones Host gave for the
+// frame, held still in later frames until they are lifted; no other device is attached, and every
+// axis reads zero.
 namespace UnityEngine
 {
     public enum TouchPhase
@@ -40,17 +41,17 @@ namespace UnityEngine
     {
         public static Touch[] touches
         {
-            get { return new Touch[0]; }
+            get { return (Touch[])Host.Touches.Clone(); }
         }
 
         public static int touchCount
         {
-            get { return 0; }
+            get { return Host.Touches.Length; }
         }
 
         public static bool touchPressureSupported
         {
-            get { return false; }
+            get { return Host.TouchPressureSupported; }
         }
 
         public static Vector3 mousePosition
