@@ -3,6 +3,7 @@ using Lanvivia.AudioManagement;
 using Lanvivia.Hierarchy;
 using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
+using Lanvivia.Networking;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -23,6 +24,7 @@ namespace Game
         public AudioManager AudioManager { get; private set; }
         public KeyboardManager KeyboardManager { get; private set; }
         public LocalNotificationManager LocalNotificationManager { get; private set; }
+        public RestManager RestManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -40,6 +42,7 @@ namespace Game
             AudioManager = AcquireManager<AudioManager>();
             KeyboardManager = AcquireManager<KeyboardManager>();
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
+            RestManager = AcquireManager<RestManager>();
         }
     }
 }

@@ -144,6 +144,7 @@ namespace Lanvivia.Networking
                         if (CancelAction != null)
                             CancelAction();
 
+                        queue.queue.Remove(queueNode);
                         queueNode = null;
                         return true;
                     }
@@ -192,11 +193,25 @@ namespace Lanvivia.Networking
 
             private IHandle EnqueueRequest(Request request)
             {
-                return null;
+                request.Initialise(this, queue.AddLast(request));
+
+                // The first request in the queue is the one being sent
+                if (queue.Count == 1)
+                    ProcessQueue();
+
+                return request;
             }
 
             private void ProcessQueue()
             {
+                if (queue.Count > 0)
+                {
+                    queue.First.Value.Send(() =>
+                    {
+                        queue.RemoveFirst();
+                        ProcessQueue();
+                    });
+                }
             }
         }
 
@@ -576,7 +591,7 @@ namespace Lanvivia.Networking
                 }
             }
 
-            private struct RestSharpSerialiser : ISerializer, IDeserializer
+            private struct RestSharpSerialiser : ISerializer, IDeserializer, RestSharp.Serialization.Xml.IXmlSerializer
             {
                 private ISerialiser restSerialiser;
 
@@ -778,8 +793,9 @@ namespace Lanvivia.Networking
                 {
                     if (handle != null)
                     {
-                        // We've already started - abort it
+                        // We've already started - abort it; its response is then ignored
                         handle.Abort();
+                        OnCancelled();
                         return true;
                     }
 
