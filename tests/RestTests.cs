@@ -134,7 +134,9 @@ namespace Tests
 
         public RestTests()
         {
-            restManager = StartScene<GameInitialiser>().RestManager;
+            GameInitialiser initialiser = StartScene<GameInitialiser>();
+            StepUntil(() => initialiser.AssetScene != null);
+            restManager = initialiser.RestManager;
             client = restManager.CreateClient(server.Url);
         }
 
@@ -235,6 +237,121 @@ namespace Tests
             Assert.Throws<InvalidOperationException>(() => answers[1].StatusCode);
             Assert.Equal(ResponseStatus.Exception, answers[2].Status);
             Assert.Equal(WebExceptionStatus.Timeout, ((WebException)answers[2].Exception).Status);
+        }
+
+        [Fact]
+        public void CancellingARequestCallsOnlyItsCancelAction()
+        {
+            server.Answer = Hold;
+            IHandle held = Send(client.CreateRequest("held", RequestMethod.Get), "held");
+            StepUntil(() => server.Received.Length == 1);
+
+            Assert.True(held.Cancel());
+            Assert.False(held.Cancel());
+            server.Answer = (context) => LocalServer.Reply(context, 200, "");
+            Send(client.CreateRequest("next", RequestMethod.Get), "next");
+            StepUntil(() => happened.Contains("next OK"));
+
+            Assert.Equal(new[] { "held cancelled", "next OK" }, happened);
+        }
+
+        [Fact]
+        public void ShutdownCancelsEveryRunningRequest()
+        {
+            server.Answer = Hold;
+            Send(client.CreateRequest("a", RequestMethod.Get), "a");
+            Send(client.CreateRequest("b", RequestMethod.Get), "b");
+            StepUntil(() => server.Received.Length == 2);
+
+            StartScene<NotificationOnlyInitialiser>("Next");
+
+            Assert.Equal(new[] { "a cancelled", "b cancelled" }, happened);
+        }
+
+        [Fact]
+        public void OnlyPersistedClientsSurviveDeactivation()
+        {
+            server.Answer = Hold;
+            IClient passing = restManager.CreateClient(server.Url, SubSystem.RestSharp, false);
+            Send(passing.CreateRequest("passing", RequestMethod.Get), "passing");
+            Send(client.CreateRequest("kept", RequestMethod.Get), "kept");
+            StepUntil(() => server.Received.Length == 2);
+
+            StartScene<ObservedGameInitialiser>("Next");
+
+            Assert.Equal(new[] { "passing cancelled" }, happened);
+            Assert.Equal(new[] { client }, restManager.GetManagedObjects<IClient>().ToArray());
+        }
+
+        [Fact]
+        public void QueuedRequestsAreSentOneAtATimeInOrder()
+        {
+            server.Answer = (context) =>
+            {
+                if (context.Request.Url.AbsolutePath != "/q0")
+                    LocalServer.Reply(context, 200, "{\"Name\":\"item\"}");
+            };
+            client.AddResponseSerialiser(new ItemSerialiser());
+            RequestQueue queue = restManager.CreateQueue();
+            var sentBefore = new List<int>();
+            var handles = new IHandle[4];
+            for (int index = 0; index < 3; index++)
+            {
+                string name = "q" + index;
+                handles[index] = queue.QueueRequest(client.CreateRequest(name, RequestMethod.Get), (response) =>
+                {
+                    happened.Add(name);
+                    sentBefore.Add(server.Received.Length);
+                }, () => happened.Add(name + " cancelled"));
+            }
+            handles[3] = queue.QueueRequest<Item>(client.CreateRequest("q3", RequestMethod.Get), (response) => happened.Add("q3 " + response.Data.Name), null);
+
+            Assert.True(handles[2].Cancel());
+            StepUntil(() => server.Received.Length == 1);
+            Assert.True(handles[0].Cancel());
+            StepUntil(() => happened.Count == 4);
+
+            Assert.Equal(new[] { "q2 cancelled", "q0 cancelled", "q1", "q3 item" }, happened);
+            Assert.Equal(new[] { 2 }, sentBefore);
+            Assert.Equal(new[] { "/q0", "/q1", "/q3" }, server.Received.Select(line => line.Split(' ')[1]));
+            Assert.False(handles[2].Cancel());
+        }
+
+        [Fact]
+        public void SessionResponseOperationRunsItsActionsAndEndsItsTiming()
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                server.Answer = (context) => LocalServer.Reply(context, context.Request.Url.AbsolutePath == "/missing" ? 404 : 200, "");
+                var operation = new SessionResponseOperation();
+                var message = new ItemMessage();
+                var answers = new List<IResponse>();
+                operation.responseAction += (sent, transport, response) => happened.Add("response " + transport.StatusCodeValue);
+                operation.completeAction += (sent, transport) => happened.Add("complete");
+                client.CreateRequest(RequestMethod.Get).Send((response) => answers.Add(response), null);
+                client.CreateRequest("missing", RequestMethod.Get).Send((response) => answers.Add(response), null);
+                StepUntil(() => answers.Count == 2);
+                IResponse missing = answers.Single(response => response.StatusCodeValue == 404);
+
+                operation.Begin(message);
+                operation.OnResponse(message, answers.Single(response => response.StatusCodeValue == 200), message);
+                operation.Begin(message);
+                bool unhandled = operation.OnError(message, missing);
+                operation.errorHandler += (sent, transport) => transport.StatusCodeValue == 404;
+                operation.Begin(message);
+
+                Assert.True(operation.OnError(message, missing));
+                Assert.False(unhandled);
+                Assert.Equal(new[] { "response 200", "complete" }, happened);
+                Assert.Equal(3, log.ToString().Split("SessionCommand(Tests.ItemMessage) took").Length - 1);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
         }
     }
 }
