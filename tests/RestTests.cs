@@ -9,7 +9,7 @@ using System.Threading;
 using Game;
 using Lanvivia;
 using Lanvivia.Networking;
-using Newtonsoft.Json;
+using Lanvivia.Json;
 using UnityEngine;
 using Xunit;
 using static Lanvivia.Networking.RestManager;
@@ -98,12 +98,12 @@ namespace Tests
     {
         public override string Serialise(object item)
         {
-            return JsonConvert.SerializeObject(item);
+            return JsonDotNetHelper.SerialiseObject(item, false, JsonTypeHandling.None, false);
         }
 
         public override TData Deserialise<TData>(string json)
         {
-            return JsonConvert.DeserializeObject<TData>(json);
+            return JsonDotNetHelper.DeserialiseObject<TData>(json, false, JsonTypeHandling.None);
         }
 
         public override Lanvivia.Collections.Generic.List<string> ReponseContentTypeList
