@@ -43,7 +43,9 @@ namespace Tests
 
             files.WriteFile(path, new byte[] { 1, 2, 3, 4, 5, 6 }, written);
             StepUntil(() => writtenOn != 0);
-            files.WriteFile(path, new byte[] { 7 }, new DefaultAsynchronousOperation());
+            bool rewritten = false;
+            files.WriteFile(path, new byte[] { 7 }, new DefaultAsynchronousOperation { completionAction = () => rewritten = true });
+            StepUntil(() => rewritten);
             byte[] read = null;
             files.ReadFile(path, new DefaultAsynchronousOperation<byte[]>(bytes => read = bytes));
             StepUntil(() => read != null);

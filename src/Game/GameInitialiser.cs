@@ -3,6 +3,7 @@ using Lanvivia.AudioManagement;
 using Lanvivia.Hierarchy;
 using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
+using Lanvivia.Networking;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -24,6 +25,7 @@ namespace Game
         public KeyboardManager KeyboardManager { get; private set; }
         public LocalNotificationManager LocalNotificationManager { get; private set; }
         public TouchManager TouchManager { get; private set; }
+        public RestManager RestManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -42,6 +44,7 @@ namespace Game
             KeyboardManager = AcquireManager<KeyboardManager>();
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
             TouchManager = AcquireManager<TouchManager>();
+            RestManager = AcquireManager<RestManager>();
         }
     }
 }
