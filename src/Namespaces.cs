@@ -23,3 +23,43 @@ namespace Lanvivia.Utilities
 namespace Lanvivia.Utilities.Collections
 {
 }
+
+namespace Lanvivia.CodeGeneration
+{
+}
+
+namespace Lanvivia.Dependencies
+{
+}
+
+namespace Lanvivia.Diagnostics
+{
+}
+
+namespace Lanvivia.Enumeration
+{
+}
+
+namespace Lanvivia.Logging
+{
+}
+
+namespace Lanvivia.Serialisation
+{
+}
+
+namespace Lanvivia.Collections.Generic.Extensions
+{
+}
+
+namespace Lanvivia.Networking.Common.Diagnostics.Stats
+{
+}
+
+namespace Lanvivia.Networking.Common.Messaging
+{
+}
+
+namespace Lanvivia.Networking.PeerToPeer.NetIDManager
+{
+}

@@ -31,6 +31,9 @@ namespace Tests
         /// </summary>
         protected static TInitialiser StartScene<TInitialiser>(string sceneName = "Main") where TInitialiser : Initialiser
         {
+            // The peer-to-peer id types are registered once a process, and a new process starts
+            // without the registration an earlier program in this one left.
+            Lanvivia.Networking.PeerToPeer.Unet.UnetManager.Shutdown();
             Func<TInitialiser> starter = AddStarterScene<TInitialiser>(sceneName);
             Host.Start(sceneName);
             Host.Step();

@@ -3,6 +3,7 @@ using Lanvivia.AudioManagement;
 using Lanvivia.Hierarchy;
 using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
+using Lanvivia.Networking.PeerToPeer;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -10,7 +11,7 @@ namespace Game
 {
     /// <summary>
     /// The first scene's starter: it loads the game's asset scene and acquires the managers the
-    /// game uses.
+    /// game uses, with the spawn controller that a server needs.
     /// </summary>
     public class GameInitialiser : SceneInitialiser
     {
@@ -23,6 +24,7 @@ namespace Game
         public AudioManager AudioManager { get; private set; }
         public KeyboardManager KeyboardManager { get; private set; }
         public LocalNotificationManager LocalNotificationManager { get; private set; }
+        public PeerToPeerManager PeerToPeerManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -40,6 +42,14 @@ namespace Game
             AudioManager = AcquireManager<AudioManager>();
             KeyboardManager = AcquireManager<KeyboardManager>();
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
+            PeerToPeerManager = AcquireManager<PeerToPeerManager>();
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+
+            PeerToPeerManager.AcquireSpawnController<GameSpawnController>();
         }
     }
 }

@@ -116,6 +116,7 @@ namespace UnityEngine
             pendingOperations.Clear();
             AssetFiles.Reset();
             iOS.NotificationServices.Reset();
+            ResetNetwork();
             TouchScreenKeyboard.current = null;
             loadedScenes.Clear();
             loggedErrors.Clear();

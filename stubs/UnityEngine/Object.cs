@@ -72,6 +72,14 @@ namespace UnityEngine
             Host.ScheduleDestroy(value);
         }
 
+        /// <summary>
+        /// The live components of the type on active objects of the loaded scenes.
+        /// </summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Host.FindSceneComponents<T>(false);
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;

@@ -39,6 +39,14 @@ namespace UnityEngine
             return request;
         }
 
+        /// <summary>
+        /// The live components of the type in the loaded scenes, inactive ones too.
+        /// </summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Host.FindSceneComponents<T>(true);
+        }
+
         public static void UnloadAsset(Object assetToUnload)
         {
             AssetFiles.Unload(assetToUnload);

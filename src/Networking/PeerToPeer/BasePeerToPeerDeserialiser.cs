@@ -27,7 +27,7 @@ namespace Lanvivia.Networking.PeerToPeer
             try
             {
                 object[] arguments = new object[] { this };
-                object instance = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.Instance);
+                object instance = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 
                 newObject = instance;
             }

@@ -128,7 +128,7 @@ namespace Lanvivia.Networking.PeerToPeer {
             var numItems = arrayToSerialise.Length;
             Serialise(numItems);
             foreach (var item in arrayToSerialise) {
-                Serialise(item);
+                SerialiseInterface(item);
             }
         }
 

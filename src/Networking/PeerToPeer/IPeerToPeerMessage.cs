@@ -1,9 +1,11 @@
+using Lanvivia.NotificationManagement;
+
 namespace Lanvivia.Networking.PeerToPeer
 {
     /// <summary>
     /// A message sent between peers, which writes itself for sending.
     /// </summary>
-    public interface IPeerToPeerMessage : IPeerToPeerSerialisation
+    public interface IPeerToPeerMessage : IPeerToPeerSerialisation, INotification
     {
     }
 
@@ -22,7 +24,7 @@ namespace Lanvivia.Networking.PeerToPeer
     /// <summary>
     /// Identifies a networked object on every peer.
     /// </summary>
-    public interface IPeerToPeerInstanceId
+    public interface IPeerToPeerInstanceId : IPeerToPeerSerialisation
     {
     }
 
@@ -31,7 +33,9 @@ namespace Lanvivia.Networking.PeerToPeer
     /// </summary>
     public enum PeerToPeerSocket
     {
-        Reliable
+        Reliable,
+        ReliableOrdered,
+        Unreliable
     }
 
     /// <summary>
@@ -39,6 +43,10 @@ namespace Lanvivia.Networking.PeerToPeer
     /// </summary>
     public interface IPeerToPeerSender
     {
+        void SendToServerOnly(IPeerToPeerMessage message, PeerToPeerSocket socket);
+
         void SendToAllClients(IPeerToPeerMessage message, PeerToPeerSocket socket);
+
+        void SendToSingleClient(IPeerToPeerMessage message, IPeerToPeerConnectionId clientConnectionId, PeerToPeerSocket socket);
     }
 }

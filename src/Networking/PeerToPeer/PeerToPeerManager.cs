@@ -80,9 +80,9 @@ namespace Lanvivia.Networking.PeerToPeer
             unityNetworkManager.StopClient();
 
             // DisposeAndMakeDefault sets the field back to its default, null, which is what
-            // hasConnection and the role properties test.
+            // hasConnection and the role properties test. The UnetManager disposes the connection.
             DisposableHelper.DisposeAndMakeDefault(ref clientController);
-            DisposableHelper.DisposeAndMakeDefault(ref clientConnection);
+            clientConnection = null;
         }
 
         private void ShutdownServer()
@@ -93,7 +93,7 @@ namespace Lanvivia.Networking.PeerToPeer
             // AcquireSpawnController creates a new one on its next call.
             DisposableHelper.DisposeAndMakeDefault(ref spawnController);
             DisposableHelper.DisposeAndMakeDefault(ref serverController);
-            DisposableHelper.DisposeAndMakeDefault(ref serverConnection);
+            serverConnection = null;
         }
 
         private void HandleMatchmakerDestruction(Action onDestructionComplete)
@@ -208,11 +208,12 @@ namespace Lanvivia.Networking.PeerToPeer
         {
             IPeerToPeerConnectionId connectionId = notification.connectionId;
             // Only the local client's own disconnect tears down client state. clientConnection
-            // itself is not disposed here.
+            // itself is disposed by the UnetManager, so it is only dropped here.
             if (connectionId.Equals(clientConnectionId))
             {
                 this.StopListener<ClientDisconnectedFromServerNotification>(this);
                 DisposableHelper.DisposeAndMakeDefault(ref clientController);
+                clientConnection = null;
 
                 matchInProgress = null;
             }

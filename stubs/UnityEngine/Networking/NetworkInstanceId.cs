@@ -18,5 +18,13 @@ namespace UnityEngine.Networking
         {
             get { return value; }
         }
+
+        /// <summary>
+        /// Ids start at 1; 0 names no object.
+        /// </summary>
+        public bool IsEmpty()
+        {
+            return value == 0;
+        }
     }
 }

@@ -42,6 +42,8 @@ namespace Lanvivia.Networking.PeerToPeer.Server
 
         protected IAssetCacheQuerying assetCache;
 
+        protected IInitialiser initialiser { get; private set; }
+
         protected BaseSpawnController()
         { }
 
@@ -61,6 +63,7 @@ namespace Lanvivia.Networking.PeerToPeer.Server
         {
             base.Setup(initialiser);
 
+            this.initialiser = initialiser;
             assetManager = initialiser.GetManager<AssetManager>();
 
             prefabsByMachineId = new DeferredDictionary<IPeerToPeerMachineId, GameObject>();

@@ -103,7 +103,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		{
 			IPeerToPeerMessage peerMessage = this.messageHandler.GetPeerToPeerMessage(unetMessage);
 			// Channel 0 is Reliable and 1 is Unreliable, matching GetChannelIdForSocket.
-			bool isForThisClient = messageConnectionId.Equals(this.connectionId);
+			bool isForThisClient = unetMessage.toConnectionId.Equals(this.connectionId);
 			switch (channelId)
 			{
 				// On the unreliable channel, a message meant for another connection is dropped
@@ -162,6 +162,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			switch (socket)
 			{
 				case PeerToPeerSocket.Reliable:
+				case PeerToPeerSocket.ReliableOrdered:
 					return 0;
 				case PeerToPeerSocket.Unreliable:
 					return 1;

@@ -248,7 +248,9 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		{
 			IPeerToPeerConnectionId connectionId = new UnetConnectionId(unityConnection);
 
-			INotification newNotification = new ClientConnectedToServerNotification(true, connectionId, this.clientConnection);
+			// Only the host's own client is handed its connection; a remote client's is not here.
+			IPeerToPeerClientConnection ownConnection = connectionId.Equals(UnetConnectionId.serverId) ? this.clientConnection : null;
+			INotification newNotification = new ClientConnectedToServerNotification(true, connectionId, ownConnection);
 
 			base.OnServerConnect(unityConnection);
 

@@ -228,6 +228,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
             switch(socket)
             {
+                case PeerToPeerSocket.Reliable:
                 case PeerToPeerSocket.ReliableOrdered:
                     NetworkServer.SendToAll(messageId, unetMessage);
                     break;

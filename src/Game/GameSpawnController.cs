@@ -1,0 +1,35 @@
+using Lanvivia.Hierarchy;
+using Lanvivia.Networking.PeerToPeer;
+using Lanvivia.Networking.PeerToPeer.Server;
+using UnityEngine;
+
+namespace Game
+{
+    /// <summary>
+    /// The game's spawn controller: each machine is an instance of the shipped machine prefab.
+    /// </summary>
+    public class GameSpawnController : BaseSpawnController
+    {
+        public const string MachinePrefabName = "Machine";
+
+        protected override void Setup(IInitialiser initialiser)
+        {
+            base.Setup(initialiser);
+
+            LoadPrefab(MachinePrefabName, RegisterMachinePrefab);
+        }
+
+        protected override void OnInitialisationComplete()
+        {
+        }
+
+        protected override BasePeerToPeerBehaviour InstantiateMachine(IPeerToPeerConnectionId authorityId, GameObject prefab, IPeerToPeerMachineId machineId)
+        {
+            return InstantiateMachineGameObject(authorityId, prefab, machineId, null).GetComponent<BasePeerToPeerBehaviour>();
+        }
+
+        protected override void DestroyMachine(IPeerToPeerMachineId machineId)
+        {
+        }
+    }
+}
