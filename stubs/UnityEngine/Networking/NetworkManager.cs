@@ -119,12 +119,20 @@ namespace UnityEngine.Networking
             StopClient();
         }
 
+        /// <summary>
+        /// The server's connections close; the host's own client hears that it is disconnected.
+        /// </summary>
         public void StopServer()
         {
             if (NetworkServer.active)
             {
                 OnStopServer();
+                bool hadLocalClient = NetworkServer.localClientActive;
                 NetworkServer.Shutdown();
+                if (hadLocalClient && client != null)
+                {
+                    client.Disconnected();
+                }
             }
         }
 
