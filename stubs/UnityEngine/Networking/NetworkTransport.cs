@@ -44,8 +44,7 @@ namespace UnityEngine.Networking
     public class MsgType
     {
         public const short Ready = 1;
-        public const short NotReady = 2;
-        public const short AddPlayer = 3;
+        public const short AddPlayer = 2;
         public const short Highest = 47;
 
         public static string MsgTypeToString(short value)
@@ -54,8 +53,6 @@ namespace UnityEngine.Networking
             {
             case Ready:
                 return "Ready";
-            case NotReady:
-                return "NotReady";
             case AddPlayer:
                 return "AddPlayer";
             default:
