@@ -182,6 +182,7 @@ namespace Tests
 
             Assert.True(NetworkServer.active);
             Assert.True(unetManager.client.isConnected);
+            Assert.Equal(GameSpawnController.MachinePrefabName, unetManager.playerPrefab.name);
             Assert.True(manager.hasConnection && manager.isServerMachine && manager.isClientMachine);
             Assert.Equal(UnetConnectionId.serverId, manager.serverConnectionId);
             Assert.Equal(UnetConnectionId.serverId, manager.clientConnectionId);

@@ -9,7 +9,7 @@ namespace Lanvivia.Networking.PeerToPeer
     }
 
     /// <summary>
-    /// An object that reads its data back through a public constructor taking the deserialiser.
+    /// An object that reads its data back through a constructor taking the deserialiser.
     /// </summary>
     public interface IPeerToPeerDeserialisation
     {
