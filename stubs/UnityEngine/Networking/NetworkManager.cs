@@ -146,9 +146,16 @@ namespace UnityEngine.Networking
             }
         }
 
+        /// <summary>
+        /// Stops the running manager's server and client, and forgets it.
+        /// </summary>
         public static void Shutdown()
         {
-            singleton = null;
+            if (singleton != null)
+            {
+                singleton.StopHost();
+                singleton = null;
+            }
         }
 
         public virtual void OnStartServer()
