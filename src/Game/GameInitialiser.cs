@@ -4,6 +4,7 @@ using Lanvivia.Hierarchy;
 using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
 using Lanvivia.Networking;
+using Lanvivia.Networking.PeerToPeer;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 
@@ -11,7 +12,7 @@ namespace Game
 {
     /// <summary>
     /// The first scene's starter: it loads the game's asset scene and acquires the managers the
-    /// game uses.
+    /// game uses, with the spawn controller that a server needs.
     /// </summary>
     public class GameInitialiser : SceneInitialiser
     {
@@ -26,6 +27,7 @@ namespace Game
         public LocalNotificationManager LocalNotificationManager { get; private set; }
         public TouchManager TouchManager { get; private set; }
         public RestManager RestManager { get; private set; }
+        public PeerToPeerManager PeerToPeerManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -45,6 +47,14 @@ namespace Game
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
             TouchManager = AcquireManager<TouchManager>();
             RestManager = AcquireManager<RestManager>();
+            PeerToPeerManager = AcquireManager<PeerToPeerManager>();
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+
+            PeerToPeerManager.AcquireSpawnController<GameSpawnController>();
         }
     }
 }

@@ -1,5 +1,7 @@
 // A stand-in for what the engine does for the immediate-mode GUI that has no API of its own, not
 // the engine: it queues a click and runs OnGUI on the enabled behaviours once a frame.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static partial class Host
@@ -25,8 +27,17 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>
+        /// The text and place of each control of the last OnGUI pass, in the order drawn.
+        /// </summary>
+        public static IReadOnlyList<(string text, Rect position)> GuiControls
+        {
+            get { return GUI.drawn.ToArray(); }
+        }
+
         private static void SendGui()
         {
+            GUI.drawn.Clear();
             GUI.enabled = true;
             SendToStarted("OnGUI");
             pendingClick = null;
