@@ -23,3 +23,23 @@ namespace Lanvivia.Utilities
 namespace Lanvivia.Utilities.Collections
 {
 }
+
+namespace Lanvivia.RuntimeFiltering
+{
+}
+
+namespace Lanvivia.Events
+{
+}
+
+namespace Lanvivia.Exceptions
+{
+}
+
+namespace Lanvivia.Unity.Utils
+{
+}
+
+namespace ExtendedSerialisationBehaviour
+{
+}

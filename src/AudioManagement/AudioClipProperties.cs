@@ -15,6 +15,7 @@ namespace Lanvivia.AudioManagement
         public AudioMixer audioMixer;
         public AudioMixerGroup audioMixerGroup;
         public bool looped;
+        public float spatialBlend;
     }
 
     /// <summary>

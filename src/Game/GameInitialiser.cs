@@ -5,6 +5,7 @@ using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
+using Lanvivia.Ui;
 
 namespace Game
 {
@@ -23,6 +24,8 @@ namespace Game
         public AudioManager AudioManager { get; private set; }
         public KeyboardManager KeyboardManager { get; private set; }
         public LocalNotificationManager LocalNotificationManager { get; private set; }
+        public UiManager UiManager { get; private set; }
+        public UiRenderTextureManager UiRenderTextureManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -40,6 +43,9 @@ namespace Game
             AudioManager = AcquireManager<AudioManager>();
             KeyboardManager = AcquireManager<KeyboardManager>();
             LocalNotificationManager = AcquireManager<LocalNotificationManager>();
+            UiManager = AcquireManager<UiManager>();
+            UiManager.LocalisationConverter = DataManager;
+            UiRenderTextureManager = AcquireManager<UiRenderTextureManager>();
         }
     }
 }

@@ -80,6 +80,20 @@ namespace Lanvivia.Localisation
 			Key = other.localisationKey;
 		}
 
+		/// <summary>
+		/// Two strings with the same key are equal, whatever their converters.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			var other = obj as LocalisationString;
+			return other != null && other.localisationKey == localisationKey;
+		}
+
+		public override int GetHashCode()
+		{
+			return localisationKey == null ? 0 : localisationKey.GetHashCode();
+		}
+
 		public static implicit operator LocalisationString(string localisationKey)
 		{
 			return new LocalisationString(localisationKey);

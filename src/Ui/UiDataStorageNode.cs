@@ -404,14 +404,14 @@ namespace Lanvivia.Ui
                 get { return base.Value; }
                 set
                 {
-                    // When currentValue exists, the same instance is kept and the incoming value
-                    // is copied into it, so holders of that instance see the new key.
-                    if (currentValue == null)
-                        currentValue = new LocalisationString(Converter, value.Key);
-                    else
-                        currentValue.Copy(value);
+                    // The same instance is kept and the incoming key copied into it, so holders of
+                    // that instance see the new key. A copy of the old key stands in as the
+                    // previous value, so that a new key is reported as a change.
+                    LocalisationString keptValue = currentValue ?? new LocalisationString(Converter, value.Key);
+                    currentValue = new LocalisationString(Converter, keptValue.Key);
+                    keptValue.Copy(value);
 
-                    base.Value = currentValue;
+                    base.Value = keptValue;
                 }
             }
         }

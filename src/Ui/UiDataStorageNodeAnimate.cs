@@ -167,7 +167,7 @@ namespace Lanvivia.Ui
 
                     case State.Forward:
                         // Play forward audio
-                        if(previousState == State.Backward && forwardAudio != null)
+                        if(animateState == State.Backward && forwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(forwardAudio.audioClipProperties, null, 0.0f);
                             // A spatial blend of 0 is Unity's fully 2D setting, so the clip does
@@ -185,7 +185,7 @@ namespace Lanvivia.Ui
 
                     case State.Backward:
                         // Play backward audio
-                        if (previousState == State.Forward && backwardAudio != null)
+                        if (animateState == State.Forward && backwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(backwardAudio.audioClipProperties, null, 0.0f);
                             audio.properties.spatialBlend = 0.0f;
@@ -232,7 +232,7 @@ namespace Lanvivia.Ui
             StopAnimators();
 
             // Set animators?
-            if (affectedNodeList != null && AnimateState == State.Forward || AnimateState == State.Backward)
+            if (affectedNodeList != null && (AnimateState == State.Forward || AnimateState == State.Backward))
             {
                 affectedNodeList.ForEach(item => item.StartAnimator());
                 startedAnimators = true;

@@ -28,6 +28,12 @@ namespace Lanvivia.Ui
             {
                 DataValue = value;
 
+                if (DataValue != null)
+                {
+                    DataValue.onChanged += (oldValue, newValue) => { if (onDataValueChanged != null) onDataValueChanged(oldValue, newValue); };
+                    DataValue.onAssigned += (oldValue, newValue) => { if (onDataValueAssigned != null) onDataValueAssigned(oldValue, newValue); };
+                }
+
                 Default = defaultValue;
 
                 // Starts dirty, so the first AcquireDataChanged call reports a change even before

@@ -55,7 +55,7 @@ namespace Lanvivia.Ui
             renderCamera = camerageObject.AddComponent<Camera>();
             renderCanvas = canvasObject.AddComponent<Canvas>();
 
-            canvasObject.AddComponent<GraphicRaycaster>();
+            canvasObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
 
             camerageObject.layer = renderLayer;
 

@@ -41,11 +41,12 @@ namespace Lanvivia.Ui
                 scrollViewData.OnStartedScrolling();
             }
 
-            // Zero is the bottom-left end. The node's flag is read but not cleared here, so the
-            // reset repeats on every refresh while the flag stays set.
+            // Zero is the bottom-left end. The node's flag is cleared once applied, so the reset
+            // happens once per request.
             if (scrollViewData.resetNormalizedPosition)
             {
                 scrollRect.normalizedPosition = Vector2.zero;
+                scrollViewData.resetNormalizedPosition = false;
             }
         }
 

@@ -1,7 +1,9 @@
 // A stand-in for the engine's asset database, not the engine: an asset file names the asset's type
 // and its serialised fields; a prefab is a game object with its components and children, and an
 // object a field refers to is written inline with its type named, as the path of another asset, or
-// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root).
+// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root), or as
+// "#Name" for an object (such as a data node) written elsewhere in the same file ("Asset#Name" for
+// one in another asset's file).
 //
 //   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true,
 //     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset",
@@ -26,6 +28,7 @@ namespace UnityEngine
         {
             public readonly List<object> created = new List<object>();
             public readonly List<(object target, FieldInfo field, string path)> references = new List<(object, FieldInfo, string)>();
+            public readonly List<Action> namedReferences = new List<Action>();
         }
 
         private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
@@ -104,6 +107,7 @@ namespace UnityEngine
                 {
                     asset = (Object)ReadValue(document.RootElement, typeof(Object), reading);
                     ResolvePrefabReferences((asset as GameObject)?.transform, reading);
+                    reading.namedReferences.ForEach(resolve => resolve());
                 }
             }
             finally
@@ -166,9 +170,13 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type elementType = type.GetElementType();
-                object[] elements = value.EnumerateArray().Select(element => ReadValue(element, elementType, reading)).ToArray();
+                JsonElement[] elements = value.EnumerateArray().ToArray();
                 Array array = Array.CreateInstance(elementType, elements.Length);
-                Array.Copy(elements, array, elements.Length);
+                for (int i = 0; i < elements.Length; ++i)
+                {
+                    int index = i;
+                    SetOrName(elements[i], elementType, reading, read => array.SetValue(read, index));
+                }
                 return array;
             }
             if (typeof(IList).IsAssignableFrom(type))
@@ -258,9 +266,30 @@ namespace UnityEngine
                 }
                 else
                 {
-                    field.SetValue(target, ReadValue(value, field.FieldType, reading));
+                    SetOrName(value, field.FieldType, reading, read => field.SetValue(target, read));
                 }
             }
+        }
+
+        /// <summary>
+        /// Sets the value read, or for a "#Name" reference, the object of that name and type once the
+        /// whole file is read.
+        /// </summary>
+        private static void SetOrName(JsonElement value, Type type, Reading reading, Action<object> set)
+        {
+            string reference = value.ValueKind == JsonValueKind.String && typeof(Object).IsAssignableFrom(type) ? value.GetString() : null;
+            int hash = reference == null ? -1 : reference.IndexOf('#');
+            if (hash < 0)
+            {
+                set(ReadValue(value, type, reading));
+                return;
+            }
+            string path = reference.Substring(0, hash), name = reference.Substring(hash + 1);
+            reading.namedReferences.Add(() =>
+            {
+                IEnumerable<object> objects = path.Length == 0 ? reading.created : Load(path, typeof(Object)) != null ? objectsByPath[path] : Enumerable.Empty<object>();
+                set(objects.OfType<Object>().FirstOrDefault(found => found.name == name && type.IsInstanceOfType(found)));
+            });
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // A stand-in for the engine's camera and screen, not the engine: no renderer draws here.
 namespace UnityEngine
 {
-    public class Camera : Behaviour
+    public partial class Camera : Behaviour
     {
         public static Camera main
         {

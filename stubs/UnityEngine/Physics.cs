@@ -7,7 +7,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
-    public struct LayerMask
+    public partial struct LayerMask
     {
         public int value;
 

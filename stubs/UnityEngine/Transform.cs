@@ -132,6 +132,11 @@ namespace UnityEngine
             return parentValue == null ? local : parentValue.TransformPoint(local);
         }
 
+        public Vector3 TransformPoint(float x, float y, float z)
+        {
+            return TransformPoint(new Vector3(x, y, z));
+        }
+
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 inParent = parentValue == null ? point : parentValue.InverseTransformPoint(point);

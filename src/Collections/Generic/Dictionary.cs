@@ -6,6 +6,14 @@ namespace Lanvivia.Collections.Generic
     /// </summary>
     public class Dictionary<TKey, TValue> : System.Collections.Generic.Dictionary<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>
     {
+        public Dictionary()
+        {
+        }
+
+        public Dictionary(int capacity) : base(capacity)
+        {
+        }
+
         public new IEnumerable<TKey> Keys
         {
             get { return new EnumerableWrapper<TKey>(base.Keys); }

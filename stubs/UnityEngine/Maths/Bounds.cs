@@ -25,6 +25,11 @@ namespace UnityEngine
             get { return extentsValue; }
         }
 
+        public Vector3 size
+        {
+            get { return extentsValue * 2f; }
+        }
+
         public Vector3 min
         {
             get { return centerValue - extentsValue; }

@@ -25,6 +25,16 @@ namespace UnityEngine
             get { return new Color(1f, 0f, 0f, 1f); }
         }
 
+        public static Color white
+        {
+            get { return new Color(1f, 1f, 1f, 1f); }
+        }
+
+        public static Color clear
+        {
+            get { return new Color(0f, 0f, 0f, 0f); }
+        }
+
         public static Color blue
         {
             get { return new Color(0f, 0f, 1f, 1f); }

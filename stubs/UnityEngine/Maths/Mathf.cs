@@ -6,6 +6,8 @@ namespace UnityEngine
 {
     public static class Mathf
     {
+        public const float Epsilon = float.Epsilon;
+
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
 
@@ -42,6 +44,32 @@ namespace UnityEngine
         public static float Max(float a, float b)
         {
             return a > b ? a : b;
+        }
+
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
+
+        public static float Clamp(float value, float min, float max)
+        {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static int Clamp(int value, int min, int max)
+        {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static float Pow(float f, float p)
+        {
+            return MathF.Pow(f, p);
+        }
+
+        // Zero counts as positive.
+        public static float Sign(float f)
+        {
+            return f >= 0f ? 1f : -1f;
         }
 
         public static float Clamp01(float value)

@@ -28,21 +28,57 @@ namespace UnityEngine
         public float xMin
         {
             get { return x; }
+            set { float max = xMax; x = value; width = max - x; }
         }
 
         public float yMin
         {
             get { return y; }
+            set { float max = yMax; y = value; height = max - y; }
         }
 
         public float xMax
         {
             get { return x + width; }
+            set { width = value - x; }
         }
 
         public float yMax
         {
             get { return y + height; }
+            set { height = value - y; }
+        }
+
+        public Vector2 position
+        {
+            get { return new Vector2(x, y); }
+        }
+
+        public Vector2 size
+        {
+            get { return new Vector2(width, height); }
+        }
+
+        public Vector2 center
+        {
+            get { return new Vector2(x + width / 2f, y + height / 2f); }
+            set
+            {
+                x = value.x - width / 2f;
+                y = value.y - height / 2f;
+            }
+        }
+
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
+        {
+        }
+
+        /// <summary>
+        /// The point's place within the rectangle, each axis clamped to 0..1.
+        /// </summary>
+        public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
+        {
+            return new Vector2(Mathf.Clamp01((point.x - rectangle.x) / rectangle.width), Mathf.Clamp01((point.y - rectangle.y) / rectangle.height));
         }
     }
 }

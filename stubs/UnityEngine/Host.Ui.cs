@@ -1,0 +1,32 @@
+// A stand-in for the engine's part in UI input, not the engine: what a user's finger does to the
+// UI controls.
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static partial class Host
+    {
+        public static void DragSlider(Slider slider, float value)
+        {
+            slider.value = value;
+        }
+
+        public static void ClickToggle(Toggle toggle)
+        {
+            toggle.isOn = !toggle.isOn;
+        }
+
+        /// <summary>
+        /// A left-button drag that begins on the view, moves it to the position and ends.
+        /// </summary>
+        public static void DragScrollView(ScrollRect scrollRect, Vector2 normalizedPosition)
+        {
+            var eventData = new PointerEventData { button = PointerEventData.InputButton.Left };
+            scrollRect.OnBeginDrag(eventData);
+            scrollRect.OnDrag(eventData);
+            scrollRect.normalizedPosition = normalizedPosition;
+            scrollRect.OnEndDrag(eventData);
+        }
+    }
+}
