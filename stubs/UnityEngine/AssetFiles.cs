@@ -27,8 +27,8 @@ namespace UnityEngine
         private sealed class Reading
         {
             public readonly List<object> created = new List<object>();
-            public readonly List<(object target, FieldInfo field, string path)> references = new List<(object, FieldInfo, string)>();
-            public readonly List<Action> namedReferences = new List<Action>();
+            public readonly List<Action> references = new List<Action>();
+            public Transform prefab;
         }
 
         private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
@@ -106,8 +106,8 @@ namespace UnityEngine
                 using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
                 {
                     asset = (Object)ReadValue(document.RootElement, typeof(Object), reading);
-                    ResolvePrefabReferences((asset as GameObject)?.transform, reading);
-                    reading.namedReferences.ForEach(resolve => resolve());
+                    reading.prefab = (asset as GameObject)?.transform;
+                    reading.references.ForEach(resolve => resolve());
                 }
             }
             finally
@@ -175,7 +175,7 @@ namespace UnityEngine
                 for (int i = 0; i < elements.Length; ++i)
                 {
                     int index = i;
-                    SetOrName(elements[i], elementType, reading, read => array.SetValue(read, index));
+                    SetOrRefer(elements[i], elementType, reading, read => array.SetValue(read, index));
                 }
                 return array;
             }
@@ -260,23 +260,22 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (IsPrefabReference(value))
-                {
-                    reading.references.Add((target, field, value.GetProperty("path").GetString()));
-                }
-                else
-                {
-                    SetOrName(value, field.FieldType, reading, read => field.SetValue(target, read));
-                }
+                SetOrRefer(value, field.FieldType, reading, read => field.SetValue(target, read));
             }
         }
 
         /// <summary>
-        /// Sets the value read, or for a "#Name" reference, the object of that name and type once the
-        /// whole file is read.
+        /// Sets the value read, or, once the whole file is read, the object a reference names: an
+        /// object of the same prefab by its path, or an object of that name and type for "#Name".
         /// </summary>
-        private static void SetOrName(JsonElement value, Type type, Reading reading, Action<object> set)
+        private static void SetOrRefer(JsonElement value, Type type, Reading reading, Action<object> set)
         {
+            if (IsPrefabReference(value))
+            {
+                string path = value.GetProperty("path").GetString();
+                reading.references.Add(() => set(FindInPrefab(reading.prefab, path, type)));
+                return;
+            }
             string reference = value.ValueKind == JsonValueKind.String && typeof(Object).IsAssignableFrom(type) ? value.GetString() : null;
             int hash = reference == null ? -1 : reference.IndexOf('#');
             if (hash < 0)
@@ -284,29 +283,22 @@ namespace UnityEngine
                 set(ReadValue(value, type, reading));
                 return;
             }
-            string path = reference.Substring(0, hash), name = reference.Substring(hash + 1);
-            reading.namedReferences.Add(() =>
+            string file = reference.Substring(0, hash), name = reference.Substring(hash + 1);
+            reading.references.Add(() =>
             {
-                IEnumerable<object> objects = path.Length == 0 ? reading.created : Load(path, typeof(Object)) != null ? objectsByPath[path] : Enumerable.Empty<object>();
+                IEnumerable<object> objects = file.Length == 0 ? reading.created : Load(file, typeof(Object)) != null ? objectsByPath[file] : Enumerable.Empty<object>();
                 set(objects.OfType<Object>().FirstOrDefault(found => found.name == name && type.IsInstanceOfType(found)));
             });
         }
 
-        /// <summary>
-        /// Sets the fields that refer to objects of the same prefab, once the whole prefab is read.
-        /// </summary>
-        private static void ResolvePrefabReferences(Transform prefab, Reading reading)
+        private static object FindInPrefab(Transform prefab, string path, Type type)
         {
-            foreach (var (target, field, path) in reading.references)
+            Transform found = prefab;
+            foreach (string name in path.Split('/').Where(name => name != "."))
             {
-                Transform found = prefab;
-                foreach (string name in path.Split('/').Where(name => name != "."))
-                {
-                    found = found?.children.Find(child => child.name == name);
-                }
-                object referenced = field.FieldType == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(field.FieldType);
-                field.SetValue(target, referenced);
+                found = found?.children.Find(child => child.name == name);
             }
+            return type == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(type);
         }
     }
 }

@@ -18,14 +18,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A left-button drag that begins on the view, moves it to the position and ends.
+        /// A left-button drag on the view that lets go at the velocity (in units a second).
         /// </summary>
-        public static void DragScrollView(ScrollRect scrollRect, Vector2 normalizedPosition)
+        public static void DragScrollView(ScrollRect scrollRect, Vector2 velocity)
         {
             var eventData = new PointerEventData { button = PointerEventData.InputButton.Left };
             scrollRect.OnBeginDrag(eventData);
             scrollRect.OnDrag(eventData);
-            scrollRect.normalizedPosition = normalizedPosition;
+            scrollRect.velocity = velocity;
             scrollRect.OnEndDrag(eventData);
         }
     }

@@ -158,7 +158,7 @@ namespace UnityEngine
                 copy = CopyHierarchy(original, map);
                 foreach (KeyValuePair<Object, Object> pair in map)
                 {
-                    if (pair.Key is Component && !(pair.Key is Transform))
+                    if (pair.Key is Component && pair.Key.GetType() != typeof(Transform))
                     {
                         Serialisation.CopyFields(pair.Key, pair.Value, map);
                     }

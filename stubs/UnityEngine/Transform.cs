@@ -10,7 +10,7 @@ namespace UnityEngine
         internal Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
 
-        private Vector3 localPositionValue = Vector3.zero;
+        [SerializeField] private Vector3 localPositionValue = Vector3.zero;
         private Quaternion localRotationValue = Quaternion.identity;
         private Vector3 localScaleValue = Vector3.one;
 
