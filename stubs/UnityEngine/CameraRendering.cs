@@ -45,7 +45,7 @@ namespace UnityEngine
         /// </summary>
         public static int NameToLayer(string layerName)
         {
-            return System.Array.IndexOf(layerNames, layerName);
+            return layerName == null ? -1 : System.Array.IndexOf(layerNames, layerName);
         }
     }
 }

@@ -49,11 +49,6 @@ namespace UnityEngine
             set { height = value - y; }
         }
 
-        public Vector2 position
-        {
-            get { return new Vector2(x, y); }
-        }
-
         public Vector2 size
         {
             get { return new Vector2(width, height); }
