@@ -62,7 +62,7 @@ namespace Tests
 
             Assert.Same(panel, panelNotifications.Single().Panel);
             Assert.Equal(NotificationUiPanel.State.Opened, panelNotifications[0].PanelState);
-            Assert.Same(panel.GetPanelData<UiDataStorageNodeAnimate>(null), panel.GetPanelData<UiDataStorageNodeAnimate>("open"));
+            Assert.Same(panel.GetPanelData<UiDataStorageNodeProgress>(null), panel.GetPanelData<UiDataStorageNodeProgress>("progress"));
             Assert.Throws<InvalidOperationException>(() => panel.GetPanelData<UiDataStorageNodeText>(null));
             Assert.All(panel.GameObject.GetComponentsInChildren<UiPopulator>(true), populator => Assert.True(populator.enabled, populator.name));
 
@@ -349,8 +349,9 @@ namespace Tests
             Assert.Equal("Open", Part<Text>(panel, "LockLabel").text);
             Assert.Equal("Ready!", Part<Text>(panel, "LockCaption").text);
             Assert.Equal("Ready!", Part<TextMeshProUGUI>(panel, "LockCaptionPro").text);
+            Assert.Equal(UiDataStorageNodeAnimate.State.Forward, panel.GetPanelData<UiDataStorageNodeAnimate>("pulse").AnimateState);
             Host.Step(4, Frame);
-            Assert.Equal(new[] { "started unlocked", "complete unlocked" }, reports);
+            Assert.Equal(new[] { "started unlocked", "started unlocked", "complete unlocked", "complete unlocked" }, reports);
 
             selector.SetState("locked|unlocked");
             Host.Step(Frame);
