@@ -24,6 +24,14 @@ namespace Lanvivia.Utilities.Collections
 {
 }
 
+namespace Lanvivia.RuntimeFiltering
+{
+}
+
+namespace Lanvivia.Events
+{
+}
+
 namespace Lanvivia.Exceptions
 {
 }
@@ -65,5 +73,13 @@ namespace Lanvivia.Networking.Common.Messaging
 }
 
 namespace Lanvivia.Networking.PeerToPeer.NetIDManager
+{
+}
+
+namespace Lanvivia.Unity.Utils
+{
+}
+
+namespace ExtendedSerialisationBehaviour
 {
 }

@@ -7,6 +7,7 @@ using Lanvivia.Networking;
 using Lanvivia.Networking.PeerToPeer;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
+using Lanvivia.Ui;
 
 namespace Game
 {
@@ -28,6 +29,8 @@ namespace Game
         public TouchManager TouchManager { get; private set; }
         public RestManager RestManager { get; private set; }
         public PeerToPeerManager PeerToPeerManager { get; private set; }
+        public UiManager UiManager { get; private set; }
+        public UiRenderTextureManager UiRenderTextureManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -48,6 +51,9 @@ namespace Game
             TouchManager = AcquireManager<TouchManager>();
             RestManager = AcquireManager<RestManager>();
             PeerToPeerManager = AcquireManager<PeerToPeerManager>();
+            UiManager = AcquireManager<UiManager>();
+            UiManager.LocalisationConverter = DataManager;
+            UiRenderTextureManager = AcquireManager<UiRenderTextureManager>();
         }
 
         protected override void OnActivate()

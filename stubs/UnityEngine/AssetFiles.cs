@@ -1,7 +1,9 @@
 // A stand-in for the engine's asset database, not the engine: an asset file names the asset's type
 // and its serialised fields; a prefab is a game object with its components and children, and an
 // object a field refers to is written inline with its type named, as the path of another asset, or
-// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root).
+// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root), or as
+// "#Name" for an object (such as a data node) written elsewhere in the same file ("Asset#Name" for
+// one in another asset's file).
 //
 //   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true,
 //     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset",
@@ -25,7 +27,8 @@ namespace UnityEngine
         private sealed class Reading
         {
             public readonly List<object> created = new List<object>();
-            public readonly List<(object target, FieldInfo field, string path)> references = new List<(object, FieldInfo, string)>();
+            public readonly List<Action> references = new List<Action>();
+            public Transform prefab;
         }
 
         private static readonly Dictionary<string, Object> assetsByPath = new Dictionary<string, Object>();
@@ -103,7 +106,8 @@ namespace UnityEngine
                 using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
                 {
                     asset = (Object)ReadValue(document.RootElement, typeof(Object), reading);
-                    ResolvePrefabReferences((asset as GameObject)?.transform, reading);
+                    reading.prefab = (asset as GameObject)?.transform;
+                    reading.references.ForEach(resolve => resolve());
                 }
             }
             finally
@@ -166,9 +170,13 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type elementType = type.GetElementType();
-                object[] elements = value.EnumerateArray().Select(element => ReadValue(element, elementType, reading)).ToArray();
+                JsonElement[] elements = value.EnumerateArray().ToArray();
                 Array array = Array.CreateInstance(elementType, elements.Length);
-                Array.Copy(elements, array, elements.Length);
+                for (int i = 0; i < elements.Length; ++i)
+                {
+                    int index = i;
+                    SetOrRefer(elements[i], elementType, reading, read => array.SetValue(read, index));
+                }
                 return array;
             }
             if (typeof(IList).IsAssignableFrom(type))
@@ -252,32 +260,45 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (IsPrefabReference(value))
-                {
-                    reading.references.Add((target, field, value.GetProperty("path").GetString()));
-                }
-                else
-                {
-                    field.SetValue(target, ReadValue(value, field.FieldType, reading));
-                }
+                SetOrRefer(value, field.FieldType, reading, read => field.SetValue(target, read));
             }
         }
 
         /// <summary>
-        /// Sets the fields that refer to objects of the same prefab, once the whole prefab is read.
+        /// Sets the value read, or, once the whole file is read, the object a reference names: an
+        /// object of the same prefab by its path, or an object of that name and type for "#Name".
         /// </summary>
-        private static void ResolvePrefabReferences(Transform prefab, Reading reading)
+        private static void SetOrRefer(JsonElement value, Type type, Reading reading, Action<object> set)
         {
-            foreach (var (target, field, path) in reading.references)
+            if (IsPrefabReference(value))
             {
-                Transform found = prefab;
-                foreach (string name in path.Split('/').Where(name => name != "."))
-                {
-                    found = found?.children.Find(child => child.name == name);
-                }
-                object referenced = field.FieldType == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(field.FieldType);
-                field.SetValue(target, referenced);
+                string path = value.GetProperty("path").GetString();
+                reading.references.Add(() => set(FindInPrefab(reading.prefab, path, type)));
+                return;
             }
+            string reference = value.ValueKind == JsonValueKind.String && typeof(Object).IsAssignableFrom(type) ? value.GetString() : null;
+            int hash = reference == null ? -1 : reference.IndexOf('#');
+            if (hash < 0)
+            {
+                set(ReadValue(value, type, reading));
+                return;
+            }
+            string file = reference.Substring(0, hash), name = reference.Substring(hash + 1);
+            reading.references.Add(() =>
+            {
+                IEnumerable<object> objects = file.Length == 0 ? reading.created : Load(file, typeof(Object)) != null ? objectsByPath[file] : Enumerable.Empty<object>();
+                set(objects.OfType<Object>().FirstOrDefault(found => found.name == name && type.IsInstanceOfType(found)));
+            });
+        }
+
+        private static object FindInPrefab(Transform prefab, string path, Type type)
+        {
+            Transform found = prefab;
+            foreach (string name in path.Split('/').Where(name => name != "."))
+            {
+                found = found?.children.Find(child => child.name == name);
+            }
+            return type == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(type);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace UnityEngine
         }
     }
 
-    public struct LayerMask
+    public partial struct LayerMask
     {
         public int value;
 

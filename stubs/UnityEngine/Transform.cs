@@ -10,7 +10,7 @@ namespace UnityEngine
         internal Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
 
-        private Vector3 localPositionValue = Vector3.zero;
+        [SerializeField] private Vector3 localPositionValue = Vector3.zero;
         private Quaternion localRotationValue = Quaternion.identity;
         private Vector3 localScaleValue = Vector3.one;
 
@@ -130,6 +130,11 @@ namespace UnityEngine
         {
             Vector3 local = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, point);
             return parentValue == null ? local : parentValue.TransformPoint(local);
+        }
+
+        public Vector3 TransformPoint(float x, float y, float z)
+        {
+            return TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
