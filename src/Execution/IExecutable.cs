@@ -1,7 +1,7 @@
 namespace Lanvivia.Execution
 {
-    public interface IExecutable
-    {
-        void Execute();
-    }
+	public interface IExecutable
+	{
+		void Execute();
+	}
 }

@@ -1,4 +1,4 @@
 namespace Lanvivia.Execution
 {
-    public delegate UpdateState UpdateDelegate();
+	public delegate UpdateState UpdateDelegate();
 }
