@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Game;
 using Lanvivia;
 using Lanvivia.NotificationManagement;
@@ -124,11 +123,6 @@ namespace Tests
             return string.Join("", touches.Select(touch => touch.FingerId));
         }
 
-        private static void Serialised(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
         private static Camera MainCamera(float x = 0f)
         {
             var gameObject = new GameObject("Camera") { tag = "MainCamera" };
@@ -136,11 +130,17 @@ namespace Tests
             return gameObject.AddComponent<Camera>();
         }
 
-        private static TouchableObject Touchable<T>(string name, float x, float y = 0f, float z = 0f, int layer = 0) where T : UnityBehaviour
+        /// <summary>
+        /// A touchable object, made from the prefab under Resources/Touch that sets its serialised
+        /// options when one is named.
+        /// </summary>
+        private static TouchableObject Touchable<T>(string name, float x, float y = 0f, float z = 0f, int layer = 0, string prefab = null) where T : UnityBehaviour
         {
-            var gameObject = new GameObject(name) { layer = layer };
+            GameObject gameObject = prefab == null ? new GameObject() : UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Touch/" + prefab));
+            gameObject.name = name;
+            gameObject.layer = layer;
             gameObject.transform.position = new Vector3(x, y, z);
-            var touchable = gameObject.AddComponent<TouchableObject>();
+            var touchable = prefab == null ? gameObject.AddComponent<TouchableObject>() : gameObject.GetComponent<TouchableObject>();
             touchable.SetLinkedBehaviour(gameObject.AddComponent<T>());
             touchable.SetColliders(new Collider[] { gameObject.AddComponent<BoxCollider>() });
             return touchable;
@@ -283,8 +283,7 @@ namespace Tests
             Start<GameInitialiser>(() =>
             {
                 MainCamera();
-                TouchableObject touchable = Touchable<ExtendedTarget>("Pressure", 0f);
-                Serialised(touchable, "touchMode", TouchableObject.TouchMode.Pressure);
+                TouchableObject touchable = Touchable<ExtendedTarget>("Pressure", 0f, prefab: "PressureTouchable");
                 target = (ExtendedTarget)touchable.LinkedBehaviour;
             });
             Record<NotificationSinglePressureTouch>(pressure => pressure.PressureMode + " " + pressure.TouchedObjectOrUi);
@@ -319,9 +318,7 @@ namespace Tests
                 extended.ValidTouchPhase = TouchPhase.Began;
                 simple = Touchable<SimpleTarget>("Simple", -3f, layer: 8);
                 simple.TouchLayerMask = 1 << 8;
-                child = Touchable<ChildTarget>("Child", 0f, 3f);
-                Serialised(child, "castEventToParentClass", true);
-                Serialised(child, "parentClassName", "Target");
+                child = Touchable<ChildTarget>("Child", 0f, 3f, prefab: "ParentClassTouchable");
             });
             RecordObjectTouches<Target>();
             RecordObjectTouches<ExtendedTarget>();
@@ -354,8 +351,7 @@ namespace Tests
                 MainCamera();
                 masked = Touchable<Target>("Masked", 0f, layer: 9);
                 masked.TouchLayerMask = 1 << 8;
-                twice = Touchable<Target>("Twice", 3f);
-                Serialised(twice, "requiresDoubleTap", true);
+                twice = Touchable<Target>("Twice", 3f, prefab: "DoubleTapTouchable");
             });
             RecordObjectTouches<Target>();
 
