@@ -10,12 +10,24 @@ namespace Lanvivia.Helper
 		public class LineAttributes
 		{
 			public readonly Color color;
-			public readonly int duration;
+			public readonly float duration;
 
-			public LineAttributes(Color color, int duration)
+			public LineAttributes(Color color, float duration)
 			{
 				this.color = color;
 				this.duration = duration;
+			}
+		}
+
+		/// <summary>
+		/// Three lines of the given size crossing at the position, one along each axis.
+		/// </summary>
+		public static void DrawCrosshair(Vector3 position, float size, LineAttributes attributes)
+		{
+			Vector3[] axes = { Vector3.right, Vector3.up, Vector3.forward };
+			foreach (Vector3 axis in axes)
+			{
+				Debug.DrawLine(position - axis * (size / 2f), position + axis * (size / 2f), attributes.color, attributes.duration);
 			}
 		}
 	}

@@ -26,6 +26,11 @@ namespace Lanvivia.Maths
 	/// </summary>
 	public interface IInterpolator<TTime, TData> where TTime : IInterpolationTime
 	{
+		void Reset(TTime initialTime, TData initialData);
+
+		void AddDataPoint(TTime time, TData data);
+
+		TData Interpolate(TTime time);
 	}
 
 	/// <summary>
@@ -33,5 +38,13 @@ namespace Lanvivia.Maths
 	/// </summary>
 	public interface IInterpolatorErrorCorrection<TTime, TData> where TTime : IInterpolationTime
 	{
+		bool isEnabled { get; }
+
+		/// <summary>
+		/// Starts easing from the data that was shown to the corrected data.
+		/// </summary>
+		void Reset(TTime startTime, TData interpolatedData, TData correctedData);
+
+		TData Apply(TTime currentTime, TData currentData);
 	}
 }

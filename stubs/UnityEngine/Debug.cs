@@ -6,6 +6,11 @@ namespace UnityEngine
 {
     public static class Debug
     {
+        // Nothing is drawn here.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+        {
+        }
+
         public static void Log(object message)
         {
             Console.WriteLine(message);

@@ -1,6 +1,7 @@
 // A stand-in for the engine's scriptable object, not the engine: an object outside any scene that
 // gets Awake and OnEnable when created and OnDisable and OnDestroy when destroyed.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,6 +14,13 @@ namespace UnityEngine
             Host.Send(instance, "Awake");
             Host.Send(instance, "OnEnable");
             return instance;
+        }
+
+        // The class is named without its namespace, as in the engine.
+        public static ScriptableObject CreateInstance(string className)
+        {
+            return CreateInstance(AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes())
+                .First(type => type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type)));
         }
 
         public static T CreateInstance<T>() where T : ScriptableObject

@@ -1,5 +1,6 @@
 using System;
 using Lanvivia.Collections.Generic;
+using Lanvivia.Pattern;
 using UnityEngine;
 
 namespace Lanvivia.Networking.PeerToPeer
@@ -76,6 +77,21 @@ namespace Lanvivia.Networking.PeerToPeer
     public interface IPeerToPeerAuthority
     {
         bool hasAuthority { get; }
+    }
+
+    /// <summary>
+    /// A proxy for a networked object, which names it by its id and says whether this peer owns it.
+    /// </summary>
+    public interface IPeerToPeerAuthorityProxy : IProxy, IPeerToPeerAuthority
+    {
+        IPeerToPeerInstanceId netId { get; }
+    }
+
+    /// <summary>
+    /// A controller that sends through the peer-to-peer manager and knows this peer's roles.
+    /// </summary>
+    public interface IPeerToPeerController : IController, IPeerToPeerSender, IPeerToPeerMachine
+    {
     }
 
     /// <summary>

@@ -9,6 +9,11 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
 
+        public static float Sqrt(float f)
+        {
+            return MathF.Sqrt(f);
+        }
+
         public static float Tan(float f)
         {
             return MathF.Tan(f);

@@ -91,6 +91,16 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
+        // Blends component by component the shorter way round, t clamped to 0..1, and normalises.
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float sign = Dot(a, b) < 0f ? -1f : 1f;
+            var result = new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t);
+            float length = MathF.Sqrt(Dot(result, result));
+            return new Quaternion(result.x / length, result.y / length, result.z / length, result.w / length);
+        }
+
         // Applies rhs first, then lhs.
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
         {
