@@ -1,8 +1,9 @@
 // A stand-in for the far end of the engine's network connections, not the engine: one process holds
 // one program, so Host plays the other machine. It connects to the running server as a remote
 // client, or accepts the running client's connection as a remote server, sends raw messages on that
-// connection and keeps what arrives there; it also adds matches as if another machine had made them,
-// and runs the GUI pass that draws the network HUD.
+// connection and keeps what arrives there; as a remote server it spawns and updates its copies of
+// objects on the running client. It also adds matches as if another machine had made them, and runs
+// the GUI pass that draws the network HUD.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,6 +54,34 @@ namespace UnityEngine
                 var writer = new NetworkWriter();
                 message.Serialize(writer);
                 deliver(msgType, writer.ToArray(), channelId);
+            }
+
+            /// <summary>
+            /// As the remote server: spawns the far machine's copy of an object on this program's
+            /// client under the id, with its behaviours' initial state.
+            /// </summary>
+            public void SpawnObject(GameObject serverCopy, uint netId, bool clientHasAuthority)
+            {
+                NetworkIdentity identity = serverCopy.GetComponent<NetworkIdentity>();
+                identity.netId = new NetworkInstanceId(netId);
+                Send(MsgType.ObjectSpawn, new ObjectSpawnMessage
+                {
+                    netId = identity.netId,
+                    assetId = identity.assetId,
+                    position = serverCopy.transform.position,
+                    rotation = serverCopy.transform.rotation,
+                    hasAuthority = clientHasAuthority,
+                    payload = identity.Serialize(true)
+                });
+            }
+
+            /// <summary>
+            /// As the remote server: sends the changes of the copy spawned by SpawnObject.
+            /// </summary>
+            public void UpdateObject(GameObject serverCopy)
+            {
+                NetworkIdentity identity = serverCopy.GetComponent<NetworkIdentity>();
+                Send(MsgType.UpdateVars, new UpdateVarsMessage { netId = identity.netId, payload = identity.Serialize(false) });
             }
 
             public void Disconnect()
@@ -135,6 +164,7 @@ namespace UnityEngine
             NetworkServer.Shutdown();
             NetworkClient.allClients.Clear();
             ClientScene.spawnHandlers.Clear();
+            ClientScene.objects.Clear();
             NetworkMatch.matches.Clear();
             NetworkManager.singleton = null;
         }

@@ -101,13 +101,14 @@ namespace Lanvivia.Networking.PeerToPeer
 
         public void Deserialise(IPeerToPeerDeserialiser deserialiser, bool initialState)
         {
-            UInt32 bits;
-            deserialiser.Deserialise(out bits);
-
+            // The initial state's constants come before the mask, as Serialise writes them.
             if (initialState)
             {
                 deserialiser.DeserialiseObjectAttributes<PeerToPeerSyncConstantAttribute>(this.behaviour, bindingFlags);
             }
+
+            UInt32 bits;
+            deserialiser.Deserialise(out bits);
 
             // A zero mask means no values follow.
             if (bits > 0)

@@ -25,13 +25,13 @@ namespace Lanvivia.Networking.PeerToPeer
             {
                 if (initialised != value)
                 {
+                    initialised = value;
+
                     if (value)
                     {
                         INotification notification = new MachineReadyNotification(netId, this);
                         Trigger(notification);
                     }
-
-                    initialised = value;
                 }
             }
         }

@@ -546,7 +546,7 @@ namespace Lanvivia.Networking.PeerToPeer
 
                 manager.Setup(Initialiser);
                 manager.onMessageReadyToSend += OnMessageReadyToSend;
-                manager.onMessageReadyToSend += OnMessageReceived;
+                manager.onMessageReceived += OnMessageReceived;
                 unityNetworkManager = manager;
 
                 hud.enabled = false;

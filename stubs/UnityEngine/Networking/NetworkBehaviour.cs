@@ -1,6 +1,6 @@
 // A stand-in for the engine's network behaviour, not the engine: the id of its object, the dirty
-// bits of its synchronised variables and the callbacks a subclass overrides. Nothing here sends an
-// object's state to clients.
+// bits of its synchronised variables and the callbacks a subclass overrides. The server and
+// client stand-ins write and read its state and call the callbacks (NetworkIdentity).
 using System;
 
 namespace UnityEngine.Networking
@@ -26,11 +26,11 @@ namespace UnityEngine.Networking
             get
             {
                 NetworkIdentity identity = GetComponent<NetworkIdentity>();
-                return identity != null && identity.clientAuthorityOwner != null;
+                return identity != null && identity.hasAuthority;
             }
         }
 
-        public uint syncVarDirtyBits { get; private set; }
+        public uint syncVarDirtyBits { get; internal set; }
 
         public void SetDirtyBit(uint dirtyBit)
         {

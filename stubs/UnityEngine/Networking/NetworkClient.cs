@@ -1,5 +1,7 @@
 // A stand-in for the engine's network client and client scene, not the engine: a client's one
-// connection, the handlers it calls for what arrives, and the prefabs registered for spawning.
+// connection, the handlers it calls for what arrives, and the prefabs registered for spawning. A
+// client of a remote server spawns, updates, hands authority over and destroys the objects the
+// server's messages name (ObjectMessages.cs).
 using System.Collections.Generic;
 
 namespace UnityEngine.Networking
@@ -55,7 +57,25 @@ namespace UnityEngine.Networking
         {
             if (conn == connection && conn.isConnected)
             {
-                conn.Dispatch(handlers, msgType, bytes, channelId);
+                var message = new NetworkMessage { msgType = msgType, conn = conn, reader = new NetworkReader(bytes), channelId = channelId };
+                switch (msgType)
+                {
+                case MsgType.ObjectSpawn:
+                    ClientScene.Spawn(message.ReadMessage<ObjectSpawnMessage>());
+                    break;
+                case MsgType.UpdateVars:
+                    ClientScene.UpdateVars(message.ReadMessage<UpdateVarsMessage>());
+                    break;
+                case MsgType.ClientAuthority:
+                    ClientScene.SetAuthority(message.ReadMessage<ClientAuthorityMessage>());
+                    break;
+                case MsgType.ObjectDestroy:
+                    ClientScene.Unspawn(message.ReadMessage<ObjectDestroyMessage>());
+                    break;
+                default:
+                    conn.Dispatch(handlers, msgType, bytes, channelId);
+                    break;
+                }
             }
         }
 
@@ -84,12 +104,14 @@ namespace UnityEngine.Networking
             }
             handlers.Clear();
             allClients.Remove(this);
+            ClientScene.objects.Clear();
         }
     }
 
     public static class ClientScene
     {
         internal static readonly Dictionary<NetworkHash128, (SpawnDelegate spawn, UnSpawnDelegate unspawn)> spawnHandlers = new Dictionary<NetworkHash128, (SpawnDelegate, UnSpawnDelegate)>();
+        internal static readonly Dictionary<NetworkInstanceId, GameObject> objects = new Dictionary<NetworkInstanceId, GameObject>();
 
         public static bool Ready(NetworkConnection conn)
         {
@@ -110,6 +132,73 @@ namespace UnityEngine.Networking
         public static void UnregisterPrefab(GameObject prefab)
         {
             spawnHandlers.Remove(prefab.GetComponent<NetworkIdentity>().assetId);
+        }
+
+        /// <summary>
+        /// The prefab's spawn handler makes the object, which then reads its initial state and
+        /// hears that it has started on the client.
+        /// </summary>
+        internal static void Spawn(ObjectSpawnMessage message)
+        {
+            (SpawnDelegate spawn, UnSpawnDelegate unspawn) handlers;
+            if (!spawnHandlers.TryGetValue(message.assetId, out handlers))
+            {
+                Debug.LogError("No prefab is registered for spawning asset " + message.assetId.i0);
+                return;
+            }
+            GameObject gameObject = handlers.spawn(message.position, message.assetId);
+            gameObject.transform.rotation = message.rotation;
+            NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
+            identity.netId = message.netId;
+            objects[message.netId] = gameObject;
+            identity.Deserialize(message.payload, true);
+            identity.Call(behaviour =>
+            {
+                behaviour.PreStartClient();
+                behaviour.OnStartClient();
+            });
+            identity.SetAuthority(message.hasAuthority);
+        }
+
+        internal static void UpdateVars(UpdateVarsMessage message)
+        {
+            GameObject gameObject;
+            if (objects.TryGetValue(message.netId, out gameObject))
+            {
+                gameObject.GetComponent<NetworkIdentity>().Deserialize(message.payload, false);
+            }
+        }
+
+        internal static void SetAuthority(ClientAuthorityMessage message)
+        {
+            GameObject gameObject;
+            if (objects.TryGetValue(message.netId, out gameObject))
+            {
+                gameObject.GetComponent<NetworkIdentity>().SetAuthority(message.authority);
+            }
+        }
+
+        /// <summary>
+        /// The object hears of its destruction, then goes to the prefab's unspawn handler.
+        /// </summary>
+        internal static void Unspawn(ObjectDestroyMessage message)
+        {
+            GameObject gameObject;
+            if (objects.TryGetValue(message.netId, out gameObject))
+            {
+                objects.Remove(message.netId);
+                NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
+                identity.Call(behaviour => behaviour.OnNetworkDestroy());
+                (SpawnDelegate spawn, UnSpawnDelegate unspawn) handlers;
+                if (spawnHandlers.TryGetValue(identity.assetId, out handlers))
+                {
+                    handlers.unspawn(gameObject);
+                }
+                else
+                {
+                    Object.Destroy(gameObject);
+                }
+            }
         }
     }
 }

@@ -158,6 +158,17 @@ namespace UnityEngine.Networking
             }
         }
 
+        /// <summary>
+        /// The running server sends its objects' changes once the frame's updates are done.
+        /// </summary>
+        private void LateUpdate()
+        {
+            if (NetworkServer.active && singleton == this)
+            {
+                NetworkServer.SendDirtyObjects();
+            }
+        }
+
         public virtual void OnStartServer()
         {
         }

@@ -1,6 +1,8 @@
 // A stand-in for the engine's network server, not the engine: the connections the running server
-// holds, indexed by their ids, the handlers it calls for what arrives, and the objects it spawns
-// (given ids here; sending them to clients is not part of this stand-in).
+// holds, indexed by their ids, the handlers it calls for what arrives, and the objects it spawns.
+// A spawned object gets the next id and goes with its initial state to every ready client that is
+// not the host's own (which shares the server's objects); each frame a dirty object's changes go
+// to them too, and a destroyed object's id.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -63,9 +65,19 @@ namespace UnityEngine.Networking
             }
         }
 
+        /// <summary>
+        /// A client that becomes ready is sent every object spawned so far.
+        /// </summary>
         public static void SetClientReady(NetworkConnection conn)
         {
             conn.isReady = true;
+            if (IsRemote(conn))
+            {
+                foreach (GameObject gameObject in spawned.Values.ToArray())
+                {
+                    SendSpawn(conn, gameObject);
+                }
+            }
         }
 
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
@@ -78,13 +90,27 @@ namespace UnityEngine.Networking
         {
             NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
             identity.netId = new NetworkInstanceId(++nextNetId);
+            identity.hasAuthority = identity.clientAuthorityOwner == null || !IsRemote(identity.clientAuthorityOwner);
             spawned[identity.netId] = gameObject;
+            identity.Call(behaviour => behaviour.OnStartServer());
+            if (localClientActive)
+            {
+                identity.Call(behaviour => behaviour.OnStartClient());
+            }
+            if (identity.hasAuthority)
+            {
+                identity.Call(behaviour => behaviour.OnStartAuthority());
+            }
+            foreach (NetworkConnection conn in ReadyRemoteConnections())
+            {
+                SendSpawn(conn, gameObject);
+            }
         }
 
         public static bool SpawnWithClientAuthority(GameObject gameObject, NetworkConnection conn)
         {
-            Spawn(gameObject);
             gameObject.GetComponent<NetworkIdentity>().clientAuthorityOwner = conn;
+            Spawn(gameObject);
             return true;
         }
 
@@ -97,8 +123,59 @@ namespace UnityEngine.Networking
 
         public static void Destroy(GameObject gameObject)
         {
-            spawned.Remove(gameObject.GetComponent<NetworkIdentity>().netId);
+            NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
+            if (spawned.Remove(identity.netId))
+            {
+                foreach (NetworkConnection conn in ReadyRemoteConnections())
+                {
+                    conn.SendByChannel(MsgType.ObjectDestroy, new ObjectDestroyMessage { netId = identity.netId }, 0);
+                }
+                identity.Call(behaviour => behaviour.OnNetworkDestroy());
+            }
             Object.Destroy(gameObject);
+        }
+
+        /// <summary>
+        /// Sends the changes of each object whose behaviours have dirty bits, and clears them.
+        /// </summary>
+        internal static void SendDirtyObjects()
+        {
+            foreach (GameObject gameObject in spawned.Values.Where(gameObject => gameObject != null).ToArray())
+            {
+                NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
+                if (identity.isDirty)
+                {
+                    var message = new UpdateVarsMessage { netId = identity.netId, payload = identity.Serialize(false) };
+                    foreach (NetworkConnection conn in ReadyRemoteConnections())
+                    {
+                        conn.SendByChannel(MsgType.UpdateVars, message, 0);
+                    }
+                }
+            }
+        }
+
+        private static bool IsRemote(NetworkConnection conn)
+        {
+            return !(localClientActive && conn.connectionId == 0);
+        }
+
+        private static NetworkConnection[] ReadyRemoteConnections()
+        {
+            return connectionList.Where(conn => conn != null && conn.isReady && IsRemote(conn)).ToArray();
+        }
+
+        private static void SendSpawn(NetworkConnection conn, GameObject gameObject)
+        {
+            NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
+            conn.SendByChannel(MsgType.ObjectSpawn, new ObjectSpawnMessage
+            {
+                netId = identity.netId,
+                assetId = identity.assetId,
+                position = gameObject.transform.position,
+                rotation = gameObject.transform.rotation,
+                hasAuthority = identity.clientAuthorityOwner == conn,
+                payload = identity.Serialize(true)
+            }, 0);
         }
 
         public static void DestroyPlayersForConnection(NetworkConnection conn)
@@ -153,6 +230,15 @@ namespace UnityEngine.Networking
                 break;
             case MsgType.AddPlayer:
                 NetworkManager.singleton.OnServerAddPlayer(conn, new NetworkReader(bytes).ReadInt16());
+                break;
+            case MsgType.RemovePlayer:
+                short playerControllerId = new NetworkReader(bytes).ReadInt16();
+                PlayerController player = conn.playerControllers.FirstOrDefault(current => current.playerControllerId == playerControllerId);
+                if (player != null)
+                {
+                    conn.playerControllers.Remove(player);
+                    NetworkManager.singleton.OnServerRemovePlayer(conn, player);
+                }
                 break;
             default:
                 conn.Dispatch(handlers, msgType, bytes, channelId);

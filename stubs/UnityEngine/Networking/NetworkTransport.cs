@@ -45,6 +45,11 @@ namespace UnityEngine.Networking
     {
         public const short Ready = 1;
         public const short AddPlayer = 2;
+        public const short ObjectSpawn = 3;
+        public const short UpdateVars = 4;
+        public const short ClientAuthority = 5;
+        public const short ObjectDestroy = 6;
+        public const short RemovePlayer = 7;
         public const short Highest = 47;
 
         public static string MsgTypeToString(short value)
@@ -108,7 +113,10 @@ namespace UnityEngine.Networking
         }
     }
 
-    internal sealed class ShortMessage : MessageBase
+    /// <summary>
+    /// The player controller id that AddPlayer and RemovePlayer carry.
+    /// </summary>
+    public sealed class ShortMessage : MessageBase
     {
         public short value;
 

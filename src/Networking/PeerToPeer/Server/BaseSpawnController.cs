@@ -73,6 +73,7 @@ namespace Lanvivia.Networking.PeerToPeer.Server
             this.Listen<ServerRemoveMachineNotification>(this, OnServerRemoveMachine);
 
             this.Listen<ServerSpawnPrefabMessage>(this, OnServerSpawnPrefab);
+            this.Listen<ServerSpawnPhysicsPrefabMessage>(this, OnServerSpawnPhysicsPrefab);
         }
 
         /// <summary>
@@ -317,7 +318,7 @@ namespace Lanvivia.Networking.PeerToPeer.Server
 
             prefabsByMachineId.Remove(machineId);
 
-            if (localMachineId == machineId)
+            if (machineId.Equals(localMachineId))
             {
                 localMachineId = null;
             }

@@ -92,7 +92,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         {
             base.OnStartAuthority();
 
-            if (isInitialised && !hasAuthority)
+            if (isInitialised && hasAuthority)
             {
                 OnChangeOfAuthority(true);
             }
@@ -102,7 +102,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         {
             base.OnStopAuthority();
 
-            if (isInitialised && hasAuthority)
+            if (isInitialised && !hasAuthority)
             {
                 OnChangeOfAuthority(false);
             }
@@ -137,6 +137,9 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
             {
                 OnNetworkObjectReady();
             }
+
+            // From here on the engine's authority callbacks reach OnChangeOfAuthority.
+            isInitialised = true;
         }
 
         public virtual void Reset()

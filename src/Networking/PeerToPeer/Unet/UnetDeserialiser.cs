@@ -43,6 +43,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			{ typeof(Transform),				(NetworkReader reader) => reader.ReadTransform() },
 			{ typeof(Vector2),					(NetworkReader reader) => reader.ReadVector2() },
 			{ typeof(Vector3),					(NetworkReader reader) => reader.ReadVector3() },
+			{ typeof(Lanvivia.Tuple<Vector3, Vector3>), (NetworkReader reader) => new Lanvivia.Tuple<Vector3, Vector3>(reader.ReadVector3(), reader.ReadVector3()) },
 			{ typeof(Vector4),					(NetworkReader reader) => reader.ReadVector4() },
 			{ typeof(NetworkHash128),			(NetworkReader reader) => reader.ReadNetworkHash128() },
 			{ typeof(NetworkInstanceId),		(NetworkReader reader) => reader.ReadNetworkId() },

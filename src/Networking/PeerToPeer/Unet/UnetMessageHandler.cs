@@ -10,11 +10,16 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 	/// Gives each peer message type its own UNET message id, above the engine's own ids. The id
 	/// follows the type's place among the concrete message types, so every peer running the same
 	/// build uses the same ids. It registers the handlers for every id, and turns peer messages
-	/// into UNET messages and back through the serialisers.
+	/// into UNET messages and back through the serialisers, telling each message's type and
+	/// payload size as it does.
 	/// </summary>
 	public class UnetMessageHandler : BaseNotificationObject
 	{
 		private TypeImplementationHandler messageTypes;
+
+		public event Action<Type, PeerToPeerStatsGathering> onMessageCreated;
+
+		public event Action<Type, PeerToPeerStatsGathering> onMessageRead;
 
 		protected override void Setup(IInitialiser initialiser)
 		{
@@ -60,7 +65,13 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			serialiser.SerialiseInterface(message);
 
 			short messageId = GetMessageId(message.GetType());
-			return new UnetMessage(messageId, fromConnectionId, recipients, toConnectionId, serialiser.GetBytes());
+			byte[] payload = serialiser.GetBytes();
+			if (onMessageCreated != null)
+			{
+				onMessageCreated(message.GetType(), new PeerToPeerStatsGathering(payload.Length));
+			}
+
+			return new UnetMessage(messageId, fromConnectionId, recipients, toConnectionId, payload);
 		}
 
 		/// <summary>
@@ -71,7 +82,13 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		{
 			UnetDeserialiser deserialiser = new UnetDeserialiser(unetMessage.payload);
 
-			return (IPeerToPeerMessage)deserialiser.DeserialiseObjectOfType(typeof(IPeerToPeerMessage));
+			var message = (IPeerToPeerMessage)deserialiser.DeserialiseObjectOfType(typeof(IPeerToPeerMessage));
+			if (onMessageRead != null)
+			{
+				onMessageRead(message.GetType(), new PeerToPeerStatsGathering(unetMessage.payload.Length));
+			}
+
+			return message;
 		}
 
 		public void RegisterClientMessageHandlers(UnetClientConnection connection, NetworkClient client)

@@ -43,6 +43,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			{ typeof(Transform),		(writer, value) => writer.Write((Transform)value) },
 			{ typeof(Vector2),			(writer, value) => writer.Write((Vector2)value) },
 			{ typeof(Vector3),			(writer, value) => writer.Write((Vector3)value) },
+			{ typeof(Lanvivia.Tuple<Vector3, Vector3>), (writer, value) => { writer.Write(((Lanvivia.Tuple<Vector3, Vector3>)value).item1); writer.Write(((Lanvivia.Tuple<Vector3, Vector3>)value).item2); } },
 			{ typeof(Vector4),			(writer, value) => writer.Write((Vector4)value) },
 			{ typeof(NetworkHash128),	(writer, value) => writer.Write((NetworkHash128)value) },
 			{ typeof(NetworkInstanceId),(writer, value) => writer.Write((NetworkInstanceId)value) },
