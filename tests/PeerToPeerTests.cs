@@ -84,40 +84,43 @@ namespace Tests
         }
     }
 
-    public class PeerToPeerTests : HostTest
+    /// <summary>
+    /// A session from the start, with the far machines played through Host.
+    /// </summary>
+    public abstract class PeerToPeerSession : HostTest
     {
-        private readonly GameInitialiser initialiser;
-        private readonly UnetMessageHandler wire;
+        protected readonly GameInitialiser initialiser;
+        protected readonly UnetMessageHandler wire;
         private readonly List<INotification> heard = new List<INotification>();
 
-        public PeerToPeerTests()
+        protected PeerToPeerSession()
         {
             initialiser = StartScene<GameInitialiser>();
             Host.Step();
             wire = UnetMessageHandler.Create(initialiser);
         }
 
-        private PeerToPeerManager manager
+        protected PeerToPeerManager manager
         {
             get { return initialiser.PeerToPeerManager; }
         }
 
-        private static UnetManager unetManager
+        protected static UnetManager unetManager
         {
             get { return LanviviaRoot.Instance.GetComponentInChildren<UnetManager>(); }
         }
 
-        private void Listen<TNotification>() where TNotification : INotification
+        protected void Listen<TNotification>() where TNotification : INotification
         {
             initialiser.NotificationManager.Listen<TNotification>(this.initialiser, notification => heard.Add(notification));
         }
 
-        private List<TNotification> Heard<TNotification>()
+        protected List<TNotification> Heard<TNotification>()
         {
             return heard.OfType<TNotification>().ToList();
         }
 
-        private static TResponse Await<TResponse>(Action<IAsynchronousOperation<TResponse>> begin)
+        protected static TResponse Await<TResponse>(Action<IAsynchronousOperation<TResponse>> begin)
         {
             TResponse response = default(TResponse);
             bool failed = false;
@@ -128,7 +131,7 @@ namespace Tests
             return response;
         }
 
-        private IPeerToPeerMatch StartHostMatch()
+        protected IPeerToPeerMatch StartHostMatch()
         {
             IPeerToPeerMatch match = Await<CreateMatchResponse>(callbacks => manager.BeginCreatingMatch(new CreateMatchRequest("Game", 4), callbacks)).match;
             manager.EndCreatingMatch(match);
@@ -137,7 +140,7 @@ namespace Tests
             return match;
         }
 
-        private IPeerToPeerMatch JoinRemoteMatch(out Host.RemotePeer server)
+        protected IPeerToPeerMatch JoinRemoteMatch(out Host.RemotePeer server)
         {
             Host.AddRemoteMatch("Remote game", 2);
             IPeerToPeerExistingMatch found = Await<FindMatchReponse>(callbacks => manager.BeginFindingMatch(new FindMatchRequest("Remote"), callbacks)).matches.Single();
@@ -147,14 +150,14 @@ namespace Tests
             return match;
         }
 
-        private Host.RemotePeer ConnectReadyRemoteClient()
+        protected Host.RemotePeer ConnectReadyRemoteClient()
         {
             Host.RemotePeer client = Host.ConnectRemoteClient();
             client.Send(MsgType.Ready, new MessageBase());
             return client;
         }
 
-        private void Send(Host.RemotePeer peer, IPeerToPeerMessage message, int from, UnetMessage.Recipients recipients, int to = 0, int channelId = 0)
+        protected void Send(Host.RemotePeer peer, IPeerToPeerMessage message, int from, UnetMessage.Recipients recipients, int to = 0, int channelId = 0)
         {
             UnetMessage unetMessage = recipients == UnetMessage.Recipients.SingleClient
                 ? wire.CreateUnetMessage(message, new UnetConnectionId(from), new UnetConnectionId(to))
@@ -162,7 +165,7 @@ namespace Tests
             peer.Send(unetMessage.messageId, unetMessage, channelId);
         }
 
-        private List<(UnetMessage envelope, TMessage message)> Read<TMessage>(Host.RemotePeer peer)
+        protected List<(UnetMessage envelope, TMessage message)> Read<TMessage>(Host.RemotePeer peer)
         {
             return peer.Received.Where(received => received.msgType > MsgType.Highest)
                 .Select(received => UnetMessage.CreateMessage(received))
@@ -170,7 +173,10 @@ namespace Tests
                 .Where(pair => pair.Item2 is TMessage)
                 .Select(pair => (pair.envelope, (TMessage)pair.Item2)).ToList();
         }
+    }
 
+    public class PeerToPeerTests : PeerToPeerSession
+    {
         [Fact]
         public void CreatingAMatchStartsAHostThatAnswersBothRolesUntilTheMatchStops()
         {

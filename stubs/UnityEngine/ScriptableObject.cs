@@ -19,7 +19,7 @@ namespace UnityEngine
         // The class is named without its namespace, as in the engine.
         public static ScriptableObject CreateInstance(string className)
         {
-            return CreateInstance(AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes())
+            return CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic).SelectMany(assembly => assembly.GetExportedTypes())
                 .First(type => type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type)));
         }
 

@@ -147,6 +147,7 @@ namespace UnityEngine.Networking
                 return;
             }
             GameObject gameObject = handlers.spawn(message.position, message.assetId);
+            gameObject.transform.position = message.position;
             gameObject.transform.rotation = message.rotation;
             NetworkIdentity identity = gameObject.GetComponent<NetworkIdentity>();
             identity.netId = message.netId;
