@@ -103,21 +103,6 @@ namespace Tests
         }
     }
 
-    public class TestProxy : IPeerToPeerAuthorityProxy
-    {
-        public TestProxy(IPeerToPeerInstanceId netId)
-        {
-            this.netId = netId;
-        }
-
-        public IPeerToPeerInstanceId netId { get; private set; }
-
-        public bool hasAuthority
-        {
-            get { return true; }
-        }
-    }
-
     public class TestPeerController : BasePeerToPeerController
     {
         protected override void Setup(IInitialiser initialiser)
@@ -131,9 +116,9 @@ namespace Tests
         }
     }
 
-    public class TestProxyController : BasePeerToPeerControllerWithPeerToPeerProxy<TestProxy>
+    public class TestProxyController : BasePeerToPeerControllerWithPeerToPeerProxy<TestNetBehaviour>
     {
-        protected override void Setup(IInitialiser initialiser, TestProxy proxy)
+        protected override void Setup(IInitialiser initialiser, TestNetBehaviour proxy)
         {
             base.Setup(initialiser, proxy);
             isInitialised = true;
@@ -149,7 +134,7 @@ namespace Tests
         }
     }
 
-    public class TestProxyObject : BasePeerToPeerObjectWithPeerToPeerProxy<TestProxy>
+    public class TestProxyObject : BasePeerToPeerObjectWithPeerToPeerProxy<TestNetBehaviour>
     {
         public bool Mine(TestObjectMessage message)
         {
@@ -157,9 +142,9 @@ namespace Tests
         }
     }
 
-    public class TestProxyState : BasePeerToPeerStateWithPeerToPeerProxy<TestProxy>
+    public class TestProxyState : BasePeerToPeerStateWithPeerToPeerProxy<TestNetBehaviour>
     {
-        public TestProxyState(IInitialiser initialiser, TestProxy proxy) : base(initialiser, proxy)
+        public TestProxyState(IInitialiser initialiser, TestNetBehaviour proxy) : base(initialiser, proxy)
         {
         }
 
@@ -550,13 +535,13 @@ namespace Tests
         public void ProxyControllersObjectsAndStatesInitialiseAndSendThroughTheManager()
         {
             StartHostMatch();
+            TestNetBehaviour proxy = AskHostToSpawn("TestNetObject", Vector3.zero).GetComponent<TestNetBehaviour>();
             Listen<TestObjectMessage>();
-            var proxy = new TestProxy(Id(4));
             var initialised = new List<IController>();
             TestPeerController plain = BasePeerToPeerController.Create<TestPeerController>(initialiser, initialised.Add);
-            var proxied = (TestProxyController)BasePeerToPeerControllerWithProxy<TestProxy>.Create("TestProxyController", initialiser, proxy, initialised.Add);
-            TestProxyObject proxiedObject = BasePeerToPeerObjectWithProxy<TestProxy>.Create<TestProxyObject>(initialiser, proxy);
-            TestProxyState state = BasePeerToPeerStateWithProxy<TestProxy>.Create<TestProxyState>(initialiser, proxy);
+            var proxied = (TestProxyController)BasePeerToPeerControllerWithProxy<TestNetBehaviour>.Create("TestProxyController", initialiser, proxy, initialised.Add);
+            TestProxyObject proxiedObject = BasePeerToPeerObjectWithProxy<TestNetBehaviour>.Create<TestProxyObject>(initialiser, proxy);
+            TestProxyState state = BasePeerToPeerStateWithProxy<TestNetBehaviour>.Create<TestProxyState>(initialiser, proxy);
             Assert.Empty(initialised);
 
             Host.Step();
@@ -566,7 +551,7 @@ namespace Tests
             plain.SendToAllClients(new TestObjectMessage(proxy.netId), PeerToPeerSocket.Reliable);
             proxied.SendToServerOnly(new TestObjectMessage(proxy.netId), PeerToPeerSocket.Reliable);
             proxiedObject.SendToSingleClient(new TestObjectMessage(proxy.netId), UnetConnectionId.serverId, PeerToPeerSocket.Reliable);
-            state.SendToServerOnly(new TestObjectMessage(Id(5)), PeerToPeerSocket.Reliable);
+            state.SendToServerOnly(new TestObjectMessage(Id(99)), PeerToPeerSocket.Reliable);
             Host.Step();
 
             Assert.Equal(4, Heard<TestObjectMessage>().Count);

@@ -12,7 +12,7 @@ using Lanvivia.Networking.PeerToPeer.Unet;
 namespace Lanvivia.Networking.PeerToPeer
 {
     [RequireComponent(typeof(PeerToPeerIdentity))]
-    public abstract class BasePeerToPeerBehaviour : UnetBehaviour, IListenAndNotify, IPeerToPeerSender, IPeerToPeerMachine, IPeerToPeerAuthority
+    public abstract class BasePeerToPeerBehaviour : UnetBehaviour, IListenAndNotify, IPeerToPeerSender, IPeerToPeerMachine, IPeerToPeerAuthorityProxy
     {
         private NotificationManager notificationManager;
         private BehaviourSetupHandler setupHandler;

@@ -80,7 +80,8 @@ namespace Lanvivia.Networking.PeerToPeer
     }
 
     /// <summary>
-    /// A proxy for a networked object, which names it by its id and says whether this peer owns it.
+    /// A networked object as the proxy of the controllers, objects and states that serve it: its
+    /// id, and whether this peer owns it.
     /// </summary>
     public interface IPeerToPeerAuthorityProxy : IProxy, IPeerToPeerAuthority
     {
