@@ -416,7 +416,10 @@ namespace Tests
             Assert.Equal(moving.netId, sent.Last().networkId);
             AssertNear(new Vector3(2f, 0f, 0f), positionAndVelocity.item1, 0.001f);
             AssertNear(new Vector3(0f, 1f, 0f), positionAndVelocity.item2, 0.001f);
-            AssertNear(new Vector3(0f, 0f, 9f), sent.Last().positions.Single(), 0.001f);
+            Assert.Equal(2, sent.Last().positions.Count());
+            AssertNear(new Vector3(0f, 0f, 9f), sent.Last().positions.First(), 0.001f);
+            AssertNear(Vector3.one, sent.Last().positions.Last(), 0.001f);
+            Assert.InRange(Quaternion.Dot(Quaternion.identity, sent.Last().rotations.Single()), 0.999f, 1.001f);
         }
 
         [Fact]
