@@ -255,6 +255,7 @@ namespace UnityEngine.Networking
             connectionList.Clear();
             handlers.Clear();
             spawned.Clear();
+            nextNetId = 0;
             active = false;
             localClientActive = false;
         }
