@@ -291,7 +291,7 @@ namespace Tests
             Assert.Equal(2, help.GetActivePage("help"));
             Assert.Equal(1f, helpView.normalizedPosition.x, 4);
 
-            Host.DragScrollView(helpView, new Vector2(-800f, 0f));
+            Host.DragScrollView(helpView, new Vector2(800f, 0f));
             Host.Step(2, Frame);
             Assert.Equal(1, help.GetActivePage("help"));
         }

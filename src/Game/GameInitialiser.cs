@@ -13,7 +13,8 @@ namespace Game
 {
     /// <summary>
     /// The first scene's starter: it loads the game's asset scene and acquires the managers the
-    /// game uses, with the spawn controller that a server needs.
+    /// game uses, with the spawn controller that a server needs, and loads the default loading
+    /// screen, hidden.
     /// </summary>
     public class GameInitialiser : SceneInitialiser
     {
@@ -31,6 +32,7 @@ namespace Game
         public PeerToPeerManager PeerToPeerManager { get; private set; }
         public UiManager UiManager { get; private set; }
         public UiRenderTextureManager UiRenderTextureManager { get; private set; }
+        public GameLoadingScreenManager LoadingScreenManager { get; private set; }
 
         public GameInitialiser()
         {
@@ -54,6 +56,9 @@ namespace Game
             UiManager = AcquireManager<UiManager>();
             UiManager.LocalisationConverter = DataManager;
             UiRenderTextureManager = AcquireManager<UiRenderTextureManager>();
+            LoadingScreenManager = AcquireManager<GameLoadingScreenManager>();
+            if (!LoadingScreenManager.Initialised)
+                LoadingScreenManager.Initialise(false);
         }
 
         protected override void OnActivate()

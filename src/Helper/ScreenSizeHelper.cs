@@ -11,5 +11,18 @@ namespace Lanvivia.Helper
 		{
 			return pixels / Screen.dpi;
 		}
+
+		public static Vector2 ScreenResolution
+		{
+			get { return new Vector2(Screen.width, Screen.height); }
+		}
+
+		/// <summary>
+		/// The screen's diagonal in inches.
+		/// </summary>
+		public static float PhysicalScreenSizeInInches
+		{
+			get { return ConvertPixelsToInches(ScreenResolution.magnitude); }
+		}
 	}
 }

@@ -38,7 +38,12 @@ namespace Lanvivia.Ui
             /// <summary>
             /// Playing backwards
             /// </summary>
-            Backward
+            Backward,
+            /// <summary>
+            /// An instant jump to the end of the forward transition, completed as reaching the end
+            /// is; the state then reads End
+            /// </summary>
+            FinalForwardState
         }
         public event Action reachedEndOfPlaybackEvent;
         public event Action reachedStartOfPlaybackEvent;
@@ -160,6 +165,10 @@ namespace Lanvivia.Ui
             {
                 switch (value)
                 {
+                    case State.FinalForwardState:
+                        ReachedEndOfPlayback();
+                        return;
+
                     case State.Start:
                         // Reset the normalized time-line
                         normalizedPlaybackTime = 0.0f;

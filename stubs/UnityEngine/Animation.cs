@@ -74,6 +74,11 @@ namespace UnityEngine
             clipsByName[newName] = clip;
         }
 
+        public bool Play()
+        {
+            return Play(PlayMode.StopSameLayer);
+        }
+
         public bool Play(PlayMode mode)
         {
             if (clipValue == null)

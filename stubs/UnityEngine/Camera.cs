@@ -16,6 +16,11 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
 
         /// <summary>
+        /// The viewport, as shares of the screen.
+        /// </summary>
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+        /// <summary>
         /// The first enabled camera whose game object is tagged MainCamera, or null.
         /// </summary>
         public static Camera main
@@ -65,10 +70,18 @@ namespace UnityEngine
         public static int height { get; internal set; } = DefaultHeight;
 
         public static float dpi { get; internal set; } = DefaultDpi;
+
+        public static ScreenOrientation orientation { get; internal set; } = ScreenOrientation.LandscapeLeft;
     }
 
-    public class Material : Object
+    public enum ScreenOrientation
     {
+        Unknown,
+        Portrait,
+        PortraitUpsideDown,
+        LandscapeLeft,
+        LandscapeRight,
+        AutoRotation
     }
 }
 
@@ -76,10 +89,32 @@ namespace UnityEngine.EventSystems
 {
     /// <summary>
     /// The current event system is the last one enabled. A pointer is over its interface when Host
-    /// says so.
+    /// says so. Each frame the input module on its object processes input, and ray casts go to
+    /// the live ray casters.
     /// </summary>
     public class EventSystem : MonoBehaviour
     {
+        private void Update()
+        {
+            BaseInputModule module = GetComponent<BaseInputModule>();
+            if (module != null && module.isActiveAndEnabled)
+            {
+                module.Process();
+            }
+        }
+
+        public void RaycastAll(PointerEventData eventData, System.Collections.Generic.List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (BaseRaycaster raycaster in Host.LiveComponents<BaseRaycaster>())
+            {
+                if (raycaster.isActiveAndEnabled)
+                {
+                    raycaster.Raycast(eventData, raycastResults);
+                }
+            }
+        }
+
         public static EventSystem current { get; set; }
 
         private void OnEnable()

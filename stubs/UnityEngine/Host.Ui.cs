@@ -18,13 +18,18 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A left-button drag on the view that lets go at the velocity (in units a second).
+        /// A left-button drag on the view, by each move in turn, that lets go at the velocity (in
+        /// units a second).
         /// </summary>
-        public static void DragScrollView(ScrollRect scrollRect, Vector2 velocity)
+        public static void DragScrollView(ScrollRect scrollRect, Vector2 velocity, params Vector2[] moves)
         {
             var eventData = new PointerEventData { button = PointerEventData.InputButton.Left };
             scrollRect.OnBeginDrag(eventData);
-            scrollRect.OnDrag(eventData);
+            foreach (Vector2 move in moves.Length > 0 ? moves : new[] { Vector2.zero })
+            {
+                eventData.delta = move;
+                scrollRect.OnDrag(eventData);
+            }
             scrollRect.velocity = velocity;
             scrollRect.OnEndDrag(eventData);
         }

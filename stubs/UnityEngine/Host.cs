@@ -119,6 +119,7 @@ namespace UnityEngine
             ResetNetwork();
             TouchScreenKeyboard.current = null;
             ResetInput();
+            ResetPointer();
             loadedScenes.Clear();
             loggedErrors.Clear();
             activeScene = null;

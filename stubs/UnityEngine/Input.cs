@@ -1,6 +1,6 @@
 // A stand-in for the engine's input, not the engine: the touches are the ones Host gave for the
-// frame, held still in later frames until they are lifted; no other device is attached, and every
-// axis reads zero.
+// frame, held still in later frames until they are lifted; the mouse is where Host puts it; no
+// other device is attached, and every axis reads zero.
 namespace UnityEngine
 {
     public enum TouchPhase
@@ -56,7 +56,22 @@ namespace UnityEngine
 
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return Host.MousePosition; }
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return Host.MouseButton(button, true, false);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return Host.MouseButton(button, true, true);
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return Host.MouseButton(button, false, true);
         }
 
         public static float GetAxis(string axisName)

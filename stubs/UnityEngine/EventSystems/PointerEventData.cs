@@ -1,6 +1,16 @@
-// A stand-in for the engine's pointer event, not the engine: the button a drag is made with.
+// A stand-in for the engine's pointer events, not the engine: the pointer's place and button, what
+// a ray cast under it hit, and the drag it makes.
 namespace UnityEngine.EventSystems
 {
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public BaseRaycaster module;
+        public float distance;
+        public int depth;
+        public Vector2 screenPosition;
+    }
+
     public class PointerEventData
     {
         public enum InputButton
@@ -10,6 +20,27 @@ namespace UnityEngine.EventSystems
             Middle
         }
 
+        public PointerEventData()
+        {
+        }
+
+        public PointerEventData(EventSystem eventSystem)
+        {
+        }
+
         public InputButton button { get; set; }
+
+        public int pointerId { get; set; }
+
+        public Vector2 position { get; set; }
+
+        /// <summary>
+        /// How far the pointer moved since the last event.
+        /// </summary>
+        public Vector2 delta { get; set; }
+
+        public GameObject pointerEnter { get; set; }
+
+        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 }

@@ -19,5 +19,10 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
+
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32((byte)MathF.Round(Mathf.Clamp01(c.r) * 255f), (byte)MathF.Round(Mathf.Clamp01(c.g) * 255f), (byte)MathF.Round(Mathf.Clamp01(c.b) * 255f), (byte)MathF.Round(Mathf.Clamp01(c.a) * 255f));
+        }
     }
 }

@@ -61,6 +61,16 @@ namespace UnityEngine
             return value < min ? min : value > max ? max : value;
         }
 
+        public static float InverseLerp(float a, float b, float value)
+        {
+            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
+        }
+
+        public static float Log(float f, float p)
+        {
+            return MathF.Log(f, p);
+        }
+
         public static float Pow(float f, float p)
         {
             return MathF.Pow(f, p);

@@ -64,11 +64,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The point's place within the rectangle, each axis clamped to 0..1.
+        /// The point's place within the rectangle, each axis clamped to 0..1 (0 on an axis of no size).
         /// </summary>
         public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
         {
-            return new Vector2(Mathf.Clamp01((point.x - rectangle.x) / rectangle.width), Mathf.Clamp01((point.y - rectangle.y) / rectangle.height));
+            return new Vector2(Mathf.InverseLerp(rectangle.xMin, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.yMin, rectangle.yMax, point.y));
         }
 
         public Vector2 position

@@ -22,6 +22,18 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public float this[int index]
+        {
+            get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index"); }
+            set
+            {
+                if (index == 0) x = value;
+                else if (index == 1) y = value;
+                else if (index == 2) z = value;
+                else throw new IndexOutOfRangeException("Invalid Vector3 index");
+            }
+        }
+
         public static Vector3 zero
         {
             get { return new Vector3(0f, 0f, 0f); }

@@ -1,5 +1,5 @@
-// A stand-in for the TextMeshPro label, not the library: its values are kept as set; no mesh is
-// built.
+// A stand-in for the TextMeshPro label, not the library: its values are kept as set; its mesh is
+// generated (empty) when the canvas rebuilds it.
 namespace TMPro
 {
     using UnityEngine;
@@ -32,7 +32,7 @@ namespace TMPro
         public string text
         {
             get { return textValue; }
-            set { textValue = value; }
+            set { textValue = value; SetVerticesDirty(); }
         }
 
         public TMP_FontAsset font
@@ -51,6 +51,11 @@ namespace TMPro
         {
             get { return fontSizeValue; }
             set { fontSizeValue = value; }
+        }
+
+        protected override void UpdateGeometry()
+        {
+            GenerateTextMesh();
         }
 
         protected virtual void GenerateTextMesh()

@@ -41,6 +41,40 @@ namespace UnityEngine
             set { anchoredPositionValue = value; }
         }
 
+        public Vector3 anchoredPosition3D
+        {
+            get { return new Vector3(anchoredPositionValue.x, anchoredPositionValue.y, localPosition.z); }
+            set { anchoredPositionValue = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+        }
+
+        /// <summary>
+        /// The lower left corner's offset from the lower left anchor.
+        /// </summary>
+        public Vector2 offsetMin
+        {
+            get { return anchoredPositionValue - Vector2.Scale(sizeDeltaValue, pivotValue); }
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                sizeDeltaValue -= offset;
+                anchoredPositionValue += Vector2.Scale(offset, Vector2.one - pivotValue);
+            }
+        }
+
+        /// <summary>
+        /// The upper right corner's offset from the upper right anchor.
+        /// </summary>
+        public Vector2 offsetMax
+        {
+            get { return anchoredPositionValue + Vector2.Scale(sizeDeltaValue, Vector2.one - pivotValue); }
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                sizeDeltaValue += offset;
+                anchoredPositionValue += Vector2.Scale(offset, pivotValue);
+            }
+        }
+
         public Vector2 anchorMin
         {
             get { return anchorMinValue; }

@@ -1,5 +1,6 @@
-// A stand-in for the engine's UI text, not the engine: its values are kept as set; no glyphs are
-// laid out, so every character fits.
+// A stand-in for the engine's UI text, not the engine: its values are kept as set; text is measured
+// by a plain metric (each character half the font size wide, each line the font size high), and
+// nothing is drawn.
 namespace UnityEngine
 {
     public struct TextGenerationSettings
@@ -15,11 +16,20 @@ namespace UnityEngine
         {
         }
 
+        internal const float CharacterWidth = 0.5f;
+
         public int characterCountVisible { get; private set; }
 
+        /// <summary>
+        /// Lays the characters out in rows that fill the extents' width, as many rows as its height
+        /// holds, and counts those that fit.
+        /// </summary>
         public bool Populate(string str, TextGenerationSettings settings)
         {
-            characterCountVisible = str.Length;
+            int size = Mathf.Max(settings.fontSize, 1);
+            int perLine = (int)(settings.generationExtents.x / (size * CharacterWidth));
+            int lines = (int)(settings.generationExtents.y / size);
+            characterCountVisible = (int)System.Math.Min((long)str.Length, (long)perLine * lines);
             return true;
         }
 
@@ -32,7 +42,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class Text : Graphic
+    public class Text : Graphic, ILayoutElement
     {
         [SerializeField] private string textValue = string.Empty;
         [SerializeField] private Font fontValue;
@@ -44,7 +54,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return textValue; }
-            set { textValue = value ?? string.Empty; }
+            set { textValue = value ?? string.Empty; SetVerticesDirty(); }
         }
 
         public Font font
@@ -77,12 +87,12 @@ namespace UnityEngine.UI
 
         public virtual float preferredWidth
         {
-            get { return 0f; }
+            get { return text.Length * fontSize * TextGenerator.CharacterWidth; }
         }
 
         public virtual float preferredHeight
         {
-            get { return 0f; }
+            get { return fontSize; }
         }
 
         public virtual void CalculateLayoutInputHorizontal()
