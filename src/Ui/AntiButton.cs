@@ -17,8 +17,9 @@ namespace Lanvivia.Ui
             // release is not handled that frame.
             if (Input.GetMouseButtonDown(0) && onPressedDown != null)
             {
-                // Check that no children are press down (when we get an up event below we check children are not pressed up).
-                if (!ChildPressed)
+                // Check that the press is on this object and not on a button among its children
+                // (when we get an up event below we check the same for the release).
+                if (PressedHere)
                 {
                     onPressedDown.Invoke();
                 }
@@ -26,9 +27,9 @@ namespace Lanvivia.Ui
             else
             if (Input.GetMouseButtonUp(0))
             {
-                // Check that no children are press up.
+                // Check that the release is on this object and not on a child button.
                 Action callback = onPressedUp;
-                if (callback != null && !ChildPressed)
+                if (callback != null && PressedHere)
                 {
                     callback.Invoke();
                 }
@@ -39,10 +40,11 @@ namespace Lanvivia.Ui
         public event Action onPressedUp;
 
         /// <summary>
-        /// Raycasts all UI under the pointer. Returns true if any hit is this object or one of its
-        /// descendants. Needs EventSystem.current to be set.
+        /// Raycasts all UI under the pointer. Returns true if the topmost hit is this object or one
+        /// of its descendants, and not within a button below this object. Needs
+        /// EventSystem.current to be set.
         /// </summary>
-        private bool ChildPressed
+        private bool PressedHere
         {
             get
             {
@@ -56,10 +58,9 @@ namespace Lanvivia.Ui
                 foreach (RaycastResult raycast in raycastResults)
                 {
                     // Find if this child element has a button component in its hierarchy.
-                    if (Array.FindIndex(raycast.gameObject.GetComponentsInParent<AntiButton>(), item => item == this) != -1)
-                    {
-                        return true;
-                    }
+                    UnityEngine.UI.Button button = raycast.gameObject.GetComponentInParent<UnityEngine.UI.Button>();
+                    return Array.FindIndex(raycast.gameObject.GetComponentsInParent<AntiButton>(), item => item == this) != -1
+                        && (button == null || Array.FindIndex(button.GetComponentsInParent<AntiButton>(), item => item == this) == -1);
                 }
 
                 return false;

@@ -152,13 +152,8 @@ namespace Lanvivia.Ui
             }
 
             //Account for screen resolution.
-            var screenResolutionMultiplierForPhysicalSize = scaleScreenSizeCurve
+            var finalScreenResolutionMultipler = scaleScreenSizeCurve
                 .Evaluate(PhysicalScreenSizeInInches);
-            // The curve is applied again to the first result, so the final multiplier is
-            // curve(curve(inches)).
-            var finalScreenResolutionMultipler = scaleScreenSizeCurve.Evaluate(
-                    screenResolutionMultiplierForPhysicalSize
-                );
 
             SetScaleFactor(finalScreenResolutionMultipler * scaleFactor);
             SetReferencePixelsPerUnit(m_ReferencePixelsPerUnit);

@@ -105,7 +105,9 @@ namespace Lanvivia.Ui
             {
                 // Direct locators take priority; containers are searched only when the id is not
                 // in locatorMap.
-                var hasLocator = locatorMap.TryGetValue(id, out currentLocator);
+                // Found into a local, so an unknown id leaves a running scroll's target as it was.
+                IUiLocator locator;
+                var hasLocator = locatorMap.TryGetValue(id, out locator);
 
                 // If not found in the direct locator group search more complex groups
                 if (!hasLocator)
@@ -115,13 +117,18 @@ namespace Lanvivia.Ui
                     for (var i = 0; i < locatorContainerList.Length; i++)
                     {
                         var container = locatorContainerList[i];
-                        hasLocator = container.GetLocators().TryGetValue(id, out currentLocator);
+                        hasLocator = container.GetLocators().TryGetValue(id, out locator);
 
                         if (hasLocator)
                         {
                             break;
                         }
                     }
+                }
+
+                if (hasLocator)
+                {
+                    currentLocator = locator;
                 }
 
                 // When no movement is taking place force output to happen

@@ -234,9 +234,10 @@ namespace Lanvivia.Ui
                 // significance for the fit, it's simply what will be set if the font is chosen.
                 int fontSize = font.fontSize;
 
-                // Each font is tried at its own Font.fontSize, not at the component's size.
+                // Each font is tried at its own Font.fontSize, not at the component's size; a
+                // negative result means every character fits.
                 var result2 = CompareFontToExtents(generator, font, fontSize, newText, extents);
-                if (result2 >= 0)
+                if (result2 < 0)
                 {
                     return font; // Found the appropriate font, return now.
                 }

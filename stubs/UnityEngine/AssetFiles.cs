@@ -1,11 +1,11 @@
 // A stand-in for the engine's asset database, not the engine: an asset file names the asset's type
 // and its serialised fields; a prefab is a game object with its components and children, and an
 // object a field refers to is written inline with its type named, as the path of another asset, or
-// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root), or as
-// "#Name" for an object (such as a data node) written elsewhere in the same file ("Asset#Name" for
-// one in another asset's file).
+// as { "path": "Child/Name" } for an object of the same prefab ("." is the prefab's root; the game
+// object itself in a field of any object's type), or as "#Name" for an object (such as a data node)
+// written elsewhere in the same file ("Asset#Name" for one in another asset's file).
 //
-//   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true,
+//   { "type": "UnityEngine.GameObject", "name": "Prefab", "active": true, "tag": "Untagged",
 //     "components": [ { "type": "Game.Thing", "fields": { "count": 2, "asset": "OtherAsset",
 //                                                        "target": { "path": "Child" } } } ],
 //     "children": [ { "type": "UnityEngine.GameObject", "name": "Child" } ] }
@@ -221,6 +221,10 @@ namespace UnityEngine
             {
                 gameObject.SetActive(property.GetBoolean());
             }
+            if (value.TryGetProperty("tag", out property))
+            {
+                gameObject.tag = property.GetString();
+            }
             if (value.TryGetProperty("components", out property))
             {
                 foreach (JsonElement componentValue in property.EnumerateArray())
@@ -298,7 +302,7 @@ namespace UnityEngine
             {
                 found = found?.children.Find(child => child.name == name);
             }
-            return type == typeof(GameObject) ? (object)found?.gameObject : found?.GetComponent(type);
+            return type == typeof(GameObject) || type == typeof(Object) ? (object)found?.gameObject : found?.GetComponent(type);
         }
     }
 }
