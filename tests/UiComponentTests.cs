@@ -214,15 +214,14 @@ namespace Tests
             Assert.Equal(2, snap.ActivePage);
             Assert.Equal(1f, help.normalizedPosition.x, 4);
 
-            snap.ActivePage = 0;
-            Host.Step(Frame);
             events.Clear();
             Part<Transform>(panel, "Page2").gameObject.SetActive(false);
             help.content.sizeDelta = new Vector2(800f, 300f);
             Host.Step(2, Frame);
             Assert.Equal(new[] { "size 800" }, events);
-            Assert.Equal(2, snap.PageCount);
-            Assert.Equal(2, colours().Length);
+            Assert.Equal(1, snap.ActivePage);
+            Assert.Equal(1f, help.normalizedPosition.x, 4);
+            Assert.Equal(new[] { grey, Color.white }, colours());
 
             var list = Part<ScrollViewSelector>(panel, "List");
             Assert.True(list.Select("credits"));

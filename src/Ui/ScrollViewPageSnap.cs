@@ -105,6 +105,9 @@ namespace Lanvivia.Ui
 				}
 			}
 
+			// A target page past the pages left moves to the last of them.
+			targetPage = Mathf.Clamp(targetPage, 0, PageCount - 1);
+
 			if (!IsRegisteredForUpdate(UpdateType.Update))
 			{
 				RegisterForUpdate(UpdateType.Update);
