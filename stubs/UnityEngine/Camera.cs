@@ -1,6 +1,6 @@
 // A stand-in for the engine's camera and screen, not the engine: no renderer draws here. The screen
-// has the size and density Host gives it, and a camera casts rays by its projection from its
-// transform.
+// has the size, density and orientation Host gives it, and a camera casts rays by its projection
+// from its transform.
 using System.Linq;
 
 namespace UnityEngine

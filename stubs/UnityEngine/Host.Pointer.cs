@@ -43,9 +43,12 @@ namespace UnityEngine
             get { return mousePosition; }
         }
 
-        internal static bool MouseButton(int button, bool held, bool changed)
+        /// <summary>
+        /// Whether the button went down (held) or up (not held) this frame.
+        /// </summary>
+        internal static bool MouseButton(int button, bool held)
         {
-            return button == 0 && mouseHeld == held && (!changed || (Time.frameCount == mouseFrame && mouseWasHeld != held));
+            return button == 0 && Time.frameCount == mouseFrame && mouseHeld == held && mouseWasHeld != held;
         }
 
         private static void ResetPointer()

@@ -59,19 +59,14 @@ namespace UnityEngine
             get { return Host.MousePosition; }
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return Host.MouseButton(button, true, false);
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
-            return Host.MouseButton(button, true, true);
+            return Host.MouseButton(button, true);
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return Host.MouseButton(button, false, true);
+            return Host.MouseButton(button, false);
         }
 
         public static float GetAxis(string axisName)

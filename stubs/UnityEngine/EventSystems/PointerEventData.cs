@@ -5,10 +5,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public BaseRaycaster module;
-        public float distance;
-        public int depth;
-        public Vector2 screenPosition;
     }
 
     public class PointerEventData

@@ -78,7 +78,6 @@ namespace UnityEngine.UI
         public bool raycastTarget
         {
             get { return raycastTargetValue; }
-            set { raycastTargetValue = value; }
         }
 
         public virtual Material defaultMaterial
@@ -99,7 +98,6 @@ namespace UnityEngine.UI
         public virtual Material material
         {
             get { return materialValue != null ? materialValue : defaultMaterial; }
-            set { materialValue = value; SetMaterialDirty(); }
         }
 
         public RectTransform rectTransform
@@ -127,10 +125,6 @@ namespace UnityEngine.UI
         }
 
         protected virtual void OnDisable()
-        {
-        }
-
-        protected virtual void OnDestroy()
         {
         }
 

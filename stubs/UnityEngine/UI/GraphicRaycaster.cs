@@ -23,7 +23,7 @@ namespace UnityEngine.UI
                 Vector2 max = RectTransformUtility.WorldToScreenPoint(null, corners[2]);
                 if (Rect.MinMaxRect(min.x, min.y, max.x, max.y).Contains(eventData.position))
                 {
-                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject, module = this, depth = i, screenPosition = eventData.position });
+                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
                 }
             }
         }
