@@ -57,7 +57,8 @@ namespace Lanvivia.Ui
 
                 foreach (RaycastResult raycast in raycastResults)
                 {
-                    // Find if this child element has a button component in its hierarchy.
+                    // The topmost hit decides. Find if this child element has a button component
+                    // in its hierarchy below this object.
                     UnityEngine.UI.Button button = raycast.gameObject.GetComponentInParent<UnityEngine.UI.Button>();
                     return Array.FindIndex(raycast.gameObject.GetComponentsInParent<AntiButton>(), item => item == this) != -1
                         && (button == null || Array.FindIndex(button.GetComponentsInParent<AntiButton>(), item => item == this) == -1);
