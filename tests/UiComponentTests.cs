@@ -5,7 +5,6 @@ using Game;
 using Lanvivia;
 using Lanvivia.Ui;
 using Lanvivia.Ui.UiAdjust;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -40,7 +39,7 @@ namespace Tests
             return panel.GameObject.GetComponentsInChildren<T>(true).First(part => part.name == name);
         }
 
-        private static RectTransform Rect(UiManager.Panel panel, string name)
+        private static RectTransform RectOf(UiManager.Panel panel, string name)
         {
             return Part<RectTransform>(panel, name);
         }
@@ -104,7 +103,7 @@ namespace Tests
             Assert.Equal(24, Part<ScaledText>(panel, "Label").fontSize);
             Assert.Equal(40f, Part<ScaledTextMeshPro>(panel, "LabelPro").fontSize);
 
-            Rect(panel, "Reference").sizeDelta = new Vector2(270f, 200f);
+            RectOf(panel, "Reference").sizeDelta = new Vector2(270f, 200f);
             Canvas.ForceUpdateCanvases();
             Assert.Equal(new Vector2(50f, 60f), Part<ScaledGridLayoutGroup>(panel, "Grid").cellSize);
             Assert.Equal(12, Part<ScaledText>(panel, "Label").fontSize);
@@ -155,9 +154,9 @@ namespace Tests
         public void ScreenRectanglesAreFollowedFittedAndOccluded()
         {
             UiManager.Panel panel = Open("UiComponentsPanel");
-            RectTransform follower = Rect(panel, "Follower");
+            RectTransform follower = RectOf(panel, "Follower");
             var target = new Rect(1670f, 880f, 60f, 40f);
-            Assert.Equal(target, Rect(panel, "Target").GetScreenRectangle(null));
+            Assert.Equal(target, RectOf(panel, "Target").GetScreenRectangle(null));
             Rect start = follower.GetScreenRectangle(null);
 
             Host.Step(Frame);
@@ -299,7 +298,7 @@ namespace Tests
             bar.progress = 0.25f;
             Host.Step(Frame);
             Assert.Equal(160f, bar.GetComponent<RectTransform>().rect.width);
-            Rect(panel, "Bar").sizeDelta = new Vector2(800f, 40f);
+            RectOf(panel, "Bar").sizeDelta = new Vector2(800f, 40f);
             Host.Step(Frame);
             Assert.Equal(320f, bar.GetComponent<RectTransform>().rect.width);
             Assert.Equal(40f, bar.GetComponent<RectTransform>().rect.height);
@@ -309,7 +308,7 @@ namespace Tests
         public void DeviceAdjustmentsFollowTheOrientationAndResetWithoutAnEntry()
         {
             UiManager.Panel panel = Open("UiComponentsPanel");
-            RectTransform adjusted = Rect(panel, "Adjusted"), anchored = Rect(panel, "Anchored");
+            RectTransform adjusted = RectOf(panel, "Adjusted"), anchored = RectOf(panel, "Anchored");
             var scaler = panel.GameObject.GetComponent<GameCanvasScaler>();
             var pulse = Part<Animation>(panel, "Pulse");
             Assert.Equal(new Vector2(10f, -20f), adjusted.anchoredPosition);

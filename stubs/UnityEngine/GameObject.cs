@@ -1,5 +1,5 @@
 // A stand-in for the engine's game object, not the engine: components, activation, layers, tags
-// and the scene it sits in.
+// and the scene it sits in; activating a destroyed object throws.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -80,6 +80,10 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            if (isDestroyed)
+            {
+                throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            }
             if (value != activeSelfValue)
             {
                 Host.ChangeActivation(this, () => activeSelfValue = value);

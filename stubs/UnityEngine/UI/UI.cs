@@ -147,6 +147,13 @@ namespace UnityEngine
     {
     }
 
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
+    }
+
     public class UnassignedReferenceException : System.Exception
     {
         public UnassignedReferenceException(string message) : base(message)
