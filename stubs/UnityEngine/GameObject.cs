@@ -82,7 +82,7 @@ namespace UnityEngine
         {
             if (isDestroyed)
             {
-                throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+                throw new MissingReferenceException("The game object " + name + " has been destroyed");
             }
             if (value != activeSelfValue)
             {

@@ -115,19 +115,18 @@ namespace UnityEngine.UI
             }
             if (!dragging)
             {
+                // Glides on at the velocity, slowing down, and stops at the ends of the range.
                 Vector2 speed = velocity;
-                Vector2 position = normalizedPosition;
                 Vector3 local = contentValue.localPosition;
                 for (int axis = 0; axis < 2; ++axis)
                 {
                     speed[axis] = inertiaValue && Mathf.Abs(speed[axis]) >= 1f ? speed[axis] * Mathf.Pow(decelerationRateValue, Time.deltaTime) : 0f;
                     local[axis] += speed[axis] * Time.deltaTime;
                 }
-                velocity = speed;
                 contentValue.localPosition = local;
                 Rect view = viewportValue.rect;
                 Bounds bounds = ContentBounds();
-                position = normalizedPosition;
+                Vector2 position = normalizedPosition;
                 for (int axis = 0; axis < 2; ++axis)
                 {
                     if (bounds.size[axis] > view.size[axis] && (position[axis] < 0f || position[axis] > 1f))
