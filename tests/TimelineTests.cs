@@ -265,6 +265,8 @@ namespace Tests
                 hatch.gameObject.SetActive(false);
                 lid = new GameObject("Lid").AddComponent<Animator>();
                 flag = new GameObject("Flag").AddComponent<Animation>();
+                var wave = new AnimationClip { length = 2f };
+                flag.AddClip(wave, "Wave");
                 var states = ScriptableObject.CreateInstance<SetAnimatorStatePlayableAsset>();
                 states.animatorStates = new List<SetAnimatorStatePlayableAsset.AnimatorStateReference>();
                 foreach (string name in new[] { "hatch", "lid" })

@@ -1,5 +1,5 @@
 // A stand-in for the engine's legacy animation, not the engine: a clip plays for its length as
-// frames pass and then stops; no curves are applied. A clip played by name is only remembered.
+// frames pass and then stops; no curves are applied.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,7 +36,8 @@ namespace UnityEngine
         private readonly Dictionary<string, AnimationClip> clipsByName = new Dictionary<string, AnimationClip>();
         private readonly Dictionary<string, AnimationState> statesByName = new Dictionary<string, AnimationState>();
         private float playedTime = -1f;
-        private string playingClip;
+        private AnimationClip playingClip;
+        private string playingName;
 
         public AnimationClip clip
         {
@@ -81,23 +82,34 @@ namespace UnityEngine
 
         public bool Play(PlayMode mode)
         {
-            if (clipValue == null)
+            return Play(clipValue, clipValue == null ? null : clipValue.name);
+        }
+
+        /// <summary>
+        /// Plays the clip added under the name.
+        /// </summary>
+        public bool Play(string animation)
+        {
+            AnimationClip named;
+            clipsByName.TryGetValue(animation, out named);
+            return Play(named, animation);
+        }
+
+        private bool Play(AnimationClip played, string name)
+        {
+            if (played == null)
             {
                 return false;
             }
+            playingClip = played;
+            playingName = name;
             playedTime = 0f;
-            return true;
-        }
-
-        public bool Play(string animation)
-        {
-            playingClip = animation;
             return true;
         }
 
         public bool IsPlaying(string name)
         {
-            return playingClip == name;
+            return isPlaying && playingName == name;
         }
 
         public void Stop()
@@ -110,7 +122,7 @@ namespace UnityEngine
             if (isPlaying)
             {
                 playedTime += Time.deltaTime;
-                if (playedTime >= clipValue.length)
+                if (playedTime >= playingClip.length)
                 {
                     Stop();
                 }
