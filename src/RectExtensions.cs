@@ -10,7 +10,7 @@ namespace Lanvivia
 		public static Rect NonInverted ( this Rect rectangle
 			)
 		{
-			return Rect.MinMaxRect ( rectangle.xMin, rectangle.yMin, rectangle.xMax, rectangle.yMax );
+			return Rect.MinMaxRect ( Mathf.Min ( rectangle.xMin, rectangle.xMax ), Mathf.Min ( rectangle.yMin, rectangle.yMax ), Mathf.Max ( rectangle.xMin, rectangle.xMax ), Mathf.Max ( rectangle.yMin, rectangle.yMax ) );
 		}
         
 		/// <summary> Combines two rectangles. </summary>

@@ -417,6 +417,8 @@ namespace Lanvivia
             this.UpdateTouchDetection();
 
             var hasFirstTouchBegunOverUi = false;
+            // The single touch's hit check of this frame, so that it is checked once.
+            TouchedObjectsInfo? singleTouchHit = null;
 
             // The interface-or-scene decision for the whole frame comes from touches[0] alone.
             // Other fingers follow whatever the first touch decided.
@@ -486,6 +488,9 @@ namespace Lanvivia
                 }
 
 
+                // A new finger ends the swipe record, so a touch never swipes from another's start.
+                this.swipeData.swipeTimer = InputSwipeData.SwipeDuration;
+
                 // Single Touch canceling
                 if (this.activeTouchesCount > 1)
                 {
@@ -521,8 +526,8 @@ namespace Lanvivia
                     {
                         // This raycasts, and can fire object callbacks, on every continuing frame
                         // of a single touch.
-                        var touchedObjectsInfo = this.CheckForTouchableObjectHit   (singleTouch);
-                        this.Trigger(new NotificationSingleTouchContinues(singleTouch, touchedObjectsInfo));
+                        singleTouchHit = this.CheckForTouchableObjectHit   (singleTouch);
+                        this.Trigger(new NotificationSingleTouchContinues(singleTouch, singleTouchHit.Value));
                     }
                 }
                 
@@ -563,13 +568,14 @@ namespace Lanvivia
 
                     if (singleTouch.Phase == TouchPhase.Began)
                     {
-                        // Each new touch starts a fresh swipe record whose first point is the
-                        // start position.
+                        // A touch that begins alone on the scene starts a fresh swipe record
+                        // whose first point is the start position.
                         this.swipeData = new InputSwipeData();                  //Start Swipe Data
                         this.swipeData.touchPositions.Add(singleTouch.Position);
                         this.swipeData.swipeTimer = 0;
                         
                         var touchedObjectInfo = this.CheckForTouchableObjectHit(singleTouch);
+                        singleTouchHit = touchedObjectInfo;
 
                         if (touchedObjectInfo.hasTouchedObject)                 //The touch is over or on an object
                         {
@@ -593,11 +599,11 @@ namespace Lanvivia
                         }
                     }
 
-                    this.CheckPressureTouch(singleTouch);
+                    this.CheckPressureTouch(singleTouch, ref singleTouchHit);
 
                     if (singleTouch.Phase == TouchPhase.Ended)
                     {
-                        var touchedObjectInfo = this.CheckForTouchableObjectHit(singleTouch);
+                        var touchedObjectInfo = singleTouchHit ?? this.CheckForTouchableObjectHit(singleTouch);
 
                         if (this.validSingleTapAndLift && singleTouch.HasBeenIntentionallyMovedDuringLifespan == false)
                         {
@@ -631,9 +637,9 @@ namespace Lanvivia
 
         /// <summary>
         /// Runs only where the device reports pressure. A threshold crossing upward gives Increase,
-        /// otherwise Decrease. The hit check used for onObject can itself fire object callbacks.
+        /// otherwise Decrease. onObject comes from the frame's hit check, made here if none was.
         /// </summary>
-        private void CheckPressureTouch ( TouchData singleTouch )
+        private void CheckPressureTouch ( TouchData singleTouch, ref TouchedObjectsInfo? touchedObjectsInfo )
         {
             if(Input.touchPressureSupported)
             {
@@ -644,7 +650,8 @@ namespace Lanvivia
                 if(doesModeBala)
                 {
                     NotificationSinglePressureTouch.Mode mode = isExceeded ? NotificationSinglePressureTouch.Mode.Exceeded : NotificationSinglePressureTouch.Mode.Released;
-                    bool onObject = this.CheckForTouchableObjectHit(singleTouch).hasTouchedObject;
+                    touchedObjectsInfo = touchedObjectsInfo ?? this.CheckForTouchableObjectHit(singleTouch);
+                    bool onObject = touchedObjectsInfo.Value.hasTouchedObject;
                     this.Trigger(new NotificationSinglePressureTouch(singleTouch, mode, onObject, this.pressureThreshold));
                 }
             }

@@ -75,6 +75,7 @@ namespace Tests
             Assert.False(square.Intersect(new Rect(3, 0, 2, 2), out overlap));
             Assert.Equal(new Rect(0, -1, 3, 2), new Rect(0, 0, 1, 1).AddPoint(new Vector2(3, -1)));
             Assert.Equal(new Rect(4, 1, 2, 2), new Rect(1, 1, 2, 2).Offset(new Vector2(3, 0)));
+            Assert.Equal(new Rect(6, 14, 4, 6), new Rect(10, 20, -4, -6).NonInverted());
             Assert.Equal(new Rect(5, 0, 10, 10), RectHelper.Lerp(new Rect(0, 0, 10, 10), new Rect(10, 0, 10, 10), 0.5f));
             Assert.Equal(new Rect(10, 0, 10, 10), RectHelper.Lerp(new Rect(0, 0, 10, 10), new Rect(10, 0, 10, 10), 2f));
         }

@@ -78,7 +78,7 @@ namespace Tests
                     HttpListenerRequest request = context.Request;
                     string body = new StreamReader(request.InputStream).ReadToEnd();
                     lock (received)
-                        received.Add(request.HttpMethod + " " + request.Url.AbsolutePath + " " + request.Headers["X-Test"] + " " + request.ContentType + " " + body);
+                        received.Add(request.HttpMethod + " " + request.Url.PathAndQuery + " " + request.Headers["X-Test"] + " " + request.ContentType + " " + body);
                     try { Answer(context); } catch (Exception) { }
                 }
             }
@@ -160,6 +160,7 @@ namespace Tests
         {
             IRequest get = client.CreateRequest("items/{id}", RequestMethod.Get);
             get.AddUrlSegmentParameter("id", "1");
+            get.AddQueryParameter("page", "2");
             IRequest json = client.CreateRequest("items", RequestMethod.Post);
             json.JsonSerialiser = new ItemSerialiser();
             json.AddBody(new Item { Name = "json" });
@@ -183,7 +184,7 @@ namespace Tests
             Assert.Equal(new[]
             {
                 "DELETE /items/3 delete  ",
-                "GET /items/1   ",
+                "GET /items/1?page=2   ",
                 "POST /items  application/json {\"Name\":\"json\"}",
                 "POST /items  application/xml <Name>xml</Name>",
                 "PUT /items/2 put  ",

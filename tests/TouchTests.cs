@@ -262,6 +262,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ASwipeComparesATouchOnlyWithItsOwnStart()
+        {
+            var claims = Start<ClaimingInitialiser>().Claims;
+            Record<NotificationInputSwipe>(swipe => "swipe " + swipe.SwipeData.SwipeDirection);
+
+            // A touch that begins on the interface and slides off into the scene.
+            Tap(1000, 300);
+            claims.claiming = true;
+            Frame(F(0, TouchPhase.Began, 300, 300));
+            claims.claiming = false;
+            Frame(F(0, TouchPhase.Moved, 340, 300));
+            Assert.Equal("", Frame(F(0, TouchPhase.Ended, 340, 300)));
+
+            // The finger left alone after two land together.
+            Tap(900, 1500);
+            Frame(F(0, TouchPhase.Began, 540, 900), F(1, TouchPhase.Began, 200, 900));
+            Frame(F(0, TouchPhase.Stationary, 540, 900), F(1, TouchPhase.Ended, 200, 900));
+            Frame(F(0, TouchPhase.Moved, 640, 900));
+            Assert.Equal("", Frame(F(0, TouchPhase.Ended, 640, 900)));
+        }
+
+        [Fact]
         public void TwoFingersTiltZoomAndRotate()
         {
             Start<GameInitialiser>();
@@ -292,17 +314,21 @@ namespace Tests
             Assert.Equal("", Frame(F(0, TouchPhase.Began, Centre, Middle, 1f)));
             Assert.Empty(target.touches);
             Assert.Equal("Exceeded True", Frame(F(0, TouchPhase.Stationary, Centre, Middle, 2.5f)));
-            Assert.All(target.touches, touch => Assert.True(touch.isPressureTouch));
-            int hits = target.touches.Count;
-            Assert.NotEqual(0, hits);
+            Assert.True(Assert.Single(target.touches).isPressureTouch);
             Assert.Equal("", Frame(F(0, TouchPhase.Stationary, Centre, Middle, 3f)));
             Assert.Equal("Released True", Frame(F(0, TouchPhase.Stationary, Centre, Middle, 1f)));
             Assert.Equal("", Frame(F(0, TouchPhase.Ended, Centre, Middle, 0f)));
-            Assert.Equal(hits, target.touches.Count);
+            Assert.Single(target.touches);
 
             Host.TouchPressureSupported = false;
             Frame(F(0, TouchPhase.Began, Centre, Middle, 1f));
             Assert.Equal("", Frame(F(0, TouchPhase.Stationary, Centre, Middle, 3f)));
+
+            // A hard press as the finger lands is one hit check too.
+            Frame(F(0, TouchPhase.Ended, Centre, Middle, 0f));
+            Host.TouchPressureSupported = true;
+            RecordObjectTouches<ExtendedTarget>();
+            Assert.Equal("down Pressure, Exceeded True", Frame(F(0, TouchPhase.Began, Centre, Middle, 3f)));
         }
 
         [Fact]

@@ -746,6 +746,7 @@ namespace Lanvivia.Networking
 
                 public void AddQueryParameter(string name, string value)
                 {
+                    request.AddParameter(name, value, ParameterType.QueryString);
                 }
 
                 public void AddUrlSegmentParameter(string name, string value)
