@@ -136,6 +136,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ExceptionInALoadsCompletionIsLoggedAndTheFrameGoesOn()
+        {
+            AssetManager assets = StartScene<NoAssetSceneInitialiser>().AssetManager;
+            DebugLoggingConfiguration loaded = null;
+
+            assets.LoadAsset("TestPrefab", new DefaultAsynchronousOperation<GameObject>(asset => throw new InvalidOperationException("completed")));
+            assets.LoadAsset("TestLogging", new DefaultAsynchronousOperation<DebugLoggingConfiguration>(asset => loaded = asset));
+            Host.Step();
+
+            Assert.NotNull(loaded);
+            Assert.Contains("completed", Assert.Single(Host.LoggedErrors));
+            // Clears the one error expected, which the end of every test takes for a fault.
+            Host.Reset();
+        }
+
+        [Fact]
         public void GroupCompletesAfterAllItsLoadsAndCancelStopsALoad()
         {
             AssetManager assets = StartScene<NoAssetSceneInitialiser>().AssetManager;

@@ -1,9 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Game;
 using Lanvivia;
 using Lanvivia.Execution;
 using Lanvivia.Hierarchy;
 using Lanvivia.NotificationManagement;
+using Lanvivia.Ui;
 using UnityEngine;
 using Xunit;
 
@@ -88,6 +91,23 @@ namespace Tests
             Host.Step(2);
 
             Assert.Empty(second().GetManagerImplementerList<IInputHandlerManager>());
+        }
+
+        [Fact]
+        public void SecondStartInOneProcessRunsAsTheFirst()
+        {
+            var first = StartScene<GameInitialiser>();
+            var panels = new List<NotificationUiPanel>();
+            first.NotificationManager.Listen<NotificationUiPanel>(new Listener(), panels.Add);
+            StepUntil(() => first.LoadingScreenManager.Ready);
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Plain");
+            Host.Step(2);
+            Assert.Equal(new[] { NotificationUiPanel.State.Opened, NotificationUiPanel.State.Closed }, panels.Select(panel => panel.PanelState));
+
+            Func<GameInitialiser> second = AddStarterScene<GameInitialiser>("Main");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+            StepUntil(() => second() != null && second().LoadingScreenManager.Ready);
         }
 
         [Fact]

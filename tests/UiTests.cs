@@ -83,6 +83,19 @@ namespace Tests
         }
 
         [Fact]
+        public void EachOpenPanelRunsOnNodesOfItsOwn()
+        {
+            UiManager.Panel first = Open("MenuPanel");
+            UiManager.Panel second = Open("MenuPanel");
+
+            second.GetPanelData<UiDataStorageNodeStringValue>("currentLevel").AssignedValue = "7";
+            Host.Step(Frame);
+
+            Assert.Equal("1/20", Part<Text>(first, "Level").text);
+            Assert.Equal("7/20", Part<Text>(second, "Level").text);
+        }
+
+        [Fact]
         public void ValuesFallBackFromDirectToReferenceToConstantAndReportChanges()
         {
             UiManager.Panel panel = Open("MenuPanel");
@@ -147,17 +160,22 @@ namespace Tests
 
             open.AnimateState = UiDataStorageNodeAnimate.State.Backward;
             Host.Step(2, Frame);
-            Assert.DoesNotContain(Roots(), root => root.name == "panel_close");
+            Assert.Contains(Roots(), root => root.name == "panel_close");
             open.AnimateState = UiDataStorageNodeAnimate.State.Forward;
             Host.Step(Frame);
-            Assert.Contains(Roots(), root => root.name == "panel_open");
             open.AnimateState = UiDataStorageNodeAnimate.State.Backward;
             Host.Step(2, Frame);
             Assert.Equal(0.25f, shown.normalizedTime);
-            Assert.Contains(Roots(), root => root.name == "panel_close");
+            Assert.DoesNotContain(Roots(), root => root.name == "panel_open");
             Host.Step(Frame);
             Assert.Equal(UiDataStorageNodeAnimate.State.Start, open.AnimateState);
             Assert.Equal(new[] { "changed", "changed", "end", "changed", "changed", "changed", "changed", "start" }, events);
+
+            open.AnimateState = UiDataStorageNodeAnimate.State.Forward;
+            Host.Step(Frame);
+            Assert.Contains(Roots(), root => root.name == "panel_open");
+            ui.Close(panel);
+            Assert.Equal(0, logo.AnimatorReferenceCount);
         }
 
         [Fact]

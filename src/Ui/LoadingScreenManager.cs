@@ -108,6 +108,11 @@ namespace Lanvivia.Ui
 
         protected override void OnShutdown()
         {
+            if (defaultScreen != null)
+            {
+                defaultScreen.Dispose();
+            }
+
             base.OnShutdown();
         }
 

@@ -176,7 +176,7 @@ namespace Lanvivia.Ui
 
                     case State.Forward:
                         // Play forward audio
-                        if(animateState == State.Backward && forwardAudio != null)
+                        if(previousState == State.Backward && forwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(forwardAudio.audioClipProperties, null, 0.0f);
                             // A spatial blend of 0 is Unity's fully 2D setting, so the clip does
@@ -194,7 +194,7 @@ namespace Lanvivia.Ui
 
                     case State.Backward:
                         // Play backward audio
-                        if (animateState == State.Forward && backwardAudio != null)
+                        if (previousState == State.Forward && backwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(backwardAudio.audioClipProperties, null, 0.0f);
                             audio.properties.spatialBlend = 0.0f;

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using Lanvivia.AssetManagement;
 using Lanvivia.Localisation;
 using UnityEngine;
@@ -6,9 +8,9 @@ using UnityEngine;
 namespace Lanvivia.Ui
 {
     /// <summary>
-    /// Loads panels by name and closes them. A loaded panel's data nodes are set up before the
-    /// panel is handed on (animators first, so the nodes they affect can register with them) and
-    /// shut down when it closes; both are announced with a NotificationUiPanel.
+    /// Loads panels by name and closes them. Each loaded panel runs on copies of its data's nodes,
+    /// set up before the panel is handed on (animators first, so the nodes they affect can register
+    /// with them) and shut down when it closes; both are announced with a NotificationUiPanel.
     /// </summary>
     public class UiManager : Manager
     {
@@ -17,9 +19,10 @@ namespace Lanvivia.Ui
         /// </summary>
         public class Panel
         {
-            public Panel(UiPanel uiPanel)
+            public Panel(UiPanel uiPanel, UiDataStorageNode[] nodes)
             {
                 UiPanel = uiPanel;
+                Nodes = nodes;
             }
 
             public UiPanel UiPanel { get; private set; }
@@ -29,10 +32,7 @@ namespace Lanvivia.Ui
                 get { return UiPanel.gameObject; }
             }
 
-            public UiDataStorageNode[] Nodes
-            {
-                get { return UiPanel.DataStorage.DataStorage.OfType<UiDataStorageNode>().ToArray(); }
-            }
+            public UiDataStorageNode[] Nodes { get; private set; }
 
             /// <summary>
             /// The panel's node of the type with the identifier; with a null identifier, the only
@@ -77,8 +77,17 @@ namespace Lanvivia.Ui
 
         private void Open(GameObject instance, IAsynchronousOperation<Panel> operation)
         {
-            var panel = new Panel(instance.GetComponent<UiPanel>());
-            UiDataStorageAsset data = panel.UiPanel.DataStorage;
+            UiPanel uiPanel = instance.GetComponent<UiPanel>();
+            UiDataStorageAsset data = uiPanel.DataStorage;
+            var referenceMap = new UiDataStorageNode.ReferenceMap();
+
+            foreach (UiDataStorageNode node in data.DataStorage.OfType<UiDataStorageNode>())
+                referenceMap.AddMapping(node, Instantiate(node));
+
+            foreach (object owner in referenceMap.RemappedNodes.Concat<object>(instance.GetComponentsInChildren<UiPopulator>(true)))
+                RemapFields(owner, referenceMap);
+
+            var panel = new Panel(uiPanel, referenceMap.RemappedNodes.ToArray());
 
             data.Manager = this;
 
@@ -96,15 +105,45 @@ namespace Lanvivia.Ui
         }
 
         /// <summary>
-        /// Shuts the panel's nodes down, in the reverse order of their setup, and destroys the
-        /// panel. A panel that never loaded (null) is ignored.
+        /// Points the owner's serialised references to the shared nodes, in the values and arrays
+        /// it holds too, at the panel's copies.
+        /// </summary>
+        private static void RemapFields(object owner, UiDataStorageNode.ReferenceMap referenceMap)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
+                        field.SetValue(owner, Remap(field.GetValue(owner), referenceMap));
+        }
+
+        private static object Remap(object value, UiDataStorageNode.ReferenceMap referenceMap)
+        {
+            var array = value as Array;
+
+            if (value is UiDataStorageNode)
+                return referenceMap.Remap((UiDataStorageNode)value);
+
+            if (array != null)
+            {
+                for (int i = 0; i < array.Length; ++i)
+                    array.SetValue(Remap(array.GetValue(i), referenceMap), i);
+            }
+            else if (value != null && !(value is UnityEngine.Object) && value.GetType().IsDefined(typeof(SerializableAttribute), false))
+                RemapFields(value, referenceMap);
+
+            return value;
+        }
+
+        /// <summary>
+        /// Shuts the panel's nodes down, animators first so that they release the nodes they hold,
+        /// and destroys the panel. A panel that never loaded (null) is ignored.
         /// </summary>
         public void Close(Panel panel)
         {
             if (panel == null)
                 return;
 
-            foreach (UiDataStorageNode node in panel.Nodes.OrderBy(node => node is UiDataStorageNodeAnimate ? 1 : 0))
+            foreach (UiDataStorageNode node in panel.Nodes.OrderBy(node => node is UiDataStorageNodeAnimate ? 0 : 1))
                 node.OnShutdown();
 
             Destroy(panel.GameObject);

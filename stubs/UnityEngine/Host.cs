@@ -149,7 +149,7 @@ namespace UnityEngine
             foreach (var (action, operation) in operations)
             {
                 Guard(action);
-                operation.Complete();
+                Guard(operation.Complete);
             }
 
             foreach (MonoBehaviour behaviour in behaviours.ToArray())
