@@ -298,6 +298,7 @@ namespace Tests
             bar.progress = 0.25f;
             Host.Step(Frame);
             Assert.Equal(160f, bar.GetComponent<RectTransform>().rect.width);
+            Assert.Equal(760f, bar.GetComponent<RectTransform>().GetScreenRectangle(null).xMin);
             RectOf(panel, "Bar").sizeDelta = new Vector2(800f, 40f);
             Host.Step(Frame);
             Assert.Equal(320f, bar.GetComponent<RectTransform>().rect.width);

@@ -1,5 +1,6 @@
 // A stand-in for the engine's rectangle transform, not the engine: the layout values the UI sets,
 // with the rectangle worked out from the anchors, pivot and size within the parent's rectangle.
+// Moving the anchored position or the anchors' reference point moves the local position with it.
 // On screen, a point's world x and y are its screen position (an overlay canvas).
 namespace UnityEngine
 {
@@ -38,13 +39,13 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get { return anchoredPositionValue; }
-            set { anchoredPositionValue = value; }
+            set { localPosition += (Vector3)(value - anchoredPositionValue); anchoredPositionValue = value; }
         }
 
         public Vector3 anchoredPosition3D
         {
             get { return new Vector3(anchoredPositionValue.x, anchoredPositionValue.y, localPosition.z); }
-            set { anchoredPositionValue = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
 
         /// <summary>
@@ -57,7 +58,7 @@ namespace UnityEngine
             {
                 Vector2 offset = value - offsetMin;
                 sizeDeltaValue -= offset;
-                anchoredPositionValue += Vector2.Scale(offset, Vector2.one - pivotValue);
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - pivotValue);
             }
         }
 
@@ -71,20 +72,20 @@ namespace UnityEngine
             {
                 Vector2 offset = value - offsetMax;
                 sizeDeltaValue += offset;
-                anchoredPositionValue += Vector2.Scale(offset, pivotValue);
+                anchoredPosition += Vector2.Scale(offset, pivotValue);
             }
         }
 
         public Vector2 anchorMin
         {
             get { return anchorMinValue; }
-            set { anchorMinValue = value; }
+            set { Vector2 point = AnchorPoint; anchorMinValue = value; localPosition += (Vector3)(AnchorPoint - point); }
         }
 
         public Vector2 anchorMax
         {
             get { return anchorMaxValue; }
-            set { anchorMaxValue = value; }
+            set { Vector2 point = AnchorPoint; anchorMaxValue = value; localPosition += (Vector3)(AnchorPoint - point); }
         }
 
         public Vector2 pivot
@@ -100,6 +101,14 @@ namespace UnityEngine
                 var parentRect = parent as RectTransform;
                 return parentRect != null ? parentRect.rect.size : Vector2.zero;
             }
+        }
+
+        /// <summary>
+        /// The point between the anchors, at the pivot's share, that the anchored position is from.
+        /// </summary>
+        private Vector2 AnchorPoint
+        {
+            get { return Vector2.Scale(ParentSize, anchorMinValue + Vector2.Scale(anchorMaxValue - anchorMinValue, pivotValue)); }
         }
 
         /// <summary>
@@ -131,10 +140,10 @@ namespace UnityEngine
             min[i] = max[i] = end ? 1f : 0f;
             delta[i] = size;
             position[i] = end ? -inset - size * (1f - pivotValue[i]) : inset + size * pivotValue[i];
-            anchorMinValue = min;
-            anchorMaxValue = max;
+            anchorMin = min;
+            anchorMax = max;
             sizeDeltaValue = delta;
-            anchoredPositionValue = position;
+            anchoredPosition = position;
         }
 
         /// <summary>
