@@ -19,6 +19,8 @@ namespace Tests
 
         public UiComponentTests()
         {
+            // The game's reference screen, 1920 by 1080 at 6 inches, where its panels are at scale 1.
+            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
             initialiser = StartScene<GameInitialiser>();
         }
 
@@ -84,7 +86,8 @@ namespace Tests
         [Fact]
         public void CanvasesScaleByTheScreenAndScaledPartsByTheirReference()
         {
-            Canvas canvas = Open("HudPanel").GameObject.GetComponent<Canvas>();
+            UiManager.Panel hud = Open("HudPanel");
+            Canvas canvas = hud.GameObject.GetComponent<Canvas>();
             float diagonal = new Vector2(1920f, 1080f).magnitude;
             Host.SetScreen(1920, 1080, diagonal / 5f);
             Host.Step(Frame);
@@ -92,6 +95,10 @@ namespace Tests
             Host.SetScreen(3840, 2160, diagonal / 2.5f);
             Host.Step(Frame);
             Assert.Equal(1.8f, canvas.scaleFactor, 4);
+            Rect score = RectOf(hud, "Score").GetScreenRectangle(null);
+            Assert.Equal(1740f, score.xMin, 2);
+            Assert.Equal(990f, score.yMin, 2);
+            Assert.Equal(360f, score.width, 2);
 
             UiManager.Panel panel = Open("UiComponentsPanel");
             Assert.Equal(new Vector2(100f, 120f), Part<ScaledGridLayoutGroup>(panel, "Grid").cellSize);

@@ -22,6 +22,8 @@ namespace Tests
 
         public UiTests()
         {
+            // The game's reference screen, 1920 by 1080 at 6 inches, where its panels are at scale 1.
+            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
             initialiser = StartScene<GameInitialiser>();
             ui = initialiser.UiManager;
             bool loaded = false;
@@ -304,8 +306,8 @@ namespace Tests
             var pointer = panel.GetPanelData<UiDataStorageNodeScreenPositionAndRotation>("pointer");
             var highlight = panel.GetPanelData<UiDataStorageNodeRectTransformFollower>("highlight");
 
-            Assert.Equal(Vector3.zero, marker.screenPosition.Value);
-            Assert.Equal(new Rect(-100f, -50f, 200f, 100f), panel.GetPanelData<UiDataStorageNodeScreenRectangle>("score").screenRectangle.Value);
+            Assert.Equal(new Vector3(960f, 540f, 0f), marker.screenPosition.Value);
+            Assert.Equal(new Rect(860f, 490f, 200f, 100f), panel.GetPanelData<UiDataStorageNodeScreenRectangle>("score").screenRectangle.Value);
             Assert.Equal(90f, Part<Transform>(panel, "Pointer").rotation.eulerAngles.z, 3);
             Assert.False(Part<RectTransformFollower>(panel, "Highlight").enabled);
 

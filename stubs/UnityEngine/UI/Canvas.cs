@@ -1,7 +1,8 @@
 // A stand-in for the engine's canvas, not the engine: its mode, camera and scale are kept as set.
-// Once a frame (and when forced) a root canvas runs its layout pass: the layout inputs and layouts
-// of the layout elements and controllers under it, then the rebuild of its graphics whose
-// rectangle changed or that were marked dirty.
+// A root overlay canvas covers the screen when its scale is set. Once a frame (and when forced) a
+// root canvas runs its layout pass: an overlay one covers the screen again, then the layout inputs
+// and layouts of the layout elements and controllers under it, then the rebuild of its graphics
+// whose rectangle changed or that were marked dirty.
 namespace UnityEngine
 {
     public enum RenderMode
@@ -23,7 +24,13 @@ namespace UnityEngine
 
         public Camera worldCamera { get; set; }
 
-        public float scaleFactor { get; set; } = 1f;
+        private float scaleFactorValue = 1f;
+
+        public float scaleFactor
+        {
+            get { return scaleFactorValue; }
+            set { scaleFactorValue = value; CoverScreen(); }
+        }
 
         public float referencePixelsPerUnit { get; set; } = 100f;
 
@@ -35,12 +42,33 @@ namespace UnityEngine
             }
         }
 
+        private bool IsRoot
+        {
+            get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
+        }
+
+        /// <summary>
+        /// Placed on the screen by its pivot, sized to the screen over its scale and scaled by it.
+        /// </summary>
+        private void CoverScreen()
+        {
+            if (renderModeValue == RenderMode.ScreenSpaceOverlay && IsRoot)
+            {
+                var rectTransform = (RectTransform)transform;
+                var screen = new Vector2(Screen.width, Screen.height);
+                rectTransform.localPosition = Vector2.Scale(screen, rectTransform.pivot);
+                rectTransform.sizeDelta = screen / scaleFactorValue;
+                rectTransform.localScale = new Vector3(scaleFactorValue, scaleFactorValue, scaleFactorValue);
+            }
+        }
+
         internal override void EngineUpdate()
         {
-            if (!isActiveAndEnabled || (transform.parent != null && transform.parent.GetComponentInParent<Canvas>() != null))
+            if (!isActiveAndEnabled || !IsRoot)
             {
                 return;
             }
+            CoverScreen();
             UI.ILayoutElement[] elements = GetComponentsInChildren<UI.ILayoutElement>();
             UI.ILayoutController[] controllers = GetComponentsInChildren<UI.ILayoutController>();
             foreach (UI.ILayoutElement element in elements)
