@@ -181,6 +181,10 @@ namespace Tests
             Rect area;
             Assert.True(occluder.GetOccludedArea(out area));
             Assert.Equal(new Rect(1450f, 650f, 300f, 200f), area);
+            CanvasGroup fade = occluder.gameObject.AddComponent<CanvasGroup>();
+            fade.alpha = 0.5f;
+            Assert.False(occluder.GetOccludedArea(out area));
+            fade.alpha = 1f;
             Part<Image>(panel, "Cover").enabled = false;
             Assert.False(occluder.GetOccludedArea(out area));
         }

@@ -87,7 +87,7 @@ namespace Lanvivia.Ui
                 parentInternal = parentInternal.parent
             )
             {
-                parentInternal.GetComponents(this.canvasGroupList);
+                this.canvasGroupList.AddRange(parentInternal.GetComponents<CanvasGroup>());
             }
         }
     }

@@ -1,4 +1,5 @@
-// A stand-in for the engine's canvas group, not the engine: its values are kept as set.
+// A stand-in for the engine's canvas group, not the engine: its values are kept as set, and a new
+// alpha sends OnCanvasGroupChanged to the behaviours on its object and under it that are active.
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
@@ -10,7 +11,14 @@ namespace UnityEngine
         public float alpha
         {
             get { return alphaValue; }
-            set { alphaValue = Mathf.Clamp01(value); }
+            set
+            {
+                alphaValue = Mathf.Clamp01(value);
+                foreach (MonoBehaviour behaviour in GetComponentsInChildren<MonoBehaviour>())
+                {
+                    Host.Send(behaviour, "OnCanvasGroupChanged");
+                }
+            }
         }
 
         public bool interactable
