@@ -310,6 +310,7 @@ namespace Tests
             Host.Step(Frame);
             Assert.Equal(160f, bar.GetComponent<RectTransform>().rect.width);
             Assert.Equal(760f, bar.GetComponent<RectTransform>().GetScreenRectangle(null).xMin);
+            Assert.Equal(0f, RectOf(panel, "Level").offsetMin.y);
             RectOf(panel, "Bar").sizeDelta = new Vector2(800f, 40f);
             Host.Step(Frame);
             Assert.Equal(320f, bar.GetComponent<RectTransform>().rect.width);

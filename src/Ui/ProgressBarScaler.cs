@@ -62,8 +62,8 @@ namespace Lanvivia.Ui
 			left = localTransform.anchorMin.x * parentRectangle.width;
 			right = (1f - localTransform.anchorMax.x) * parentRectangle.width;
 
-			top = localTransform.anchorMin.y * parentRectangle.height;
-			bottom = (1f - localTransform.anchorMax.y) * parentRectangle.height;
+			top = (1f - localTransform.anchorMax.y) * parentRectangle.height;
+			bottom = localTransform.anchorMin.y * parentRectangle.height;
 
 			enabled = true;
 		}
