@@ -213,7 +213,7 @@ namespace Tests
             Assert.Equal(0, snap.ActivePage);
             Assert.Equal(0f, help.normalizedPosition.x, 4);
 
-            Host.DragScrollView(help, Vector2.zero, new Vector2(-250f, 0f));
+            Host.DragScrollView(help, new Vector2(-128f, 0f), new Vector2(-250f, 0f));
             Host.Step(2, Frame);
             Assert.Equal(1, snap.ActivePage);
             Assert.Equal(0.5f, help.normalizedPosition.x, 4);

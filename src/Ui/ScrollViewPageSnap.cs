@@ -199,6 +199,7 @@ namespace Lanvivia.Ui
 			{
 				// Only reached with more than one page. With one page or none, the run finishes at
 				// once.
+				scrollRect.velocity = Vector2.zero;
 				var pagePosition = (Vector2)pageList[targetPage].localPosition;
 
 				var contentRect = content.rect;
