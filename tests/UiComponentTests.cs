@@ -19,6 +19,8 @@ namespace Tests
 
         public UiComponentTests()
         {
+            // The game's reference screen, 1920 by 1080 at 6 inches, where its panels are at scale 1.
+            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
             initialiser = StartScene<GameInitialiser>();
         }
 
@@ -84,7 +86,8 @@ namespace Tests
         [Fact]
         public void CanvasesScaleByTheScreenAndScaledPartsByTheirReference()
         {
-            Canvas canvas = Open("HudPanel").GameObject.GetComponent<Canvas>();
+            UiManager.Panel hud = Open("HudPanel");
+            Canvas canvas = hud.GameObject.GetComponent<Canvas>();
             float diagonal = new Vector2(1920f, 1080f).magnitude;
             Host.SetScreen(1920, 1080, diagonal / 5f);
             Host.Step(Frame);
@@ -92,6 +95,10 @@ namespace Tests
             Host.SetScreen(3840, 2160, diagonal / 2.5f);
             Host.Step(Frame);
             Assert.Equal(1.8f, canvas.scaleFactor, 4);
+            Rect score = RectOf(hud, "Score").GetScreenRectangle(null);
+            Assert.Equal(1740f, score.xMin, 2);
+            Assert.Equal(990f, score.yMin, 2);
+            Assert.Equal(360f, score.width, 2);
 
             UiManager.Panel panel = Open("UiComponentsPanel");
             Assert.Equal(new Vector2(100f, 120f), Part<ScaledGridLayoutGroup>(panel, "Grid").cellSize);
@@ -174,6 +181,10 @@ namespace Tests
             Rect area;
             Assert.True(occluder.GetOccludedArea(out area));
             Assert.Equal(new Rect(1450f, 650f, 300f, 200f), area);
+            CanvasGroup fade = occluder.gameObject.AddComponent<CanvasGroup>();
+            fade.alpha = 0.5f;
+            Assert.False(occluder.GetOccludedArea(out area));
+            fade.alpha = 1f;
             Part<Image>(panel, "Cover").enabled = false;
             Assert.False(occluder.GetOccludedArea(out area));
         }
@@ -202,7 +213,7 @@ namespace Tests
             Assert.Equal(0, snap.ActivePage);
             Assert.Equal(0f, help.normalizedPosition.x, 4);
 
-            Host.DragScrollView(help, Vector2.zero, new Vector2(-250f, 0f));
+            Host.DragScrollView(help, new Vector2(-128f, 0f), new Vector2(-250f, 0f));
             Host.Step(2, Frame);
             Assert.Equal(1, snap.ActivePage);
             Assert.Equal(0.5f, help.normalizedPosition.x, 4);
@@ -298,6 +309,8 @@ namespace Tests
             bar.progress = 0.25f;
             Host.Step(Frame);
             Assert.Equal(160f, bar.GetComponent<RectTransform>().rect.width);
+            Assert.Equal(760f, bar.GetComponent<RectTransform>().GetScreenRectangle(null).xMin);
+            Assert.Equal(0f, RectOf(panel, "Level").offsetMin.y);
             RectOf(panel, "Bar").sizeDelta = new Vector2(800f, 40f);
             Host.Step(Frame);
             Assert.Equal(320f, bar.GetComponent<RectTransform>().rect.width);
