@@ -15,22 +15,26 @@ namespace Lanvivia
 
         public void OnComplete()
         {
-            if (completionAction != null) completionAction();
+            if (completionAction != null)
+                completionAction();
         }
 
         public void OnFailed(IError error)
         {
-            if (failedAction != null) failedAction(error);
+            if (failedAction != null)
+                failedAction(error);
         }
 
         public void OnException(Exception exception)
         {
-            if (exceptionAction != null) exceptionAction(exception);
+            if (exceptionAction != null)
+                exceptionAction(exception);
         }
 
         public void OnCancel()
         {
-            if (cancelAction != null) cancelAction();
+            if (cancelAction != null)
+                cancelAction();
         }
     }
 
@@ -48,22 +52,26 @@ namespace Lanvivia
 
         public void OnComplete(TResult result)
         {
-            if (completionAction != null) completionAction(result);
+            if (completionAction != null)
+                completionAction(result);
         }
 
         public void OnFailed(IError error)
         {
-            if (failedAction != null) failedAction(error);
+            if (failedAction != null)
+                failedAction(error);
         }
 
         public void OnException(Exception exception)
         {
-            if (exceptionAction != null) exceptionAction(exception);
+            if (exceptionAction != null)
+                exceptionAction(exception);
         }
 
         public void OnCancel()
         {
-            if (cancelAction != null) cancelAction();
+            if (cancelAction != null)
+                cancelAction();
         }
     }
 }

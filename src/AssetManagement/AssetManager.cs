@@ -163,7 +163,8 @@ namespace Lanvivia.AssetManagement
             GetAsynchronousExecutors().DeferExecution(() => group.Close(() =>
             {
                 operation.OnComplete();
-                if (completionAction != null) completionAction();
+                if (completionAction != null)
+                    completionAction();
             }));
 
             return group;
@@ -182,7 +183,11 @@ namespace Lanvivia.AssetManagement
             var sceneOperation = new DefaultAsynchronousOperation<SceneManager.IScene>(scene => sceneLoad.End(() => operation.OnComplete(scene)));
             sceneManager.LoadScene(sceneName, LoadSceneMode.Additive, sceneOperation);
 
-            GetAsynchronousExecutors().DeferExecution(() => group.Close(() => { if (completionAction != null) completionAction(); }));
+            GetAsynchronousExecutors().DeferExecution(() => group.Close(() =>
+            {
+                if (completionAction != null)
+                    completionAction();
+            }));
 
             return group;
         }

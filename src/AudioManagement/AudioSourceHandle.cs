@@ -74,7 +74,8 @@ namespace Lanvivia.AudioManagement
 			if (completionPending)
 			{
 				completionPending = false;
-				if (onComplete != null) onComplete(this);
+				if (onComplete != null)
+					onComplete(this);
 			}
 
 			return UpdateState.Finished;
@@ -92,7 +93,8 @@ namespace Lanvivia.AudioManagement
 
 			source.Stop();
 			completionPending = false;
-			if (onCancel != null) onCancel(this);
+			if (onCancel != null)
+				onCancel(this);
 			return true;
 		}
 	}

@@ -57,7 +57,8 @@ namespace Lanvivia.AudioManagement
 				if (reached)
 				{
 					transitionsByParameter.Remove(pair.Key);
-					if (transition.onComplete != null) transition.onComplete();
+					if (transition.onComplete != null)
+						transition.onComplete();
 				}
 			}
 		}

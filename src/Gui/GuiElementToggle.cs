@@ -17,8 +17,8 @@ namespace Lanvivia.Gui
 
 		protected override bool RenderElement(Rect position)
 		{
-			// Assigning value fires onValueChanged only when the toggle actually flipped.
 			valueHasChanged = false;
+			// Assigning value fires onValueChanged only when the toggle actually flipped.
 			value = GUI.Toggle(position, value, label, style);
 
 			// Reporting the change lets the parent group raise onElementsChanged.

@@ -9,12 +9,12 @@ namespace Lanvivia.Helper
 	{
 		private class Handle : IPerformanceCounterHandle
 		{
-			public readonly string Name;
-			public readonly Stopwatch Stopwatch = Stopwatch.StartNew();
+			public readonly string name;
+			public readonly Stopwatch stopwatch = Stopwatch.StartNew();
 
 			public Handle(string name)
 			{
-				Name = name;
+				this.name = name;
 			}
 		}
 
@@ -26,8 +26,8 @@ namespace Lanvivia.Helper
 		public static void EndTiming(IPerformanceCounterHandle handle)
 		{
 			var timing = (Handle)handle;
-			timing.Stopwatch.Stop();
-			UnityEngine.Debug.Log(timing.Name + " took " + timing.Stopwatch.Elapsed.TotalMilliseconds + " ms");
+			timing.stopwatch.Stop();
+			UnityEngine.Debug.Log(timing.name + " took " + timing.stopwatch.Elapsed.TotalMilliseconds + " ms");
 		}
 	}
 }

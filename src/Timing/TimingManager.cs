@@ -142,8 +142,7 @@ namespace Lanvivia.Timing
         /// </summary>
         /// <param name="currentTime">The time to check the timer's expiry against.</param>
         /// <param name="timer">The timer to check.</param>
-        /// <returns>True if the timer expired.</returns>
-        private bool CheckForTimerExpiry( MonotonicTime currentTime, BaseTimer timer )
+        private void CheckForTimerExpiry( MonotonicTime currentTime, BaseTimer timer )
         {
             MonotonicTime expiryTime = timer.expiryTime;
 
@@ -156,7 +155,7 @@ namespace Lanvivia.Timing
                     if (result == TimerState.Finished)
                     {
                         this.RemoveTimer(timer);
-                        return true;
+                        return;
                     }
                     else if (result == TimerState.Restarting)
                     {
@@ -167,7 +166,7 @@ namespace Lanvivia.Timing
                         // A timer cancelled by its own callback is no longer listed, and stays out.
                         if (!this.RemoveTimer(timer))
                         {
-                            return true;
+                            return;
                         }
                         // Removing and then reinserting re-sorts the timer by its new expiry.
                         this.InsertTimer(timer);
@@ -177,8 +176,7 @@ namespace Lanvivia.Timing
                         // so every missed period is caught up in one call.
                         if (currentTime < expiryTime)
                         {
-                            // Returning true lets UpdateTimers go on to the next timer.
-                            return true;
+                            return;
                         }
                     }
                     else
@@ -188,7 +186,6 @@ namespace Lanvivia.Timing
                     }
                 }
             }
-            return false;
         }
 
         /// <summary>

@@ -30,8 +30,16 @@ namespace Lanvivia.Ui
 
                 if (DataValue != null)
                 {
-                    DataValue.onChanged += (oldValue, newValue) => { if (onDataValueChanged != null) onDataValueChanged(oldValue, newValue); };
-                    DataValue.onAssigned += (oldValue, newValue) => { if (onDataValueAssigned != null) onDataValueAssigned(oldValue, newValue); };
+                    DataValue.onChanged += (oldValue, newValue) =>
+                    {
+                        if (onDataValueChanged != null)
+                            onDataValueChanged(oldValue, newValue);
+                    };
+                    DataValue.onAssigned += (oldValue, newValue) =>
+                    {
+                        if (onDataValueAssigned != null)
+                            onDataValueAssigned(oldValue, newValue);
+                    };
                 }
 
                 Default = defaultValue;
