@@ -99,14 +99,13 @@ namespace Tests
             operation.cancelAction += () => events.Add("cancel");
             File.WriteAllBytes(path, new byte[] { 1 });
 
-            long workDone = ThreadPool.CompletedWorkItemCount;
             IHandle handle = files.ReadFile(path, operation);
             Assert.True(handle.Cancel());
             Assert.False(handle.Cancel());
-            // The read's worker has run to its end once the pool has no more queued work and has
-            // finished another item.
-            Assert.True(SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0 && ThreadPool.CompletedWorkItemCount > workDone, 10000));
-            Host.Step(3);
+            // A read queued after the cancelled one calls back once the pool has taken both.
+            bool readAgain = false;
+            files.ReadFile(path, new DefaultAsynchronousOperation<byte[]>(bytes => readAgain = true));
+            StepUntil(() => readAgain);
 
             Assert.Equal(new[] { "cancel" }, events);
         }

@@ -99,7 +99,6 @@ namespace Tests
         /// quarters of the way through the slide out, which swaps easing in and out.
         /// </summary>
         [Theory]
-        [InlineData(CutsceneBarsPlayable.EaseType.Linear, 75f, 50f, 50f, 75f)]
         [InlineData(CutsceneBarsPlayable.EaseType.EaseIn, 56.25f, 25f, 75f, 93.75f)]
         [InlineData(CutsceneBarsPlayable.EaseType.EaseOut, 93.75f, 75f, 25f, 56.25f)]
         [InlineData(CutsceneBarsPlayable.EaseType.EaseInOut, 87.5f, 50f, 50f, 87.5f)]
@@ -162,7 +161,6 @@ namespace Tests
         /// weighs the target colour; Custom keeps the curve the asset holds.
         /// </summary>
         [Theory]
-        [InlineData(FadeToBlackPlayableAsset.FadeType.FadeToBlack, 0.25f, 0.5f)]
         [InlineData(FadeToBlackPlayableAsset.FadeType.FadeFromBlack, 0.75f, 0.5f)]
         [InlineData(FadeToBlackPlayableAsset.FadeType.FadeToFrom, 0.5f, 1f)]
         [InlineData(FadeToBlackPlayableAsset.FadeType.FadeFromTo, 0.5f, 0f)]

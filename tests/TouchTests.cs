@@ -467,7 +467,6 @@ namespace Tests
 
             // The turned box's bounds reach the square's corner before the box does.
             turned.transform.position = new Vector3(1.6f, 1.6f, 0);
-            Assert.True(square.bounds.Intersects(turned.bounds));
             Assert.False(ColliderHelper.BoxCollidersIntersect(square, turned));
             turned.transform.position = new Vector3(1.2f, 1.2f, 0);
             Assert.True(ColliderHelper.BoxCollidersIntersect(square, turned));

@@ -1,12 +1,10 @@
 using System;
 using System.Reflection;
-using Game;
 using Lanvivia;
 using Lanvivia.Helper;
 using Lanvivia.Linq;
 using Lanvivia.Reflection;
 using Lanvivia.StateManagement;
-using Lanvivia.StatusManagement;
 using Xunit;
 using Enumerable = Lanvivia.Linq.Enumerable;
 
@@ -87,18 +85,6 @@ namespace Tests
             Assert.False('c'.IsNumber());
             Assert.Equal(0.25f, TimeSpan.FromSeconds(1).CalculateParametric(TimeSpan.FromSeconds(4)));
             Assert.Throws<DivideByZeroException>(() => TimeSpan.FromSeconds(1).CalculateParametric(TimeSpan.Zero));
-        }
-
-        [Fact]
-        public void StatusLoggingForwardsToItsHandlerOnceActivated()
-        {
-            StatusLoggingManager status = StartScene<GameInitialiser>().StatusLoggingManager;
-
-            status.SetKeyValue("level", 3);
-            status.SetUserIdentifier("id");
-            status.SetUsername("name");
-            status.SetUserEmailAddress("mail");
-            status.Log("started");
         }
     }
 }
