@@ -12,35 +12,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class UiComponentTests : HostTest
+    public class UiComponentTests : UiSession
     {
-        private const float Frame = 0.125f;
-        private readonly GameInitialiser initialiser;
-
-        public UiComponentTests()
-        {
-            // The game's reference screen, 1920 by 1080 at 6 inches, where its panels are at scale 1.
-            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
-            initialiser = StartScene<GameInitialiser>();
-        }
-
-        /// <summary>
-        /// Loads the panel and steps a frame, so its parts start.
-        /// </summary>
-        private UiManager.Panel Open(string panelName)
-        {
-            UiManager.Panel panel = null;
-            initialiser.UiManager.Load(panelName, new DefaultAsynchronousOperation<UiManager.Panel>(loaded => panel = loaded));
-            StepUntil(() => panel != null);
-            Host.Step(Frame);
-            return panel;
-        }
-
-        private static T Part<T>(UiManager.Panel panel, string name) where T : Component
-        {
-            return panel.GameObject.GetComponentsInChildren<T>(true).First(part => part.name == name);
-        }
-
         private static RectTransform RectOf(UiManager.Panel panel, string name)
         {
             return Part<RectTransform>(panel, name);
@@ -281,7 +254,6 @@ namespace Tests
             Assert.Equal(new[] { "down", "up" }, presses);
 
             var raycaster = panel.GameObject.GetComponent<Lanvivia.Ui.GraphicRaycaster>();
-            Assert.Same(raycaster, panel.UiPanel.Raycasters.Single());
             var hits = new List<RaycastResult>();
             raycaster.Raycast(new Vector2(300f, 300f), EventSystem.current, hits);
             Assert.Equal(new[] { "Icon", "Play" }, hits.Select(hit => hit.gameObject.name));
@@ -351,7 +323,6 @@ namespace Tests
         {
             UiManager.Panel panel = Open("UiComponentsPanel");
             Assert.DoesNotContain(panel.GameObject.GetComponentsInChildren<Transform>(true), part => part.name == "Debug");
-            Assert.Equal(new[] { "Kept" }, Part<UiCellPopulator>(panel, "Cell").Populators.Select(populator => populator.name));
 
             panel.GetPanelData<UiDataStorageNodeSelector>("debug").SetState("on");
             Host.Step(Frame);

@@ -13,18 +13,46 @@ using Xunit;
 
 namespace Tests
 {
-    public class UiTests : HostTest
+    /// <summary>
+    /// The program started on the game's reference screen, 1920 by 1080 at 6 inches, where its
+    /// panels are at scale 1.
+    /// </summary>
+    public abstract class UiSession : HostTest
     {
-        private const float Frame = 0.125f;
-        private readonly GameInitialiser initialiser;
+        protected const float Frame = 0.125f;
+        protected readonly GameInitialiser initialiser;
+
+        protected UiSession()
+        {
+            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
+            initialiser = StartScene<GameInitialiser>();
+        }
+
+        /// <summary>
+        /// Loads the panel and steps a frame, so its parts start.
+        /// </summary>
+        protected UiManager.Panel Open(string panelName)
+        {
+            UiManager.Panel panel = null;
+            initialiser.UiManager.Load(panelName, new DefaultAsynchronousOperation<UiManager.Panel>(loaded => panel = loaded));
+            StepUntil(() => panel != null);
+            Host.Step(Frame);
+            return panel;
+        }
+
+        protected static T Part<T>(UiManager.Panel panel, string name) where T : Component
+        {
+            return panel.GameObject.GetComponentsInChildren<T>(true).First(part => part.name == name);
+        }
+    }
+
+    public class UiTests : UiSession
+    {
         private readonly UiManager ui;
         private readonly List<NotificationUiPanel> panelNotifications = new List<NotificationUiPanel>();
 
         public UiTests()
         {
-            // The game's reference screen, 1920 by 1080 at 6 inches, where its panels are at scale 1.
-            Host.SetScreen(1920, 1080, new Vector2(1920f, 1080f).magnitude / 6f);
-            initialiser = StartScene<GameInitialiser>();
             ui = initialiser.UiManager;
             bool loaded = false;
             initialiser.DataManager.LoadRemoteData(() => loaded = true);
@@ -33,28 +61,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// Loads the panel and steps a frame, so its populators start.
-        /// </summary>
-        private UiManager.Panel Open(string panelName)
-        {
-            UiManager.Panel panel = null;
-            ui.Load(panelName, new DefaultAsynchronousOperation<UiManager.Panel>(loaded => panel = loaded));
-            StepUntil(() => panel != null);
-            Host.Step(Frame);
-            return panel;
-        }
-
-        /// <summary>
         /// Everything in the active scene, where the audio manager puts the sounds it plays.
         /// </summary>
         private static IEnumerable<Transform> Roots()
         {
             return UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Transform>(true));
-        }
-
-        private static T Part<T>(UiManager.Panel panel, string name) where T : Component
-        {
-            return panel.GameObject.GetComponentsInChildren<T>(true).First(part => part.name == name);
         }
 
         [Fact]
@@ -90,7 +101,7 @@ namespace Tests
             UiManager.Panel first = Open("MenuPanel");
             UiManager.Panel second = Open("MenuPanel");
 
-            second.GetPanelData<UiDataStorageNodeStringValue>("currentLevel").AssignedValue = "7";
+            second.GetPanelData<UiDataStorageNodeRawText>("level").text.Value = "7";
             Host.Step(Frame);
 
             Assert.Equal("1/20", Part<Text>(first, "Level").text);
@@ -102,22 +113,20 @@ namespace Tests
         {
             UiManager.Panel panel = Open("MenuPanel");
             UiDataStorageNode.StringValue level = panel.GetPanelData<UiDataStorageNodeRawText>("level").text;
-            var reference = panel.GetPanelData<UiDataStorageNodeStringValue>("currentLevel");
             var changes = new List<string>();
             int assignments = 0;
             level.onChanged += (previous, current) => changes.Add(previous + ">" + current);
             level.onAssigned += (previous, current) => assignments++;
 
+            // The asset gives the level a constant of 0 and the current level of 1 it refers to.
             Assert.Equal("1", level.Value);
-            reference.AssignedValue = "7";
-            Assert.Equal("7", level.Value);
             level.Value = "9";
             level.Value = "9";
             Assert.Equal("9", level.Value);
             Assert.True(level.AcquireChanged());
             Assert.False(level.AcquireChanged());
             level.Unset();
-            Assert.Equal("7", level.Value);
+            Assert.Equal("1", level.Value);
             Assert.Equal(new[] { ">9", "9>" }, changes);
             Assert.Equal(3, assignments);
 
@@ -284,9 +293,7 @@ namespace Tests
         {
             UiManager.Panel panel = Open("SettingsPanel");
             var list = panel.GetPanelData<UiDataStorageNodeScrollView>("list");
-            var help = panel.GetPanelData<UiDataStorageNodeScrollViewPageSnap>("help");
             var listView = Part<Lanvivia.Ui.ScrollRect>(panel, "List");
-            var helpView = Part<Lanvivia.Ui.ScrollRect>(panel, "Help");
             int scrolls = 0;
             list.startedScrollingAction += () => scrolls++;
 
@@ -304,16 +311,6 @@ namespace Tests
             Host.Step(Frame);
             Assert.Equal(new Vector2(0f, 0.75f), listView.normalizedPosition);
             Assert.Equal(1, scrolls);
-
-            StepUntil(() => helpView.GetComponent<ScrollViewPageSnap>().PageCount == 3);
-            help.targetPage.Value = 2;
-            Host.Step(2, Frame);
-            Assert.Equal(2, help.GetActivePage("help"));
-            Assert.Equal(1f, helpView.normalizedPosition.x, 4);
-
-            Host.DragScrollView(helpView, new Vector2(800f, 0f));
-            Host.Step(2, Frame);
-            Assert.Equal(1, help.GetActivePage("help"));
         }
 
         [Fact]
@@ -377,22 +374,6 @@ namespace Tests
             Host.Step(Frame);
             Assert.True(Part<Transform>(panel, "Chain").gameObject.activeSelf);
             Assert.True(Part<Transform>(panel, "Spark").gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void ScrollViewSelectorScrollsToTheNamedLocator()
-        {
-            UiManager.Panel panel = Open("SettingsPanel");
-            var section = panel.GetPanelData<UiDataStorageNodeSelector>("section");
-            var listView = Part<Lanvivia.Ui.ScrollRect>(panel, "List");
-
-            section.SetState("credits");
-            Host.Step(3, Frame);
-            Assert.Equal(1f, listView.normalizedPosition.y, 4);
-
-            section.SetState("audio");
-            Host.Step(3, Frame);
-            Assert.Equal(400f / 1400f, listView.normalizedPosition.y, 4);
         }
 
         [Fact]

@@ -11,11 +11,6 @@ namespace Lanvivia.Ui
         [SerializeField]
         private UiPopulator[] populatorList = new UiPopulator[0];
 
-        public UiPopulator[] Populators
-        {
-            get { return populatorList; }
-        }
-
         /// <summary>
         /// Drops the listed populators that are in the set.
         /// </summary>

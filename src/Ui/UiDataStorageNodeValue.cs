@@ -20,11 +20,6 @@ namespace Lanvivia.Ui
         public TValue AssignedValue
         {
             get { return value; }
-            set
-            {
-                this.value = value;
-                valueSet = true;
-            }
         }
     }
 }

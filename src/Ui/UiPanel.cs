@@ -4,8 +4,7 @@ using UnityEngine;
 namespace Lanvivia.Ui
 {
     /// <summary>
-    /// The root of a panel prefab: it holds the panel's data and lists the populators and the ray
-    /// casters under it.
+    /// The root of a panel prefab: it holds the panel's data and lists the populators under it.
     /// </summary>
     public class UiPanel : UnityBehaviour
     {
@@ -15,29 +14,17 @@ namespace Lanvivia.Ui
         [SerializeField]
         private List<UiPopulator> elementList = new List<UiPopulator>();
 
-        private readonly List<GraphicRaycaster> raycasterList = new List<GraphicRaycaster>();
-
         public UiDataStorageAsset DataStorage
         {
             get { return dataStorage; }
         }
 
-        /// <summary>
-        /// The ray casters that cast for the panel's canvases.
-        /// </summary>
-        public IReadOnlyList<GraphicRaycaster> Raycasters
-        {
-            get { return raycasterList; }
-        }
-
         public void OnRaycasterAdded(GraphicRaycaster raycaster)
         {
-            raycasterList.Add(raycaster);
         }
 
         public void OnRaycasterRemoved(GraphicRaycaster raycaster)
         {
-            raycasterList.Remove(raycaster);
         }
 
         /// <summary>
