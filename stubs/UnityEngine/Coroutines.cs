@@ -67,7 +67,10 @@ namespace UnityEngine
         {
             progress = 1f;
             isDone = true;
-            if (completedActions != null) completedActions(this);
+            if (completedActions != null)
+            {
+                completedActions(this);
+            }
         }
     }
 }

@@ -89,12 +89,18 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            if (sceneLoaded != null) sceneLoaded(scene, mode);
+            if (sceneLoaded != null)
+            {
+                sceneLoaded(scene, mode);
+            }
         }
 
         internal static void RaiseSceneUnloaded(Scene scene)
         {
-            if (sceneUnloaded != null) sceneUnloaded(scene);
+            if (sceneUnloaded != null)
+            {
+                sceneUnloaded(scene);
+            }
         }
 
         public static int sceneCount
