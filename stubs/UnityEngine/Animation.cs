@@ -19,10 +19,6 @@ namespace UnityEngine
             get { return lengthValue; }
             set { lengthValue = value; }
         }
-
-        public void SampleAnimation(GameObject go, float time)
-        {
-        }
     }
 
     public class AnimationState

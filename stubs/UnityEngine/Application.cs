@@ -1,5 +1,5 @@
 // A stand-in for the engine's application facts, not the engine: every path lies under the host's
-// data folder, and quitting is left to the host at the end of the frame.
+// data folder.
 using System.IO;
 
 namespace UnityEngine
@@ -29,11 +29,6 @@ namespace UnityEngine
         public static string streamingAssetsPath
         {
             get { return Folder(Path.Combine("data", "StreamingAssets")); }
-        }
-
-        public static void Quit()
-        {
-            Host.quitRequested = true;
         }
 
         private static string Folder(string name)

@@ -1,7 +1,6 @@
 // A stand-in for the engine's component classes, not the engine: a component's link to its game
 // object, enabling, and the coroutines a behaviour runs.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -26,12 +25,6 @@ namespace UnityEngine
             set { gameObjectValue.name = value; }
         }
 
-        public string tag
-        {
-            get { return gameObjectValue.tag; }
-            set { gameObjectValue.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return gameObjectValue.CompareTag(tag);
@@ -50,11 +43,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return gameObjectValue.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            gameObjectValue.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -115,11 +103,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Host.StartCoroutine(this, routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Host.StopCoroutines(this, coroutine => coroutine.routine == routine);
         }
 
         public void StopCoroutine(Coroutine routine)

@@ -14,16 +14,6 @@ namespace UnityEngine
         internal Host.CoroutineState state;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
@@ -53,10 +43,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
 
-        public float progress { get; private set; }
-
-        public bool allowSceneActivation { get; set; } = true;
-
         public event Action<AsyncOperation> completed
         {
             add { completedActions += value; }
@@ -65,7 +51,6 @@ namespace UnityEngine
 
         internal void Complete()
         {
-            progress = 1f;
             isDone = true;
             if (completedActions != null)
             {

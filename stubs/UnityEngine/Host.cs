@@ -30,12 +30,10 @@ namespace UnityEngine
         internal sealed class CoroutineState
         {
             public MonoBehaviour owner;
-            public IEnumerator routine;
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public readonly Coroutine handle = new Coroutine();
             public object waitingOn;
             public int resumeFrame;
-            public float resumeTime;
             public bool finished;
         }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
         internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
         internal static readonly List<string> loggedErrors = new List<string>();
         internal static SceneData activeScene;
-        internal static bool quitRequested;
 
         /// <summary>
         /// The folder that holds the application paths and the player preferences file.
@@ -124,7 +121,6 @@ namespace UnityEngine
             loggedErrors.Clear();
             activeScene = null;
             dontDestroyOnLoadScene = null;
-            quitRequested = false;
             HasQuit = false;
             SceneManager.ClearEvents();
             PlayerPrefs.Unload();
@@ -179,11 +175,6 @@ namespace UnityEngine
             SendGui();
             ResumeCoroutines(true);
             ProcessDestroys();
-
-            if (quitRequested)
-            {
-                Quit();
-            }
         }
 
         public static void Step(int frames, float deltaTime = DefaultDeltaTime)
@@ -757,7 +748,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var state = new CoroutineState { owner = owner, routine = routine };
+            var state = new CoroutineState { owner = owner };
             state.handle.state = state;
             state.stack.Push(routine);
             coroutines.Add(state);
@@ -812,10 +803,6 @@ namespace UnityEngine
                 }
                 state.waitingOn = yielded;
                 state.resumeFrame = Time.frameCount + 1;
-                if (yielded is WaitForSeconds wait)
-                {
-                    state.resumeTime = Time.time + wait.seconds;
-                }
                 return;
             }
             Finish(state);
@@ -832,8 +819,6 @@ namespace UnityEngine
                 return !endOfFrame && other.state.finished;
             case AsyncOperation operation:
                 return !endOfFrame && operation.isDone;
-            case WaitForSeconds _:
-                return !endOfFrame && Time.time >= state.resumeTime;
             default:
                 return !endOfFrame && Time.frameCount >= state.resumeFrame;
             }

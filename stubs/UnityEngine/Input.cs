@@ -68,10 +68,5 @@ namespace UnityEngine
         {
             return Host.MouseButton(button, false);
         }
-
-        public static float GetAxis(string axisName)
-        {
-            return 0f;
-        }
     }
 }

@@ -1,5 +1,6 @@
 // A stand-in for the engine's material, not the engine: art (a blank placeholder when no asset file
-// gives it) that keeps the colours, vectors and floats set on it; nothing is drawn with it.
+// gives it) that keeps the colours and vectors set on it; its floats read as zero; nothing is drawn
+// with it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +9,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         private readonly Dictionary<string, Color> colours = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public void SetVector(string name, Vector4 value)
         {
@@ -32,15 +32,9 @@ namespace UnityEngine
             return colours.TryGetValue(name, out value) ? value : new Color();
         }
 
-        public void SetFloat(string name, float value)
-        {
-            floats[name] = value;
-        }
-
         public float GetFloat(string name)
         {
-            float value;
-            return floats.TryGetValue(name, out value) ? value : 0f;
+            return 0f;
         }
     }
 }

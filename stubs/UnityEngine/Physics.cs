@@ -76,8 +76,6 @@ namespace UnityEngine
     {
         public Collider collider { get; set; }
 
-        public Vector3 point { get; set; }
-
         public float distance { get; set; }
     }
 
@@ -97,7 +95,7 @@ namespace UnityEngine
                     && collider.bounds.IntersectRay(ray, out distance) && distance >= 0f && distance <= maxDistance
                     && (hitInfo.collider == null || distance < hitInfo.distance))
                 {
-                    hitInfo = new RaycastHit { collider = collider, point = ray.origin + ray.direction * distance, distance = distance };
+                    hitInfo = new RaycastHit { collider = collider, distance = distance };
                 }
             }
             return hitInfo.collider != null;

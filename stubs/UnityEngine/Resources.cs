@@ -65,6 +65,8 @@ namespace UnityEngine
     }
 }
 
+// No profiler member is called; SceneInitialiser names the namespace in a using directive, and a
+// namespace exists only through a type in it.
 namespace UnityEngine.Profiling
 {
     public static class Profiler

@@ -34,11 +34,6 @@ namespace UnityEngine.SceneManagement
             get { return data != null && data.isLoaded; }
         }
 
-        public int rootCount
-        {
-            get { return data == null ? 0 : data.roots.Count; }
-        }
-
         public bool IsValid()
         {
             return data != null;
@@ -172,11 +167,6 @@ namespace UnityEngine.SceneManagement
             var operation = new AsyncOperation();
             Host.QueueOperation(() => Host.UnloadScene(scene.data), operation);
             return operation;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
         }
     }
 }

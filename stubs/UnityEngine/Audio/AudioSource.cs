@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public float volume { get; set; } = 1f;
-
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>
@@ -23,14 +21,9 @@ namespace UnityEngine
         public float time { get; private set; }
 
         /// <summary>
-        /// True from Play until the clip ends or Stop, the delay included.
+        /// True from PlayDelayed until the clip ends or Stop, the delay included.
         /// </summary>
         public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            PlayDelayed(0f);
-        }
 
         public void PlayDelayed(float delay)
         {

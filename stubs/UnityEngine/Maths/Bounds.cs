@@ -15,16 +15,6 @@ namespace UnityEngine
             extentsValue = size * 0.5f;
         }
 
-        public Vector3 center
-        {
-            get { return centerValue; }
-        }
-
-        public Vector3 extents
-        {
-            get { return extentsValue; }
-        }
-
         public Vector3 size
         {
             get { return extentsValue * 2f; }

@@ -56,11 +56,6 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
-        public static float Clamp(float value, float min, float max)
-        {
-            return value < min ? min : value > max ? max : value;
-        }
-
         public static int Clamp(int value, int min, int max)
         {
             return value < min ? min : value > max ? max : value;

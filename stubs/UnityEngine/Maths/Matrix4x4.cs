@@ -23,26 +23,5 @@ namespace UnityEngine
         public float m31;
         public float m32;
         public float m33;
-
-        // Each column's x, y, z and w fill rows 0 to 3 of that column.
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x;
-            m10 = column0.y;
-            m20 = column0.z;
-            m30 = column0.w;
-            m01 = column1.x;
-            m11 = column1.y;
-            m21 = column1.z;
-            m31 = column1.w;
-            m02 = column2.x;
-            m12 = column2.y;
-            m22 = column2.z;
-            m32 = column2.w;
-            m03 = column3.x;
-            m13 = column3.y;
-            m23 = column3.z;
-            m33 = column3.w;
-        }
     }
 }

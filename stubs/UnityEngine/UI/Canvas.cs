@@ -32,8 +32,6 @@ namespace UnityEngine
             set { scaleFactorValue = value; CoverScreen(); }
         }
 
-        public float referencePixelsPerUnit { get; set; } = 100f;
-
         public static void ForceUpdateCanvases()
         {
             foreach (Canvas canvas in Host.LiveComponents<Canvas>())

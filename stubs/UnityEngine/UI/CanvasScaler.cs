@@ -85,7 +85,6 @@ namespace UnityEngine.UI
                 : m_ScreenMatchMode == ScreenMatchMode.Shrink ? Mathf.Max(width, height)
                 : Mathf.Pow(2f, Mathf.Lerp(Mathf.Log(width, 2f), Mathf.Log(height, 2f), m_MatchWidthOrHeight));
             SetScaleFactor(scale);
-            SetReferencePixelsPerUnit(m_ReferencePixelsPerUnit);
         }
 
         protected void SetScaleFactor(float scaleFactor)
@@ -97,13 +96,9 @@ namespace UnityEngine.UI
             }
         }
 
+        // Nothing here reads a canvas's pixels per unit.
         protected void SetReferencePixelsPerUnit(float referencePixelsPerUnit)
         {
-            Canvas canvas = GetComponent<Canvas>();
-            if (canvas != null)
-            {
-                canvas.referencePixelsPerUnit = referencePixelsPerUnit;
-            }
         }
     }
 }
