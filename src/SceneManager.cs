@@ -1,6 +1,7 @@
 using System;
 using Lanvivia.Collections.Generic;
 using Lanvivia.Hierarchy;
+using Lanvivia.SceneManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -149,7 +150,8 @@ namespace Lanvivia
         }
 
         /// <summary>
-        /// Loads the scene through the engine; the operation completes once the scene has loaded.
+        /// Loads the scene through the engine; once it has loaded, the managers hear of it and the
+        /// operation completes.
         /// </summary>
         public void LoadScene(string sceneName, LoadSceneMode mode, IAsynchronousOperation<IScene> operation)
         {
@@ -159,7 +161,9 @@ namespace Lanvivia
             load.completed += _ =>
             {
                 managedSceneLoads.Remove(sceneName);
-                operation.OnComplete(new ManagedScene(UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName)));
+                var scene = new ManagedScene(UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName));
+                Trigger(new SceneLoadedNotification(scene));
+                operation.OnComplete(scene);
             };
         }
 

@@ -6,6 +6,7 @@ using Lanvivia.Hierarchy;
 using Lanvivia.Maths;
 using Lanvivia.Networking.PeerToPeer;
 using Lanvivia.Networking.PeerToPeer.Client;
+using Lanvivia.Networking.PeerToPeer.Matchmaking;
 using Lanvivia.Networking.PeerToPeer.Server;
 using Lanvivia.Networking.PeerToPeer.Unet;
 using Lanvivia.Pattern;
@@ -293,6 +294,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondHostedMatchSpawnsEachMachineAsTheFirstDid()
+        {
+            IPeerToPeerMatch first = StartHostMatch();
+            Await<DestroyMatchResponse>(callbacks => manager.StopMatch(first, callbacks));
+            StartHostMatch();
+            Host.RemotePeer remote = ConnectReadyRemoteClient();
+
+            remote.Send(MsgType.AddPlayer, new ShortMessage { value = 0 });
+
+            Assert.Equal(1, Engine<ObjectSpawnMessage>(remote, MsgType.ObjectSpawn).Single().assetId.i0);
+        }
+
+        [Fact]
+        public void AClientSpawnsTheRemoteHostsMachines()
+        {
+            Host.RemotePeer server;
+            JoinRemoteMatch(out server);
+            Listen<ClientHasSpawnedGameObjectNotification>();
+
+            server.SpawnObject(ServerCopy(GameSpawnController.MachinePrefabName), 3, false);
+
+            Assert.NotNull(Assert.Single(Heard<ClientHasSpawnedGameObjectNotification>()).gameObject.GetComponent<GameMachine>());
+        }
+
+        [Fact]
         public void SpawnedBehavioursHearOnlyTheirOwnMessagesSayWhenReadyAndHearAuthorityChanges()
         {
             Host.RemotePeer server;
@@ -363,6 +389,45 @@ namespace Tests
             Assert.Equal(0u, reader.ReadPackedUInt32());
             Assert.Equal(2u, reader.ReadPackedUInt32());
             Assert.Equal("x", reader.ReadString());
+        }
+
+        [Fact]
+        public void AStringSyncVarSetBackToNullLeavesLaterChangesGoingOut()
+        {
+            StartHostMatch();
+            Host.RemotePeer remote = ConnectReadyRemoteClient();
+            TestNetBehaviour behaviour = AskHostToSpawn("TestNetObject", Vector3.zero).GetComponent<TestNetBehaviour>();
+            behaviour.label.SetValue("x");
+            Host.Step();
+            behaviour.label.SetValue(null);
+            Host.Step();
+
+            behaviour.score.SetValue(7);
+            Host.Step();
+
+            List<UpdateVarsMessage> updates = Engine<UpdateVarsMessage>(remote, MsgType.UpdateVars);
+            Assert.Equal(3, updates.Count);
+            var reader = new NetworkReader(updates.Last().payload);
+            Assert.Equal(new[] { 0u, 1u, 7u }, new[] { reader.ReadPackedUInt32(), reader.ReadPackedUInt32(), reader.ReadPackedUInt32() });
+        }
+
+        [Fact]
+        public void ANetworkedObjectPlacedInASceneLoadedDuringAMatchIsSetUp()
+        {
+            StartHostMatch();
+            Host.AddScene("Arena", () =>
+            {
+                new GameObject("Initialiser").AddComponent<GameInitialiser>();
+                UnityEngine.Object.Instantiate(Prefab("TestNetObject"));
+            });
+            Lanvivia.SceneManager.IScene arena = null;
+
+            initialiser.SceneManager.LoadScene("Arena", UnityEngine.SceneManagement.LoadSceneMode.Additive, new DefaultAsynchronousOperation<Lanvivia.SceneManager.IScene>(scene => arena = scene));
+            StepUntil(() => arena != null);
+            Host.Step();
+
+            TestNetBehaviour placed = arena.RootGameObjectList.Select(root => root.GetComponent<TestNetBehaviour>()).Single(behaviour => behaviour != null);
+            Assert.True(placed.setup.isClient && placed.setup.isServer);
         }
 
         [Fact]
@@ -488,6 +553,17 @@ namespace Tests
             {
                 InterpolationSynchronisationMessage.compressMessage = true;
             }
+        }
+
+        [Fact]
+        public void UnitComponentsOfNormalsAndRotationsSurviveCompression()
+        {
+            var message = new InterpolationSynchronisationMessage(Id(2), MonotonicTime.now, Items(Normal.FromNormalisedVector(Vector3.up), Normal.FromNormalisedVector(Vector3.right)), Items(Quaternion.Euler(0f, 180f, 0f), Quaternion.Euler(180f, 0f, 0f)), Items<Vector3>(), Items<PositionAndVelocity>());
+
+            var copy = (InterpolationSynchronisationMessage)wire.GetPeerToPeerMessage(wire.CreateUnetMessage(message, UnetConnectionId.serverId, UnetMessage.Recipients.AllClients));
+
+            Assert.All(message.normals.Zip(copy.normals), pair => AssertNear(pair.First.vector, pair.Second.vector, 0.02f));
+            Assert.All(message.rotations.Zip(copy.rotations), pair => Assert.InRange(Math.Abs(Quaternion.Dot(pair.First, pair.Second)), 0.99f, 1.001f));
         }
 
         [Fact]

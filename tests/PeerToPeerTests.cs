@@ -140,10 +140,10 @@ namespace Tests
             return match;
         }
 
-        protected IPeerToPeerMatch JoinRemoteMatch(out Host.RemotePeer server)
+        protected IPeerToPeerMatch JoinRemoteMatch(out Host.RemotePeer server, string matchName = "Remote game")
         {
-            Host.AddRemoteMatch("Remote game", 2);
-            IPeerToPeerExistingMatch found = Await<FindMatchReponse>(callbacks => manager.BeginFindingMatch(new FindMatchRequest("Remote"), callbacks)).matches.Single();
+            Host.AddRemoteMatch(matchName, 2);
+            IPeerToPeerExistingMatch found = Await<FindMatchReponse>(callbacks => manager.BeginFindingMatch(new FindMatchRequest(matchName), callbacks)).matches.Single();
             IPeerToPeerMatch match = Await<JoinMatchResponse>(callbacks => manager.BeginJoiningMatch(new JoinMatchRequest(found), callbacks)).match;
             manager.EndJoiningMatch(match);
             server = Host.AcceptAsRemoteServer(1);
@@ -226,6 +226,19 @@ namespace Tests
 
             Assert.False(manager.hasConnection);
             Assert.False(server.connection.isConnected);
+        }
+
+        [Fact]
+        public void AClientThatLeftAMatchCanJoinAnother()
+        {
+            Host.RemotePeer server;
+            IPeerToPeerMatch first = JoinRemoteMatch(out server);
+            Await<DestroyMatchResponse>(callbacks => manager.StopMatch(first, callbacks));
+
+            JoinRemoteMatch(out server, "Second game");
+
+            Assert.True(manager.isClientMachine);
+            Assert.Equal(new UnetConnectionId(1), manager.clientConnectionId);
         }
 
         [Fact]
@@ -314,6 +327,17 @@ namespace Tests
             Send(server, new TestChatMessage("everyone"), 0, UnetMessage.Recipients.AllClients);
 
             Assert.Equal(new[] { "mine", "everyone" }, Heard<TestChatMessage>().Select(message => message.text));
+        }
+
+        [Fact]
+        public void AClientNamesTheTargetOfAReliableMessageMeantForAnother()
+        {
+            Host.RemotePeer server;
+            JoinRemoteMatch(out server);
+
+            var error = Assert.Throws<InvalidOperationException>(() => Send(server, new TestChatMessage("stray"), 0, UnetMessage.Recipients.SingleClient, 2));
+
+            Assert.EndsWith("connectionId=2", error.Message);
         }
 
         [Fact]
@@ -432,6 +456,24 @@ namespace Tests
             Host.AcceptAsRemoteServer(1);
             Assert.False(manager.isServerMachine);
             Assert.Equal(new UnetConnectionId(1), manager.clientConnectionId);
+        }
+
+        [Fact]
+        public void StoppingAClientFromTheNetworkHudLeavesNoConnectionForTheNextHost()
+        {
+            manager.EnableNetworkHud(true);
+            unetManager.GetComponent<UnetManagerHud>().scale = 2f;
+            Host.Click(new Vector2(30f, 170f));
+            Host.Step();
+            Host.AcceptAsRemoteServer(2);
+
+            Host.Click(new Vector2(30f, 170f));
+            Host.Step();
+            Assert.False(manager.hasConnection);
+            Host.Click(new Vector2(30f, 130f));
+            Host.Step(2);
+
+            Assert.Equal(UnetConnectionId.serverId, manager.clientConnectionId);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using Lanvivia.Io;
 using Lanvivia.LocalNotifications;
 using Lanvivia.Networking;
 using Lanvivia.Networking.PeerToPeer;
+using Lanvivia.Networking.PeerToPeer.Server;
+using Lanvivia.NotificationManagement;
 using Lanvivia.StatusManagement;
 using Lanvivia.Timing;
 using Lanvivia.Ui;
@@ -13,8 +15,8 @@ namespace Game
 {
     /// <summary>
     /// The first scene's starter: it loads the game's asset scene and acquires the managers the
-    /// game uses, with the spawn controller that a server needs, and loads the default loading
-    /// screen, hidden.
+    /// game uses, with the spawn controller that a server needs (again after each server stops,
+    /// while it is the active starter), and loads the default loading screen, hidden.
     /// </summary>
     public class GameInitialiser : SceneInitialiser
     {
@@ -66,6 +68,17 @@ namespace Game
             base.OnActivate();
 
             PeerToPeerManager.AcquireSpawnController<GameSpawnController>();
+            // Again after each server stop, below the manager's own listener, which disposes the
+            // old one.
+            NotificationManager.Listen(this, new NotificationTriggerAction<ServerStoppedNotification>(notification => PeerToPeerManager.AcquireSpawnController<GameSpawnController>(), -1));
+        }
+
+        protected override void OnDeactivate()
+        {
+            // A replacing starter acquires its own; a manager it drops shuts down without one.
+            NotificationManager.StopListener<ServerStoppedNotification>(this);
+
+            base.OnDeactivate();
         }
     }
 }

@@ -6,7 +6,8 @@ using UnityEngine;
 namespace Game
 {
     /// <summary>
-    /// The game's spawn controller: each machine is an instance of the shipped machine prefab.
+    /// The game's spawn controller: each machine is an instance of the shipped machine prefab,
+    /// which clients are given to spawn the machines of a remote host.
     /// </summary>
     public class GameSpawnController : BaseSpawnController
     {
@@ -16,7 +17,11 @@ namespace Game
         {
             base.Setup(initialiser);
 
-            LoadPrefab(MachinePrefabName, RegisterMachinePrefab);
+            LoadPrefab(MachinePrefabName, prefab =>
+            {
+                RegisterMachinePrefab(prefab);
+                initialiser.GetManager<PeerToPeerManager>().RegisterPrefabForSpawning(prefab);
+            });
         }
 
         protected override void OnInitialisationComplete()

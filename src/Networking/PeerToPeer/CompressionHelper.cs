@@ -15,7 +15,7 @@ namespace Lanvivia.Networking.PeerToPeer {
             // as we will use this bit to indicate sign (+ve or -ve).
             var mask = ((1 << numBitsPerComponent) - 1);
             // For example, 3 bits gives a scale of 8 and a mask of 7. A magnitude of exactly 1
-            // scales to 8, which the mask reduces to 0.
+            // scales to 8, which is kept at 7, the largest the bits hold.
             var componentScale = (1 << numBitsPerComponent);
 
             var componentsLength = components.Length;
@@ -51,7 +51,7 @@ namespace Lanvivia.Networking.PeerToPeer {
                 // Worked example with 3 bits and (0.8, -0.4, +z): z sign 0, then y sign 1 and
                 // magnitude 3 give 11, then x magnitude 6 gives 182 (binary 10110110).
                 result <<= numBitsPerComponent;
-                result |= (c & mask);
+                result |= Math.Min(c, mask);
             }
 
             return result;

@@ -78,6 +78,7 @@ namespace Lanvivia.Networking.PeerToPeer
         private void ShutdownClient()
         {
             unityNetworkManager.StopClient();
+            this.StopListener<ClientDisconnectedFromServerNotification>(this);
 
             // DisposeAndMakeDefault sets the field back to its default, null, which is what
             // hasConnection and the role properties test. The UnetManager disposes the connection.
@@ -89,9 +90,6 @@ namespace Lanvivia.Networking.PeerToPeer
         {
             unityNetworkManager.StopServer();
 
-            // The spawn controller is server-side state, so it goes with the server.
-            // AcquireSpawnController creates a new one on its next call.
-            DisposableHelper.DisposeAndMakeDefault(ref spawnController);
             DisposableHelper.DisposeAndMakeDefault(ref serverController);
             serverConnection = null;
         }
@@ -259,6 +257,9 @@ namespace Lanvivia.Networking.PeerToPeer
             this.StopListener<ServerStoppedNotification>(this);
             this.StopListener<ServerAddMachineNotification>(this);
 
+            // The spawn controller is server-side state, so it goes with the server, however the
+            // server stopped. AcquireSpawnController creates a new one on its next call.
+            DisposableHelper.DisposeAndMakeDefault(ref spawnController);
             DisposableHelper.DisposeAndMakeDefault(ref serverController);
 
             matchInProgress = null;

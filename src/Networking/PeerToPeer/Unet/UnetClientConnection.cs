@@ -120,7 +120,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 				case 0:
 					if (!isForThisClient)
 					{
-						throw new InvalidOperationException("Client should not have received this message (client connectionId=" + this.connectionId + ", mesage connectionId=" + messageConnectionId);
+						throw new InvalidOperationException("Client should not have received this message (client connectionId=" + this.connectionId + ", mesage connectionId=" + unetMessage.toConnectionId);
 					}
 
 					this.Trigger(peerMessage);

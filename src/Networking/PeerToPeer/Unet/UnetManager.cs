@@ -137,6 +137,13 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 		{
 			base.OnStopClient();
 
+			// A client stopped while still connected is heard as disconnected, as when the server
+			// drops it; one the server dropped has been heard already.
+			if (this.client.isConnected)
+			{
+				this.Trigger(new ClientDisconnectedFromServerNotification(new UnetConnectionId(this.client.connection)));
+			}
+
 			// Disposing unregisters the client handlers and resets prefab spawning, then the field
 			// is set to null.
 			DisposableHelper.DisposeAndMakeDefault(ref this.clientConnection);

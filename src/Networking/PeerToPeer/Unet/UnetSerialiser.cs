@@ -78,10 +78,11 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
 		/// <summary>
 		/// The lookup uses the exact type, and anything not in the table goes to PeerToPeerHelper.
+		/// Null, a string sync var's default, is written as a string, which the writer sends empty.
 		/// </summary>
 		protected override void SerialiseAsPrimitiveType(object value)
 		{
-			Type type = value.GetType();
+			Type type = (value ?? string.Empty).GetType();
 			NetworkWriterObjectDelegate writer;
 			if (UnetSerialiser.networkWriterObjectDelegatesByType.TryGetValue(type, out writer))
 			{
