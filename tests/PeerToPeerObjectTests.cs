@@ -307,15 +307,20 @@ namespace Tests
         }
 
         [Fact]
-        public void AClientSpawnsTheRemoteHostsMachines()
+        public void AClientSpawnsTheRemoteHostsMachinesInEachMatchItJoins()
         {
             Host.RemotePeer server;
-            JoinRemoteMatch(out server);
+            IPeerToPeerMatch first = JoinRemoteMatch(out server);
             Listen<ClientHasSpawnedGameObjectNotification>();
+            server.SpawnObject(ServerCopy(GameSpawnController.MachinePrefabName), 3, false);
+            Host.Step();
+            Await<DestroyMatchResponse>(callbacks => manager.StopMatch(first, callbacks));
 
+            JoinRemoteMatch(out server, "Second game");
             server.SpawnObject(ServerCopy(GameSpawnController.MachinePrefabName), 3, false);
 
-            Assert.NotNull(Assert.Single(Heard<ClientHasSpawnedGameObjectNotification>()).gameObject.GetComponent<GameMachine>());
+            Assert.All(Heard<ClientHasSpawnedGameObjectNotification>().Select(notification => notification.gameObject), spawned => Assert.NotNull(spawned.GetComponent<GameMachine>()));
+            Assert.Equal(2, Heard<ClientHasSpawnedGameObjectNotification>().Count());
         }
 
         [Fact]

@@ -229,19 +229,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AClientThatLeftAMatchCanJoinAnother()
-        {
-            Host.RemotePeer server;
-            IPeerToPeerMatch first = JoinRemoteMatch(out server);
-            Await<DestroyMatchResponse>(callbacks => manager.StopMatch(first, callbacks));
-
-            JoinRemoteMatch(out server, "Second game");
-
-            Assert.True(manager.isClientMachine);
-            Assert.Equal(new UnetConnectionId(1), manager.clientConnectionId);
-        }
-
-        [Fact]
         public void AFullOrVanishedMatchCannotBeJoined()
         {
             Host.AddRemoteMatch("Full", 1);

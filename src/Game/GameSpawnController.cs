@@ -1,5 +1,6 @@
 using Lanvivia.Hierarchy;
 using Lanvivia.Networking.PeerToPeer;
+using Lanvivia.Networking.PeerToPeer.Client;
 using Lanvivia.Networking.PeerToPeer.Server;
 using UnityEngine;
 
@@ -21,6 +22,12 @@ namespace Game
             {
                 RegisterMachinePrefab(prefab);
                 initialiser.GetManager<PeerToPeerManager>().RegisterPrefabForSpawning(prefab);
+            });
+            // A connection's registrations end with it, so each new client connection is given it.
+            this.Listen<ClientConnectedToServerNotification>(this, notification =>
+            {
+                if (machinePrefab != null)
+                    initialiser.GetManager<PeerToPeerManager>().RegisterPrefabForSpawning(machinePrefab);
             });
         }
 
