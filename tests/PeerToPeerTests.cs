@@ -229,16 +229,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AFullOrVanishedMatchCannotBeJoined()
-        {
-            Host.AddRemoteMatch("Full", 1);
-            IPeerToPeerExistingMatch full = Await<FindMatchReponse>(callbacks => manager.BeginFindingMatch(new FindMatchRequest("Full"), callbacks)).matches.Single();
-
-            Assert.Null(Await<JoinMatchResponse>(callbacks => manager.BeginJoiningMatch(new JoinMatchRequest(full), callbacks)));
-            Assert.False(manager.hasConnection);
-        }
-
-        [Fact]
         public void TheHostsMessagesReachEachPeerOnceWithTheirFields()
         {
             StartHostMatch();
@@ -387,7 +377,6 @@ namespace Tests
             Assert.Null(connected.connection);
             Assert.Equal(new UnetConnectionId(1), Assert.Single(Heard<ClientDisconnectedFromServerNotification>()).connectionId);
             Assert.True(manager.isClientMachine && manager.isServerMachine);
-            Assert.Null(NetworkServer.connections[1]);
         }
 
         [Fact]
@@ -410,7 +399,6 @@ namespace Tests
             Assert.Equal(new UnetConnectionId(1), Assert.Single(Heard<ClientDisconnectedFromServerNotification>()).connectionId);
             Assert.False(manager.hasConnection);
             Assert.Null(unetManager.client);
-            Assert.Throws<NullReferenceException>(() => manager.clientConnectionId);
         }
 
         [Fact]

@@ -36,18 +36,11 @@ namespace UnityEngine.Networking
 
         public NetworkMatch matchMaker { get; private set; }
 
-        public MatchInfo matchInfo { get; private set; }
-
         public NetworkClient client { get; private set; }
 
         public void StartMatchMaker()
         {
             matchMaker = gameObject.GetComponent<NetworkMatch>() ?? gameObject.AddComponent<NetworkMatch>();
-        }
-
-        public bool StartServer()
-        {
-            return StartServer(null);
         }
 
         public bool StartServer(MatchInfo info)
@@ -57,7 +50,6 @@ namespace UnityEngine.Networking
                 return false;
             }
             singleton = this;
-            matchInfo = info;
             NetworkServer.active = true;
             OnStartServer();
             return true;
@@ -106,7 +98,6 @@ namespace UnityEngine.Networking
         public NetworkClient StartClient(MatchInfo info)
         {
             singleton = this;
-            matchInfo = info;
             client = new NetworkClient();
             OnStartClient(client);
             return client;

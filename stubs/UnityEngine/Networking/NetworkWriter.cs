@@ -9,7 +9,7 @@
 //   empty string, so it reads back as "". A string that is not valid UTF-16 (a lone surrogate)
 //   throws rather than change;
 // - WriteBytesAndSize as a packed count and then the bytes (a null array as count 0, read back as an
-//   empty array); WriteBytesFull and Write(byte[], int) as the bare bytes with no count;
+//   empty array); Write(byte[], int) as the bare bytes with no count;
 // - Vector2/3/4, Quaternion, Color, Matrix4x4 and Plane as their float fields in declaration order
 //   (Matrix4x4 row by row, m00 to m33; Plane as normal x, y, z, then distance); Color32 as r, g, b,
 //   a bytes; Ray as origin then direction; Rect as x, y, width, height;
@@ -142,18 +142,6 @@ namespace UnityEngine.Networking
             CheckCount(buffer, count);
             WritePackedUInt32((uint)count);
             Write(buffer, count);
-        }
-
-        /// <summary>
-        /// Every byte of the buffer and no count, so the reader must know how many to read; a null
-        /// buffer writes nothing.
-        /// </summary>
-        public void WriteBytesFull(byte[] buffer)
-        {
-            if (buffer != null)
-            {
-                Write(buffer, buffer.Length);
-            }
         }
 
         /// <summary>

@@ -3,7 +3,8 @@ using Lanvivia.NotificationManagement;
 namespace Lanvivia.Networking.PeerToPeer.Client
 {
     /// <summary>
-    /// Raised when a client connects: on the client for its own connection, and on the server for each client (isServer), with the client's connection when it is this peer's own.
+    /// Raised when a client connects: on the client for its own connection, and on the server for
+    /// each client (isServer), with the client's connection when it is this peer's own.
     /// </summary>
     public class ClientConnectedToServerNotification : BaseNotification
     {
@@ -14,10 +15,22 @@ namespace Lanvivia.Networking.PeerToPeer.Client
             this.connection = connection;
         }
 
-        public bool isServer { get; private set; }
+        public bool isServer
+        {
+            get;
+            private set;
+        }
 
-        public IPeerToPeerConnectionId connectionId { get; private set; }
+        public IPeerToPeerConnectionId connectionId
+        {
+            get;
+            private set;
+        }
 
-        public IPeerToPeerClientConnection connection { get; private set; }
+        public IPeerToPeerClientConnection connection
+        {
+            get;
+            private set;
+        }
     }
 }

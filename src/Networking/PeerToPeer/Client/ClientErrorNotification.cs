@@ -13,8 +13,16 @@ namespace Lanvivia.Networking.PeerToPeer.Client
             this.errorCode = errorCode;
         }
 
-        public IPeerToPeerConnectionId connectionId { get; private set; }
+        public IPeerToPeerConnectionId connectionId
+        {
+            get;
+            private set;
+        }
 
-        public int errorCode { get; private set; }
+        public int errorCode
+        {
+            get;
+            private set;
+        }
     }
 }

@@ -12,6 +12,10 @@ namespace Lanvivia.Networking.PeerToPeer.Client
             this.connectionId = connectionId;
         }
 
-        public IPeerToPeerConnectionId connectionId { get; private set; }
+        public IPeerToPeerConnectionId connectionId
+        {
+            get;
+            private set;
+        }
     }
 }

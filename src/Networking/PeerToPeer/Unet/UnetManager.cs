@@ -95,8 +95,20 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			this.initialiser = initialiser;
 			this.notifier = initialiser.GetManager<NotificationManager>();
 			this.messageHandler = UnetMessageHandler.Create(initialiser);
-			this.messageHandler.onMessageCreated += (messageType, stats) => { if (this.onMessageReadyToSend != null) this.onMessageReadyToSend(messageType, stats); };
-			this.messageHandler.onMessageRead += (messageType, stats) => { if (this.onMessageReceived != null) this.onMessageReceived(messageType, stats); };
+			this.messageHandler.onMessageCreated += (messageType, stats) =>
+			{
+				if (this.onMessageReadyToSend != null)
+				{
+					this.onMessageReadyToSend(messageType, stats);
+				}
+			};
+			this.messageHandler.onMessageRead += (messageType, stats) =>
+			{
+				if (this.onMessageReceived != null)
+				{
+					this.onMessageReceived(messageType, stats);
+				}
+			};
 
 			base.autoCreatePlayer = false;
 			// The value is in milliseconds: 5000 is 5 seconds.

@@ -13,7 +13,6 @@ namespace UnityEngine.Networking.Match
 
     public enum NetworkID : ulong
     {
-        Invalid = ulong.MaxValue
     }
 
     public class MatchInfo
