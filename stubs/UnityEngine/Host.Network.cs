@@ -2,8 +2,7 @@
 // one program, so Host plays the other machine. It connects to the running server as a remote
 // client, or accepts the running client's connection as a remote server, sends raw messages on that
 // connection and keeps what arrives there; as a remote server it spawns and updates its copies of
-// objects on the running client. It also adds matches as if another machine had made them, and runs
-// the GUI pass that draws the network HUD.
+// objects on the running client. It also adds matches as if another machine had made them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
