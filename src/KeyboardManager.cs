@@ -76,9 +76,9 @@ namespace Lanvivia
 		
 		public override UpdateState	OnUpdate()
 		{
-			// done is checked before wasCanceled, and callbacks run before keyboard is cleared, so
-			// opening a new keyboard from inside a callback is rejected.
-			if (keyboard.done == true)
+			// A cancelled keyboard is done as well, so done completes only when not cancelled. Callbacks
+			// run before keyboard is cleared, so opening a new keyboard from inside a callback is rejected.
+			if (keyboard.done == true && keyboard.wasCanceled == false)
 			{
 				if (onComplete != null)
 				{

@@ -212,11 +212,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Closes the open on-screen keyboard, done or cancelled.
+        /// Closes the open on-screen keyboard, done or cancelled; a cancelled keyboard is done too.
         /// </summary>
         public static void CloseKeyboard(bool done)
         {
-            TouchScreenKeyboard.current.done = done;
+            TouchScreenKeyboard.current.done = true;
             TouchScreenKeyboard.current.wasCanceled = !done;
             TouchScreenKeyboard.current = null;
         }
