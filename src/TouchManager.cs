@@ -592,9 +592,14 @@ namespace Lanvivia
 
                     if (singleTouch.Phase == TouchPhase.Moved)
                     {
-                        // Only positions from the first 0.3 s of the touch are collected.
+                        // The record keeps the start and the latest moved point from the first
+                        // 0.3 s of the touch.
                         if (this.swipeData.swipeTimer < 0.3f)
                         {
+                            if (this.swipeData.touchPositions.Count > 1)
+                            {
+                                this.swipeData.touchPositions.RemoveAt(1);
+                            }
                             this.swipeData.touchPositions.Add(singleTouch.Position);
                         }
                     }
@@ -610,8 +615,8 @@ namespace Lanvivia
                             this.Trigger(new NotificationSingleTouchAndLift(singleTouch, touchedObjectInfo.hasTouchedObject));
                         }
 
-                        // A swipe needs a lift within 0.3 s and at least one Moved sample. Only
-                        // the start point and the first moved point are compared. For example,
+                        // A swipe needs a lift within 0.3 s and at least one Moved sample. The
+                        // start point and the latest moved point are compared. For example,
                         // (100,100) to (120,100) is 20 > 15, so it fires.
                         if (this.swipeData.swipeTimer < 0.3f && this.swipeData.touchPositions.Count > 1)
                         {

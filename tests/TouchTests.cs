@@ -237,7 +237,7 @@ namespace Tests
             Assert.Equal("continues", Frame(F(0, TouchPhase.Stationary, 102, 101)));
             Assert.Equal("tap False", Frame(F(0, TouchPhase.Ended, 102, 101)));
 
-            // A swipe compares the start with the first moved point, lifted within 0.3 s.
+            // A swipe compares the start with the last moved point, lifted within 0.3 s.
             foreach (var (x, y, direction) in new[] { (200f, 110f, "Right"), (100f, 200f, "Up"), (40f, 90f, "Left"), (90f, 0f, "Down") })
             {
                 Frame(F(0, TouchPhase.Began, 100, 100));
@@ -245,9 +245,9 @@ namespace Tests
                 Assert.Equal("swipe " + direction, Frame(F(0, TouchPhase.Ended, x, y)));
             }
             Frame(F(0, TouchPhase.Began, 100, 100));
-            Frame(F(0, TouchPhase.Moved, 112, 100));
+            Frame(F(0, TouchPhase.Moved, 103, 112));
             Frame(F(0, TouchPhase.Moved, 200, 100));
-            Assert.Equal("", Frame(F(0, TouchPhase.Ended, 200, 100)));
+            Assert.Equal("swipe Right", Frame(F(0, TouchPhase.Ended, 200, 100)));
             Frame(F(0, TouchPhase.Began, 100, 100));
             Frame(F(0, TouchPhase.Stationary, 100, 100));
             Host.Step(20);
