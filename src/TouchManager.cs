@@ -535,7 +535,7 @@ namespace Lanvivia
                 
                 // Multiple Touching
 
-                if (this.persistentTouchesCount > 0)
+                if (this.IsPerformingMultiTouch)
                 {
                     this.Trigger(new NotificationMultiTouchContinues(this.nonNullTouches));
                 }

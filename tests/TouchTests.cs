@@ -161,7 +161,7 @@ namespace Tests
             Record<NotificationMultiTouchContinues>(multi => "multi " + Ids(multi.Touches));
 
             Assert.Equal("touching, begin 0, added 0", Frame(F(0, TouchPhase.Began, 100, 100)));
-            Assert.Equal("touching, continue 0, begin 1, added 01, multi 01",
+            Assert.Equal("touching, continue 0, begin 1, added 01",
                 Frame(F(0, TouchPhase.Moved, 110, 100), F(1, TouchPhase.Began, 500, 500)));
             Assert.Equal("touching, continue 0, continue 1, begin 2, added 012, multi 012",
                 Frame(F(0, TouchPhase.Stationary, 110, 100), F(1, TouchPhase.Moved, 520, 500), F(2, TouchPhase.Began, 900, 300)));
