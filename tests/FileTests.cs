@@ -111,6 +111,20 @@ namespace Tests
         }
 
         [Fact]
+        public void OperationsWithoutACallbackRunAndCancel()
+        {
+            SystemPath path = SavePath("quiet.json");
+
+            Assert.True(files.ReadFile(path).Cancel());
+            int cancelled = files.ManagedCount;
+            files.WriteJsonFile(path, new SaveData { level = 2 });
+            StepUntil(() => files.ManagedCount == cancelled);
+            files.ReadJsonFile<SaveData>(path);
+            files.ReadFile(path);
+            StepUntil(() => files.ManagedCount == cancelled);
+        }
+
+        [Fact]
         public void PathsBuildSplitAndCompare()
         {
             var relative = new RelativePath("a", "b", "c.txt");

@@ -100,7 +100,7 @@ namespace Lanvivia.Io {
             if (persistDeactivate) {
                 PersistManagedObject(operation);
             }
-            operation.asynchronousOperation = asynchronousOperation;
+            operation.asynchronousOperation = asynchronousOperation ?? new DefaultAsynchronousOperation<byte[]>();
             System.Threading.ThreadPool.QueueUserWorkItem((stateInfo) => {
                 try {
                     var data = File.ReadAllBytes(path);
@@ -145,7 +145,7 @@ namespace Lanvivia.Io {
         public IHandle WriteJsonFile<TData>(SystemPath path, TData jsonObject, DefaultAsynchronousOperation asynchronousOperation = default(DefaultAsynchronousOperation)) {
             var operation = this.CreateManagedObject<FileManager, Operation>();
             PersistManagedObject(operation);
-            operation.asynchronousOperation = asynchronousOperation;
+            operation.asynchronousOperation = asynchronousOperation ?? new DefaultAsynchronousOperation();
             System.Threading.ThreadPool.QueueUserWorkItem((stateInfo) => {
                 try {
                     var data = JsonDotNetHelper.SerialiseObject(jsonObject, false, JsonTypeHandling.Auto, false);
@@ -186,7 +186,7 @@ namespace Lanvivia.Io {
         public IHandle ReadJsonFile<TData>(SystemPath path, DefaultAsynchronousOperation<TData> asynchronousOperation = default(DefaultAsynchronousOperation<TData>)) {
             var operation = this.CreateManagedObject<FileManager, Operation<TData>>();
             PersistManagedObject(operation);
-            operation.asynchronousOperation = asynchronousOperation;
+            operation.asynchronousOperation = asynchronousOperation ?? new DefaultAsynchronousOperation<TData>();
             System.Threading.ThreadPool.QueueUserWorkItem((stateInfo) => {
                 try {
                     var data = File.ReadAllText(path);
