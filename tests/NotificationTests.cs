@@ -83,5 +83,21 @@ namespace Tests
 
             Assert.Equal(new[] { "first", "second", "late" }, calls.ToArray());
         }
+
+        [Fact]
+        public void ListenersStoppedAfterAThrowingTriggerAreRemoved()
+        {
+            NotificationManager notifications = StartScene<GameInitialiser>().NotificationManager;
+            var calls = new List<string>();
+            Listener thrower = new Listener(), kept = new Listener();
+            notifications.Listen(thrower, new NotificationTriggerAction<Ping>(ping => throw new System.InvalidOperationException(), 1));
+            notifications.Listen<Ping>(kept, ping => calls.Add("kept"));
+
+            Assert.Throws<System.InvalidOperationException>(() => notifications.Trigger(new Ping()));
+            notifications.StopListener(thrower);
+            notifications.Trigger(new Ping());
+
+            Assert.Equal(new[] { "kept" }, calls.ToArray());
+        }
     }
 }

@@ -117,14 +117,20 @@ namespace Lanvivia.NotificationManagement
                 // and may end up modifying the collection (which would break iteration)
                 sortedTriggers.Acquire();
 
-                UnityEngine.Debug.Log("1111 Notification enum call");
-                foreach(INotificationTrigger trigger in sortedTriggers)
+                try
                 {
-                    trigger.Invoke(notification);
+                    UnityEngine.Debug.Log("1111 Notification enum call");
+                    foreach(INotificationTrigger trigger in sortedTriggers)
+                    {
+                        trigger.Invoke(notification);
+                    }
                 }
-
-                // Must pair with the Acquire above so the list is released for later changes.
-                sortedTriggers.Release();
+                finally
+                {
+                    // Must pair with the Acquire above so the list is released for later changes,
+                    // even when a trigger throws.
+                    sortedTriggers.Release();
+                }
             }
 
             public override string ToString()
