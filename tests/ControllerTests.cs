@@ -59,5 +59,27 @@ namespace Tests
             Assert.Equal(2, fired);
             Assert.Equal(2, second.completions);
         }
+
+        [Fact]
+        public void GroupWaitsForAControllerRegisteredAfterTheLastOneReported()
+        {
+            var initialiser = StartScene<GameInitialiser>();
+            var first = BaseNotificationObject.Create<ReadyController>(initialiser);
+            var second = BaseNotificationObject.Create<OtherReadyController>(initialiser);
+            int fired = 0;
+            var group = ControllerGroup.Create(() => fired++);
+            group.RegisterController(first);
+
+            first.ReportReady();
+            Host.Step();
+            group.RegisterController(second);
+            Host.Step(2);
+            Assert.Equal(0, fired);
+            Assert.False(group.allControllersInitialised);
+            second.ReportReady();
+            Host.Step(2);
+
+            Assert.Equal(1, fired);
+        }
     }
 }

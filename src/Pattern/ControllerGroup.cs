@@ -27,6 +27,12 @@ namespace Lanvivia.Pattern
 
         private void OnAllControllersInitialised()
         {
+            // A controller registered after the last one reported keeps the group waiting.
+            if(initialisingControllers.Count != 0)
+            {
+                return;
+            }
+
             allControllersInitialised = true;
             
             if(onAllControllersInitialised != null)
