@@ -99,11 +99,15 @@ namespace Lanvivia
         }
 
         /// <summary>
-        /// Listeners are removed through the manager before the base disposal runs.
+        /// Listeners are removed through the manager before the base disposal runs; without a
+        /// manager (never registered, or already shut down) only the base disposal runs.
         /// </summary>
         public override void Dispose()
         {
-            OnShutdown();
+            if (Manager != null)
+            {
+                OnShutdown();
+            }
             base.Dispose();
         }
 

@@ -75,5 +75,17 @@ namespace Tests
 
             Assert.Equal(1, persisted.shutdowns);
         }
+
+        [Fact]
+        public void ManagedScriptableObjectsDisposeWithoutAManager()
+        {
+            ExecutionManager manager = StartScene<GameInitialiser>().ExecutionManager;
+            var released = ScriptableObject.CreateInstance<ManagedScriptableObject<ExecutionManager>>();
+            manager.RegisterManagedObject<ExecutionManager, ManagedScriptableObject<ExecutionManager>>(released);
+            manager.ReleaseManagedObject(released);
+
+            released.Dispose();
+            ScriptableObject.CreateInstance<ManagedScriptableObject<ExecutionManager>>().Dispose();
+        }
     }
 }
