@@ -87,11 +87,11 @@ namespace Lanvivia.Io.Path {
 		}
 
 		/// <summary>
-		/// A new Random is created on each call, and the number is non-negative, e.g. "save.json"
-		/// becomes "save.json.48213".
+		/// A new Random is created on each call with its own seed, so two calls at the same moment
+		/// differ, and the number is non-negative, e.g. "save.json" becomes "save.json.48213".
 		/// </summary>
 		protected string GetTemporaryPathString() {
-			var random = new System.Random();
+			var random = new System.Random(Guid.NewGuid().GetHashCode());
 			var randomString = random.Next().ToString();
 			return pathString + '.' + randomString;
 		}
