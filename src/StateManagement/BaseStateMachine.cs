@@ -180,7 +180,8 @@ namespace Lanvivia.StateManagement
 
 			DisposeOfState(currentState);
 
-			currentState = default(TState);
+			// Cleared past the setter, which would dispose the state a second time.
+			internalCurrentState = default(TState);
 
 			base.Dispose();
 		}
