@@ -58,7 +58,7 @@ namespace Lanvivia.Timeline
             }
 
             // When scrubbing in the editor, leaving the clip hides the text.
-            if (info.seekOccurred && info.evaluationType == FrameData.EvaluationType.Evaluate)
+            if (textUi != null && info.seekOccurred && info.evaluationType == FrameData.EvaluationType.Evaluate)
             {
                 Color color = textUi.color;
                 color.a = 0;
