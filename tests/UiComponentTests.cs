@@ -107,6 +107,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SkewImagesKeepTheirUniformSideWhereverThePivotIs()
+        {
+            UiManager.Panel panel = Open("UiComponentsPanel");
+            Assert.Equal(new[] { new Vector3(-100f, 0f, 0f), new Vector3(0f, 100f, 0f), new Vector3(200f, 100f, 0f), new Vector3(100f, 0f, 0f) },
+                Host.GraphicVertices(Part<SkewImage>(panel, "SkewSideTwo")));
+            Assert.Equal(new[] { new Vector3(-150f, 0f, 0f), new Vector3(-50f, 100f, 0f), new Vector3(150f, 100f, 0f), new Vector3(50f, 0f, 0f) },
+                Host.GraphicVertices(Part<SkewImage>(panel, "SkewCentre")));
+        }
+
+        [Fact]
         public void BestFitTextTakesTheFirstFontThatFitsAtItsLargestSizeAndRefits()
         {
             UiManager.Panel panel = Open("UiComponentsPanel");

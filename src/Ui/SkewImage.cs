@@ -178,19 +178,22 @@ namespace Lanvivia.Ui
             switch (side)
             {
                 case UniformSide.Center:
-                    // With a range of -50..50, the top edge gets 50 and the bottom edge gets -50,
-                    // so the two edges move in opposite directions by half of maxOffset each.
-                    if (currentVertexAxisPosition > 0f)
+                    // Measured from the middle of the range: with 0..100 or -50..50, the top edge
+                    // gets 50 and the bottom edge gets -50, so the two edges move in opposite
+                    // directions by half of maxOffset each.
+                    var centre = (minMax.x + minMax.y) / 2f;
+                    if (currentVertexAxisPosition > centre)
                     {
-                        return (minMax.y + currentVertexAxisPosition) / 2f;
+                        return (minMax.y + currentVertexAxisPosition) / 2f - centre;
                     }
 
-                    return (minMax.x + currentVertexAxisPosition) / 2f;
-                // SideOne measures from the max edge, so the max edge stays put. SideTwo adds to
-                // the max, so with a range of -50..50 the vertex at -50 gets 0 and stays put.
+                    return (minMax.x + currentVertexAxisPosition) / 2f - centre;
+                // SideOne measures from the max edge, so the max edge stays put. SideTwo measures
+                // from the min edge, so with a range of -50..50 the vertex at -50 gets 0 and
+                // stays put.
                 case UniformSide.SideOne: return minMax.y - currentVertexAxisPosition;
 
-                case UniformSide.SideTwo: return minMax.y + currentVertexAxisPosition;
+                case UniformSide.SideTwo: return currentVertexAxisPosition - minMax.x;
 
                 default: throw new NotImplementedException("No such state was found: " + side);
             }
