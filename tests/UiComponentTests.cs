@@ -300,6 +300,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ProgressBarWithNoHeightAtStartSizesFromItsTopEdge()
+        {
+            UiManager.Panel panel = Open("UiComponentsPanel");
+            Host.Step(Frame);
+            Assert.Equal(new Vector2(400f, 20f), RectOf(panel, "Gauge").rect.size);
+        }
+
+        [Fact]
         public void DeviceAdjustmentsFollowTheOrientationAndResetWithoutAnEntry()
         {
             UiManager.Panel panel = Open("UiComponentsPanel");

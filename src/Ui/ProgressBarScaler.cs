@@ -36,12 +36,19 @@ namespace Lanvivia.Ui
 			localTransform = GetComponent<RectTransform>();
 			parentTransform = localTransform.parent as RectTransform;
 
-			// Without a parent, or with a zero width or height, the component stays disabled,
-			// because Update divides by the stored width and height.
+			// Without a parent the component stays disabled. A zero width or height is set to 1
+			// before initialising, because Update divides by the stored width and height.
 			if (parentTransform == null || localTransform.rect.width == 0 || localTransform.rect.height == 0)
 			{
 				enabled = false;
-				localTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 1f);
+				if (localTransform.rect.width == 0)
+				{
+					localTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 1f);
+				}
+				if (localTransform.rect.height == 0)
+				{
+					localTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 1f);
+				}
 				DimensionsChanged();
 			}
 			else
