@@ -61,7 +61,7 @@ namespace Lanvivia.Ui
             {
                 UpdateInitialFont();
                 // Returns false after initialising, because UpdateInitialFont has already
-                // refreshed the fit. Callers then skip a second refresh.
+                // refreshed the fit for the current text. Callers then skip a second refresh.
                 return false;
             }
 
@@ -343,7 +343,8 @@ namespace Lanvivia.Ui
                 {
                     // The fit is computed for the new text before base.text changes, and only when
                     // the text differs from the current text.
-                    if (EnsureInitialised() && (bestFitFontGroup != null))
+                    EnsureInitialised();
+                    if (bestFitFontGroup != null)
                     {
                         RefreshBestFit(value);
                     }
