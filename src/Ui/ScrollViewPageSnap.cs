@@ -190,6 +190,10 @@ namespace Lanvivia.Ui
 
 		public override UpdateState OnUpdate()
 		{
+			// Until this run ends, neither outcome of an earlier run holds.
+			Finished = false;
+			Cancelled = false;
+
 			// Dragging ends this run. DraggingChanged registers again on release.
 			if (scrollRect.Dragging)
 			{
