@@ -107,6 +107,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SkewImagesKeepTheirUniformSideWhereverThePivotIs()
+        {
+            UiManager.Panel panel = Open("UiComponentsPanel");
+            Assert.Equal(new[] { new Vector3(-100f, 0f, 0f), new Vector3(0f, 100f, 0f), new Vector3(200f, 100f, 0f), new Vector3(100f, 0f, 0f) },
+                Host.GraphicVertices(Part<SkewImage>(panel, "SkewSideTwo")));
+            Assert.Equal(new[] { new Vector3(-150f, 0f, 0f), new Vector3(-50f, 100f, 0f), new Vector3(150f, 100f, 0f), new Vector3(50f, 0f, 0f) },
+                Host.GraphicVertices(Part<SkewImage>(panel, "SkewCentre")));
+        }
+
+        [Fact]
         public void BestFitTextTakesTheFirstFontThatFitsAtItsLargestSizeAndRefits()
         {
             UiManager.Panel panel = Open("UiComponentsPanel");
@@ -287,6 +297,14 @@ namespace Tests
             Host.Step(Frame);
             Assert.Equal(320f, bar.GetComponent<RectTransform>().rect.width);
             Assert.Equal(40f, bar.GetComponent<RectTransform>().rect.height);
+        }
+
+        [Fact]
+        public void ProgressBarWithNoHeightAtStartSizesFromItsTopEdge()
+        {
+            UiManager.Panel panel = Open("UiComponentsPanel");
+            Host.Step(Frame);
+            Assert.Equal(new Vector2(400f, 20f), RectOf(panel, "Gauge").rect.size);
         }
 
         [Fact]
