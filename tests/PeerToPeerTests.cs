@@ -60,6 +60,31 @@ namespace Tests
         }
     }
 
+    public abstract class TestPiece : IPeerToPeerSerialisation, IPeerToPeerDeserialisation
+    {
+        public abstract void Serialise(IPeerToPeerSerialiser serialiser);
+    }
+
+    public class TestRook : TestPiece
+    {
+        public readonly int file;
+
+        public TestRook(int file)
+        {
+            this.file = file;
+        }
+
+        protected TestRook(IPeerToPeerDeserialiser deserialiser)
+        {
+            deserialiser.Deserialise(out file);
+        }
+
+        public override void Serialise(IPeerToPeerSerialiser serialiser)
+        {
+            serialiser.Serialise(file);
+        }
+    }
+
     public class TestChatMessage : BasePeerToPeerMessage
     {
         public readonly string text;
@@ -207,6 +232,23 @@ namespace Tests
             Assert.Null(unetManager.client);
             Assert.False(manager.hasConnection);
             Assert.Empty(Await<FindMatchReponse>(callbacks => manager.BeginFindingMatch(new FindMatchRequest(""), callbacks)).matches);
+        }
+
+        [Fact]
+        public void ValuesDeclaredAsAnAbstractClassOrAsRawBytesReadBackInTurn()
+        {
+            var serialiser = new UnetSerialiser();
+            serialiser.SerialiseObjectOfType(typeof(TestPiece), new TestRook(3));
+            serialiser.SerialiseObjectOfType(typeof(TestPiece[]), new TestPiece[] { new TestRook(5) });
+            serialiser.SerialiseSpecifiedNumberOfBytes(new byte[] { 9, 8, 7 }, 2);
+            serialiser.Serialise(11);
+
+            var deserialiser = new UnetDeserialiser(serialiser.GetBytes());
+
+            Assert.Equal(3, Assert.IsType<TestRook>(deserialiser.DeserialiseObjectOfType(typeof(TestPiece))).file);
+            Assert.Equal(5, Assert.IsType<TestRook>(Assert.Single((TestPiece[])deserialiser.DeserialiseObjectOfType(typeof(TestPiece[])))).file);
+            Assert.Equal(new byte[] { 9, 8 }, deserialiser.DeserialiseSpecifiedNumberOfBytes(2));
+            Assert.Equal(11, deserialiser.Deserialise<int>());
         }
 
         [Fact]

@@ -205,8 +205,8 @@ namespace Lanvivia.Networking.PeerToPeer
                 return DeserialiseObjectAsArray(serialisationType);
             }
 
-            // Deserialise the concrete implementation of the interface
-            if (serialisationType.IsInterface)
+            // Deserialise the concrete implementation of the interface or abstract class
+            if (serialisationType.IsInterface || serialisationType.IsAbstract)
             {
                 return DeserialiseObjectAsInterface(serialisationType);
             }

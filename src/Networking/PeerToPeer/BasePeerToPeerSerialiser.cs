@@ -133,8 +133,8 @@ namespace Lanvivia.Networking.PeerToPeer {
         }
 
         /// <summary>
-        /// Checks run in a fixed order: declared enum, declared array, declared interface, then the
-        /// runtime type. The first match wins.
+        /// Checks run in a fixed order: declared enum, declared array, declared interface or abstract
+        /// class, then the runtime type. The first match wins.
         /// </summary>
         public void SerialiseObjectOfType(Type serialisationType, object objectToSerialise) {
             if (serialisationType.IsEnum) {
@@ -143,8 +143,8 @@ namespace Lanvivia.Networking.PeerToPeer {
             else if (serialisationType.IsArray) {
                 SerialiseObjectAsArray(serialisationType, objectToSerialise);
             }
-            else if (serialisationType.IsInterface) {
-                // A null value with an interface declared type fails when
+            else if (serialisationType.IsInterface || serialisationType.IsAbstract) {
+                // A null value with an interface or abstract declared type fails when
                 // SerialiseObjectAsInterface calls GetType on it.
                 var interfaceToSerialise = (IPeerToPeerSerialisation)objectToSerialise;
                 SerialiseObjectAsInterface(serialisationType, interfaceToSerialise);
