@@ -344,10 +344,11 @@ namespace Tests
             Assert.Equal(Id(8), Assert.Single(behaviours[1].messages).networkId);
 
             server.Send(MsgType.ClientAuthority, new ClientAuthorityMessage { netId = new NetworkInstanceId(7), authority = true });
+            server.Send(MsgType.ClientAuthority, new ClientAuthorityMessage { netId = new NetworkInstanceId(7), authority = false });
 
-            Assert.Equal(new[] { false, true }, behaviours[0].authorityChanges);
+            Assert.Equal(new[] { false, true, false }, behaviours[0].authorityChanges);
             Assert.Equal(new[] { false }, behaviours[1].authorityChanges);
-            Assert.Equal(new[] { false, true }, Heard<ChangeOfAuthorityNotification>().Where(notification => notification.IsIntendedFor(Id(7))).Select(notification => notification.hasAuthority));
+            Assert.Equal(new[] { false, true, false }, Heard<ChangeOfAuthorityNotification>().Where(notification => notification.IsIntendedFor(Id(7))).Select(notification => notification.hasAuthority));
         }
 
         [Fact]
