@@ -399,7 +399,7 @@ namespace Lanvivia.Networking.PeerToPeer
             UpdateDataSortedById(extrapMonoTime, positions, localMonoTime, positionInterpolationById);            
             UpdateDataSortedById(extrapMonoTime, positionVelocities, localMonoTime, positionVelocityInterpolationById);
 
-            if (renderDebugLines)
+            if (renderDebugLines && positionInterpolation != null)
             {
                 var position = positionInterpolation.currentData.item1;
                 DebugHelper.DrawCrosshair(position, 0.05f, positionDebugLineAttributes);
