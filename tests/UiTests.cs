@@ -177,14 +177,15 @@ namespace Tests
             open.AnimateState = UiDataStorageNodeAnimate.State.Backward;
             Host.Step(2, Frame);
             Assert.Equal(0.25f, shown.normalizedTime);
-            Assert.DoesNotContain(Roots(), root => root.name == "panel_open");
+            Assert.Single(Roots(), root => root.name == "panel_open");
+            Assert.Equal(2, Roots().Count(root => root.name == "panel_close"));
             Host.Step(Frame);
             Assert.Equal(UiDataStorageNodeAnimate.State.Start, open.AnimateState);
             Assert.Equal(new[] { "changed", "changed", "end", "changed", "changed", "changed", "changed", "start" }, events);
 
             open.AnimateState = UiDataStorageNodeAnimate.State.Forward;
             Host.Step(Frame);
-            Assert.Contains(Roots(), root => root.name == "panel_open");
+            Assert.Equal(2, Roots().Count(root => root.name == "panel_open"));
             ui.Close(panel);
             Assert.Equal(0, logo.AnimatorReferenceCount);
         }

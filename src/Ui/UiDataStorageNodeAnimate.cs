@@ -175,8 +175,9 @@ namespace Lanvivia.Ui
                         break;
 
                     case State.Forward:
-                        // Play forward audio
-                        if(previousState == State.Backward && forwardAudio != null)
+                        // Play forward audio when turning from backward play, or setting off
+                        // from a start that backward play reached
+                        if((animateState == State.Backward || (animateState == State.Start && previousState == State.Backward)) && forwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(forwardAudio.audioClipProperties, null, 0.0f);
                             // A spatial blend of 0 is Unity's fully 2D setting, so the clip does
@@ -193,8 +194,9 @@ namespace Lanvivia.Ui
                         break;
 
                     case State.Backward:
-                        // Play backward audio
-                        if (previousState == State.Forward && backwardAudio != null)
+                        // Play backward audio when turning from forward play, or setting off
+                        // from an end that forward play reached
+                        if ((animateState == State.Forward || (animateState == State.End && previousState == State.Forward)) && backwardAudio != null)
                         {
                             var audio = new NotificationPlayAudioClip(backwardAudio.audioClipProperties, null, 0.0f);
                             audio.properties.spatialBlend = 0.0f;
