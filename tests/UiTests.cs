@@ -375,6 +375,14 @@ namespace Tests
             Host.Step(Frame);
             Assert.True(Part<Transform>(panel, "Chain").gameObject.activeSelf);
             Assert.True(Part<Transform>(panel, "Spark").gameObject.activeSelf);
+
+            // A state no clip plays, set while the clips play, leaves their completion to report.
+            reports.Clear();
+            selector.SetState("unlocked");
+            Host.Step(Frame);
+            selector.SetState("locked|unlocked");
+            Host.Step(4, Frame);
+            Assert.Equal(new[] { "started unlocked", "started unlocked", "complete unlocked", "complete unlocked" }, reports);
         }
 
         [Fact]

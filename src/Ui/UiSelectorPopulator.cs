@@ -51,6 +51,7 @@ namespace Lanvivia.Ui
         [SerializeField] bool animateAtStartup = true;
         [SerializeField] UiAnimatePopulatorSingleClip animateSingleClip;
         State currentState;
+        State playingState;
         bool playing;
 
         public override void Dereference(HashSet<GameObject> dereferenceGameObjectSet, HashSet<Component> componentList)
@@ -110,13 +111,14 @@ namespace Lanvivia.Ui
                     {
                         animateSingleClip.SetClip(currentState.animation);
                         // Declared before assignment so the handler can unsubscribe itself after
-                        // the first state change. It reports the state that is current when the
-                        // event fires.
+                        // the first state change. It reports the state whose clip it was added
+                        // for, whatever state is current when the event fires.
                         Action<bool> stateChangedAction = null;
                         UiDataStorageNodeAnimate animationData = animateSingleClip.AnimationDataStorageNode;
+                        State clipState = currentState;
                         stateChangedAction = inconsequential => 
                         {
-                            selectorData.OnStateComplete(currentState.state);
+                            selectorData.OnStateComplete(clipState.state);
                             animationData.stateHasChangedEvent -= stateChangedAction;
                         };
                         animationData.stateHasChangedEvent += stateChangedAction;
@@ -126,15 +128,16 @@ namespace Lanvivia.Ui
                         animationObject.clip = currentState.animation;
                         animationObject.Play(PlayMode.StopAll);
                         playing = true;
+                        playingState = currentState;
                     }
                 }
             }
 
             // Completion is found by polling isPlaying each refresh. The playing flag ensures it
-            // is reported once per play.
+            // is reported once per play, for the state that was played.
             if (playing && !animationObject.isPlaying)
             {
-                selectorData.OnStateComplete(currentState.state);
+                selectorData.OnStateComplete(playingState.state);
                 playing = false;
             }
         }
