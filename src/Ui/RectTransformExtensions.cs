@@ -14,12 +14,12 @@ namespace Lanvivia.Ui
         }
 
         /// <summary>
-        /// Only world-space canvases supply a camera. Other modes and a null canvas give null,
-        /// which RectTransformUtility treats as screen-space overlay.
+        /// World-space and screen-space-camera canvases supply their camera. An overlay canvas and
+        /// a null canvas give null, which RectTransformUtility treats as screen-space overlay.
         /// </summary>
         private static Camera GetWorldCamera(Canvas canvas)
         {
-            if ((canvas != null) && (canvas.renderMode == RenderMode.WorldSpace))
+            if ((canvas != null) && (canvas.renderMode != RenderMode.ScreenSpaceOverlay))
             {
                 return canvas.worldCamera;
             }
