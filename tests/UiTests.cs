@@ -324,6 +324,7 @@ namespace Tests
 
             Assert.Equal(new Vector3(960f, 540f, 0f), marker.screenPosition.Value);
             Assert.Equal(new Rect(860f, 490f, 200f, 100f), panel.GetPanelData<UiDataStorageNodeScreenRectangle>("score").screenRectangle.Value);
+            Assert.Equal(new Rect(910f, 490f, 100f, 100f), Part<RectTransform>(panel, "Box").GetScreenRectangle(null));
             Assert.Equal(90f, Part<Transform>(panel, "Pointer").rotation.eulerAngles.z, 3);
             Assert.False(Part<RectTransformFollower>(panel, "Highlight").enabled);
 

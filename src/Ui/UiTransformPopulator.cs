@@ -18,7 +18,7 @@ namespace Lanvivia.Ui {
         private RectangleValue screenRectangle;
 
         protected virtual Rect DefaultScreenRectangle {
-            get { return RectangleTransform.rect; }
+            get { return RectangleTransform.GetScreenRectangle(canvas); }
         }
 
         protected override Rect CurrentScreenRectangle {
