@@ -61,6 +61,7 @@ namespace Lanvivia.Ui
             Setup(width, height, targetPrefab, targetOffset, targetRotation, cameraNearClip, cameraFarClip);
             
             // Camera settings are only stored here, and the manager applies them on each Render.
+            Orthographic = false;
             Fov = cameraFov;
         }
 
