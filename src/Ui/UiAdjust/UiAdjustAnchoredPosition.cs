@@ -12,7 +12,7 @@ namespace Lanvivia.Ui.UiAdjust {
         }
 
         protected override Vector3 CurrentUiValue {
-            get { return cachedRectTransform.anchoredPosition; }
+            get { return cachedRectTransform.anchoredPosition3D; }
         }
 
         protected override void SetUiValue(Vector3 setValue) {
