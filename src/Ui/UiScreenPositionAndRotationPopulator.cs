@@ -62,7 +62,10 @@ namespace Lanvivia.Ui
         /// </summary>
         private void OnRectTransformDimensionsChange()
         {
-            screenPositionAndRotationData.screenPosition.Value = transform.position;
+            if (screenPositionAndRotationData != null)
+            {
+                screenPositionAndRotationData.screenPosition.Value = transform.position;
+            }
         }
 
         protected override void Refresh()

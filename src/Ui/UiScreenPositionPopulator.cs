@@ -52,7 +52,10 @@ namespace Lanvivia.Ui
         /// </summary>
         private void OnRectTransformDimensionsChange()
         {
-            screenPositionData.screenPosition.Value = transform.position;
+            if (screenPositionData != null)
+            {
+                screenPositionData.screenPosition.Value = transform.position;
+            }
         }
 
         protected override void Refresh()
