@@ -177,14 +177,15 @@ namespace Tests
             open.AnimateState = UiDataStorageNodeAnimate.State.Backward;
             Host.Step(2, Frame);
             Assert.Equal(0.25f, shown.normalizedTime);
-            Assert.DoesNotContain(Roots(), root => root.name == "panel_open");
+            Assert.Single(Roots(), root => root.name == "panel_open");
+            Assert.Equal(2, Roots().Count(root => root.name == "panel_close"));
             Host.Step(Frame);
             Assert.Equal(UiDataStorageNodeAnimate.State.Start, open.AnimateState);
             Assert.Equal(new[] { "changed", "changed", "end", "changed", "changed", "changed", "changed", "start" }, events);
 
             open.AnimateState = UiDataStorageNodeAnimate.State.Forward;
             Host.Step(Frame);
-            Assert.Contains(Roots(), root => root.name == "panel_open");
+            Assert.Equal(2, Roots().Count(root => root.name == "panel_open"));
             ui.Close(panel);
             Assert.Equal(0, logo.AnimatorReferenceCount);
         }
@@ -323,6 +324,7 @@ namespace Tests
 
             Assert.Equal(new Vector3(960f, 540f, 0f), marker.screenPosition.Value);
             Assert.Equal(new Rect(860f, 490f, 200f, 100f), panel.GetPanelData<UiDataStorageNodeScreenRectangle>("score").screenRectangle.Value);
+            Assert.Equal(new Rect(910f, 490f, 100f, 100f), Part<RectTransform>(panel, "Box").GetScreenRectangle(null));
             Assert.Equal(90f, Part<Transform>(panel, "Pointer").rotation.eulerAngles.z, 3);
             Assert.False(Part<RectTransformFollower>(panel, "Highlight").enabled);
 
@@ -374,6 +376,14 @@ namespace Tests
             Host.Step(Frame);
             Assert.True(Part<Transform>(panel, "Chain").gameObject.activeSelf);
             Assert.True(Part<Transform>(panel, "Spark").gameObject.activeSelf);
+
+            // A state no clip plays, set while the clips play, leaves their completion to report.
+            reports.Clear();
+            selector.SetState("unlocked");
+            Host.Step(Frame);
+            selector.SetState("locked|unlocked");
+            Host.Step(4, Frame);
+            Assert.Equal(new[] { "started unlocked", "started unlocked", "complete unlocked", "complete unlocked" }, reports);
         }
 
         [Fact]
