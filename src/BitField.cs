@@ -182,6 +182,11 @@ namespace Lanvivia
 		
 		public static bool operator ==(BitField b1, BitField b2) 
 		{
+			if (ReferenceEquals(b1, null) || ReferenceEquals(b2, null))
+			{
+				return ReferenceEquals(b1, b2);
+			}
+
 			// Equal maxBits implies equal array lengths, so indexing b2 by b1's length stays in
 			// range.
 			if (b1.maxBits == b2.maxBits)
@@ -219,7 +224,12 @@ namespace Lanvivia
 		/// <returns>A hash code for this instance that is suitable for use in hashing algorithms and data structures such as a hash table.</returns>
 		public override int GetHashCode()
 		{
-			return bytesArray.GetHashCode();	
+			int hashCode = maxBits;
+
+			for (int i = 0; i < bytesArray.Length; ++i)
+				hashCode = hashCode * 31 + bytesArray[i];
+
+			return hashCode;
 		}
 
 		/// <summary>

@@ -79,6 +79,8 @@ namespace Tests
             bits[1] = true;
             Assert.Equal(7, bits.ToInt());
             Assert.True(bits == BitField.FromInt(7));
+            Assert.Single(new System.Collections.Generic.HashSet<BitField> { bits, BitField.FromInt(7) });
+            Assert.True(bits != null && !(null == bits));
 
             Assert.True(3L.IsIntegerNumber());
             Assert.True(2.5m.IsRealNumber());
