@@ -62,8 +62,8 @@ namespace Lanvivia
 
 		private static EdgeRay[] GetBoxColliderRays(Vector3[] corners)
 		{
-			// Edges leaving corners 0 and 6; each EdgeRay keeps the edge length so hits past the
-			// far corner can be rejected.
+			// All twelve edges: three leave corner 0, three leave corner 6 and six join the rest;
+			// each EdgeRay keeps the edge length so hits past the far corner can be rejected.
 			return new EdgeRay[]
 			{
 				// From corners[0]
@@ -74,7 +74,15 @@ namespace Lanvivia
 				// From corners[6]
 				new EdgeRay(corners, 6, 2),
 				new EdgeRay(corners, 6, 7),
-				new EdgeRay(corners, 6, 5)
+				new EdgeRay(corners, 6, 5),
+
+				// Between the other corners
+				new EdgeRay(corners, 1, 2),
+				new EdgeRay(corners, 2, 3),
+				new EdgeRay(corners, 3, 7),
+				new EdgeRay(corners, 7, 4),
+				new EdgeRay(corners, 4, 5),
+				new EdgeRay(corners, 5, 1)
 			};
 		}
 

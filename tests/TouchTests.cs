@@ -470,6 +470,17 @@ namespace Tests
             Assert.False(ColliderHelper.BoxCollidersIntersect(square, turned));
             turned.transform.position = new Vector3(1.2f, 1.2f, 0);
             Assert.True(ColliderHelper.BoxCollidersIntersect(square, turned));
+
+            // Two bars crossed edge on edge: no corner of either lies inside the other.
+            var upper = new GameObject("Upper").AddComponent<BoxCollider>();
+            upper.size = new Vector3(4, 1, 1);
+            upper.transform.rotation = Quaternion.Euler(45, 0, 0);
+            upper.transform.position = new Vector3(0, 0.6f, 0);
+            var lower = new GameObject("Lower").AddComponent<BoxCollider>();
+            lower.size = new Vector3(1, 1, 4);
+            lower.transform.rotation = Quaternion.Euler(0, 0, -45);
+            lower.transform.position = new Vector3(0, -0.6f, 0);
+            Assert.True(ColliderHelper.BoxCollidersIntersect(upper, lower));
         }
     }
 }
