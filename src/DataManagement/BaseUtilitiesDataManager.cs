@@ -20,18 +20,19 @@ namespace Lanvivia.DataManagement
         {
             get
             {
-                // Built on first access and then cached for good. Reading it before the storage
-                // holding these nodes has loaded throws, and storages loaded later are never
-                // picked up.
+                // Built on first successful access and then cached for good. Reading it before the
+                // storage holding these nodes has loaded throws and caches nothing, and storages
+                // loaded later are never picked up.
                 if (cachedQualitySettingsData == null)
                 {
-                    cachedQualitySettingsData = new Dictionary<string, DataStorageQualitySettings>();
+                    var data = new Dictionary<string, DataStorageQualitySettings>();
                     var settings = GetApplicationDataStorage<DataStorageQualitySettings>();
                     foreach (var setting in settings)
                     {
                         // Ids come only from the first file that contains this node type.
-                        cachedQualitySettingsData.Add(setting.id, setting);
+                        data.Add(setting.id, setting);
                     }
+                    cachedQualitySettingsData = data;
                 }
                 
                 return cachedQualitySettingsData;
@@ -44,12 +45,13 @@ namespace Lanvivia.DataManagement
             {
                 if (cachedShowSettingsToUserData == null)
                 {
-                    cachedShowSettingsToUserData = new Dictionary<string, DataStorageShowSettingsToUser>();
+                    var data = new Dictionary<string, DataStorageShowSettingsToUser>();
                     var settings = GetApplicationDataStorage<DataStorageShowSettingsToUser>();
                     foreach (var setting in settings)
                     {
-                        cachedShowSettingsToUserData.Add(setting.id, setting);
+                        data.Add(setting.id, setting);
                     }
+                    cachedShowSettingsToUserData = data;
                 }
 
                 return cachedShowSettingsToUserData;
