@@ -54,6 +54,10 @@ namespace Tests
             Assert.Equal("Tap to begin", data.Translate("loc_title"));
             Assert.Equal("Level", data.Translate("loc_level"));
             Assert.Equal("loc_unknown", data.Translate("loc_unknown"));
+            var onlyFrench = new Lanvivia.Collections.Generic.Dictionary<string, string>();
+            onlyFrench.Add("fr", "Quitter");
+            data.GetComponentInChildren<LocalisationDataStorage>().Map.Add("loc_quit", onlyFrench);
+            Assert.Equal("Missing: en-gb: loc_quit", data.Translate("loc_quit"));
 
             data.GetComponentInChildren<LocalisationDataStorage>().SetLanguage("fr-ca");
 
@@ -91,6 +95,15 @@ namespace Tests
 
             Assert.True(storage == null);
             Assert.NotSame(firstLoad, Resources.Load<ApplicationDataStorage>(GameDataManager.ApplicationDataStorageName));
+
+            GameDataManager again = StartScene<GameInitialiser>("Again").DataManager;
+            Assert.Throws<ArgumentException>(() => again.QualitySettingsData);
+            Assert.Throws<ArgumentException>(() => again.ShowSettingsToUserData);
+            bool loaded = false;
+            again.LoadRemoteData(() => loaded = true);
+            StepUntil(() => loaded);
+            Assert.Equal("high", again.QualitySettingsData["high"].id);
+            Assert.Equal("audio", again.ShowSettingsToUserData["audio"].id);
         }
     }
 

@@ -94,10 +94,10 @@ namespace Lanvivia.DataManagement
                 var currentLanguage = language;
                 string translation;
                 // Walks the fallback chain until a language has an entry for this key. If the
-                // default language is reached without a match, the fallback lookup throws.
+                // default language is reached without a match, the key is reported missing.
                 while (!localisationMap.TryGetValue(currentLanguage, out translation))
                 {
-                    if (!TryGetFallbackLanguageCode(currentLanguage, out currentLanguage))
+                    if (currentLanguage == DefaultLanguage || !TryGetFallbackLanguageCode(currentLanguage, out currentLanguage))
                     {
                         return "Missing: " + language + ": " + key;
                     }
