@@ -59,6 +59,10 @@ namespace Tests
             data.GetComponentInChildren<LocalisationDataStorage>().Map.Add("loc_quit", onlyFrench);
             Assert.Equal("Missing: en-gb: loc_quit", data.Translate("loc_quit"));
 
+            var twice = Resources.Load<LocalisationDataStorage>("TwiceLocalisation");
+            Assert.Throws<ArgumentException>(() => twice.Translate("loc_twice"));
+            Assert.Throws<ArgumentException>(() => twice.Translate("loc_twice"));
+
             data.GetComponentInChildren<LocalisationDataStorage>().SetLanguage("fr-ca");
 
             Assert.Equal("Magasin", data.Translate("loc_store"));

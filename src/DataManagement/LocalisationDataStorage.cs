@@ -37,12 +37,13 @@ namespace Lanvivia.DataManagement
             {
                 if (cachedMap == null)
                 {
-                    cachedMap = new Dictionary<string, Dictionary<string, string>>();
+                    var map = new Dictionary<string, Dictionary<string, string>>();
                     var localisationList = GetDataStorage<LocalisationDataStorageNode>();
                     foreach (var localisation in localisationList)
                     {
-                        cachedMap.Add(localisation.key, localisation.Map);
+                        map.Add(localisation.key, localisation.Map);
                     }
+                    cachedMap = map;
                 }
 
                 return cachedMap;
