@@ -33,8 +33,12 @@ namespace Tests
             var counter = HierarchyHelper.CreateGameObjectWithComponent<CountingBehaviour>("Counter", new Vector3(1, 2, 3), Quaternion.identity);
 
             Assert.Equal("Game Objects", plain.transform.parent.name);
-            Assert.Null(counter.transform.parent);
+            GameObject posed = HierarchyHelper.CreateGameObject("Posed", new Vector3(4, 5, 6), Quaternion.identity);
+
+            Assert.Equal("Game Objects", counter.transform.parent.name);
             Assert.Equal(new Vector3(1, 2, 3), counter.transform.position);
+            Assert.Same(plain.transform.parent, posed.transform.parent);
+            Assert.Equal(new Vector3(4, 5, 6), posed.transform.position);
             Assert.Equal("Main", plain.scene.name);
             Assert.Same(HierarchyHelper.GetChildOfLanviviaRoot<ManagerRoot>(), HierarchyHelper.GetChildOfLanviviaRoot<ManagerRoot>());
         }

@@ -129,6 +129,7 @@ namespace Lanvivia.Hierarchy
 			var transform = gameObject.transform;
 			transform.position = position;
 			transform.rotation = rotation;
+			transform.parent = AcquireRootTransformInCurrentScene(gameObjectsName);
 
 			return gameObject;
 		}
@@ -179,6 +180,7 @@ namespace Lanvivia.Hierarchy
 			var transform = gameObject.transform;
 			transform.position = position;
 			transform.rotation = rotation;
+			transform.parent = AcquireRootTransformInCurrentScene(gameObjectsName);
 
 			return component;
 		}
