@@ -32,7 +32,7 @@ namespace Tests
 
         public override void OnAssetLoadingComplete(SceneManager.IScene scene)
         {
-            calls.Add("loading complete " + scene.Name);
+            calls.Add("loading complete " + (scene == null ? "without a scene" : scene.Name));
         }
     }
 
@@ -84,7 +84,7 @@ namespace Tests
             Host.Step(3);
 
             Assert.Null(initialiser.AssetScene);
-            Assert.Equal(new[] { "load assets", "notify load", "initialisation complete" }, initialiser.Recorder.calls);
+            Assert.Equal(new[] { "load assets", "notify load", "loading complete without a scene", "initialisation complete" }, initialiser.Recorder.calls);
         }
 
         [Fact]

@@ -187,11 +187,13 @@ namespace Lanvivia.Hierarchy
             AssetManager.IHandle assetLoadingHandle = null;
 
             // With no asset scene name, an empty load group is used and assetSceneObject stays
-            // null. Scene completion is deferred to the next Update after the group finishes.
+            // null, so managers get OnAssetLoadingComplete with a null scene. Scene completion is
+            // deferred to the next Update after the group finishes.
             if (string.IsNullOrEmpty(assetSceneName)) {
                 DefaultAsynchronousOperation completionDispatcher = new DefaultAsynchronousOperation();
                 Action groupCompletionAction = () => {
                     completionAction.Invoke();
+                    OnAssetLoadingComplete(assetSceneObject);
                     GetAsynchronousExecutors().DeferExecution(OnSceneInitialisationComplete, UpdateType.Update);
                 };
 
