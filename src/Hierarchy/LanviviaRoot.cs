@@ -36,7 +36,8 @@ namespace Lanvivia.Hierarchy
         public override void OnDestroy()
         {
             DisposableHelper.DisposeAndMakeDefault(ref exceptionHandler);
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
 
             base.OnDestroy();
         }
