@@ -75,7 +75,7 @@ namespace Lanvivia.Helper
 					builder.Append(", ");
 				}
 
-				lastValue = value.ToString();
+				lastValue = (value == null ? "null" : value.ToString());
 			}
 
 			if (lastValue != null)
