@@ -32,16 +32,16 @@ namespace Lanvivia
         /// <summary>Used to inject functionality.</summary>
         public virtual void OnInitialise(TManager ownerManager)
         {
-            // The wrapper exists only from here until OnShutdown. Update registration and
-            // asynchronous executors are usable only in that span.
-            wrapper = new ObjectWrapper<ManagedObject<TManager>>(this);
-
             // A second registration throws instead of replacing the owner. OnShutdown must clear
             // Manager first.
             if (Manager != null)
             {
                 throw new System.InvalidOperationException("Object has already been registered with a manager");
             }
+
+            // The wrapper exists only from here until OnShutdown. Update registration and
+            // asynchronous executors are usable only in that span.
+            wrapper = new ObjectWrapper<ManagedObject<TManager>>(this);
             Manager = ownerManager;
         }
 
