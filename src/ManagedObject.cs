@@ -57,9 +57,15 @@ namespace Lanvivia
             Manager = null;
         }
 
+        /// <summary>
+        /// Without a manager (never registered, or already shut down) there is nothing to shut down.
+        /// </summary>
         public void Dispose()
         {
-            OnShutdown();
+            if (Manager != null)
+            {
+                OnShutdown();
+            }
         }
 
         #region Updating

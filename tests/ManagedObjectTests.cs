@@ -77,15 +77,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ManagedScriptableObjectsDisposeWithoutAManager()
+        public void ManagedObjectsDisposeWithoutAManager()
         {
             ExecutionManager manager = StartScene<GameInitialiser>().ExecutionManager;
             var released = ScriptableObject.CreateInstance<ManagedScriptableObject<ExecutionManager>>();
             manager.RegisterManagedObject<ExecutionManager, ManagedScriptableObject<ExecutionManager>>(released);
             manager.ReleaseManagedObject(released);
+            var releasedObject = manager.CreateManagedObject<ExecutionManager, ManagedObject<ExecutionManager>>();
+            manager.ReleaseManagedObject(releasedObject);
 
             released.Dispose();
             ScriptableObject.CreateInstance<ManagedScriptableObject<ExecutionManager>>().Dispose();
+            releasedObject.Dispose();
+            new ManagedObject<ExecutionManager>().Dispose();
         }
     }
 }
