@@ -232,9 +232,9 @@ namespace Lanvivia.Linq
 		/// <summary>
 		/// The comparer decides both the duplicate removal and the match against second.
 		/// </summary>
-		public static Lanvivia.Collections.Generic.IEnumerable<TSource> Except<TSource>(this Lanvivia.Collections.Generic.IEnumerable<TSource> first, Lanvivia.Collections.Generic.IEnumerable<TSource> second, Lanvivia.Collections.Generic.IEqualityComparer<TSource> comparable)
+		public static Lanvivia.Collections.Generic.IEnumerable<TSource> Except<TSource>(this Lanvivia.Collections.Generic.IEnumerable<TSource> first, Lanvivia.Collections.Generic.IEnumerable<TSource> second, Lanvivia.Collections.Generic.IEqualityComparer<TSource> comparer)
 		{
-			return new EnumerableWrapper<TSource>(System.Linq.Enumerable.Except(first, second, comparable));
+			return new EnumerableWrapper<TSource>(System.Linq.Enumerable.Except(first, second, comparer));
 		}
 
 		/// <summary>
