@@ -55,12 +55,12 @@ namespace Lanvivia
 			int values32bitSize = 4;
 			// Always 32 bits in 4 bytes, so ToInt accepts the result; bit 31 is copied too, so
 			// negative values round-trip.
-			BitField newBitField = new BitField(values32bitSize * 8);
+			BitField newBitField = new BitField(values32bitSize * bitsInByte);
 
 			for (int bitIndex = 0; bitIndex < newBitField.maxBits; ++bitIndex)
 			{
 				int bitMask = (1 << bitIndex);
-				bool bitIsEnabled = ((value & bitMask) == 0) ? false : true;
+				bool bitIsEnabled = (value & bitMask) != 0;
 				if (bitIsEnabled)
 				{
 					newBitField[bitIndex] = true;
@@ -105,7 +105,7 @@ namespace Lanvivia
 			for (int position = 0; position < bytesArray.Length; ++position)
 			{
 				byte element = bytesArray[position];
-				int byteShift = position * 8;
+				int byteShift = position * bitsInByte;
 				// Byte p fills bits 8p to 8p+7: bytes 1 and 2 give 1 + 2 * 256 = 513. A byte at
 				// position 3 with its top bit set makes the result negative.
 				convertedValue |= element << byteShift;
@@ -243,7 +243,7 @@ namespace Lanvivia
 			// zeros: a 10-bit field with bit 0 set prints 16 characters ending in 1.
 			for (int i = bytesArray.Length - 1; i >= 0; --i)
 			{
-				string binaryString = Convert.ToString(bytesArray[i], 2).PadLeft(8, '0');
+				string binaryString = Convert.ToString(bytesArray[i], 2).PadLeft(bitsInByte, '0');
 				builder.Append(binaryString);
 			}
 
