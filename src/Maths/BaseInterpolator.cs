@@ -169,8 +169,7 @@ namespace Lanvivia.Maths
 		{
 			TTime startTime = from.time;
 			TTime endTime = to.time;
-			INormalisedTime t = startTime.CreateNormalisedTime(endTime, currentTime);
-			return t;
+			return startTime.CreateNormalisedTime(endTime, currentTime);
 		}
 
 		protected float CalculateNormalisedTimeValue(TimeDataPair from, TimeDataPair to, TTime currentTime)
