@@ -58,8 +58,7 @@ namespace Lanvivia.Maths
 
 		protected INormalisedTime CalculateNormalisedTime(TTime currentTime)
 		{
-			INormalisedTime t = startTime.CreateNormalisedTime(endTime, currentTime);
-			return t;
+			return startTime.CreateNormalisedTime(endTime, currentTime);
 		}
 
 		protected abstract bool Apply(TTime currentTime, TData currentData, out TData correctedData);
