@@ -17,7 +17,7 @@ namespace Lanvivia.Ui
         protected override void Refresh()
         {
             // Formatted before base.Refresh() and applied after it, so this text is written last.
-            var text = textData.FormatText(ats.Value);
+            var text = textData.FormatText(textValue.Value);
 
             base.Refresh();
 
@@ -29,13 +29,13 @@ namespace Lanvivia.Ui
             base.RegisterObservers();
 
             RegisterForObservation(colourValue);
-            RegisterForObservation(ats);
+            RegisterForObservation(textValue);
         }
 
         protected override void UnregisterObservers()
         {
             UnregisterForObservation(colourValue);
-            UnregisterForObservation(ats);
+            UnregisterForObservation(textValue);
 
             base.UnregisterObservers();
         }

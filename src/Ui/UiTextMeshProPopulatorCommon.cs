@@ -11,8 +11,6 @@ namespace Lanvivia.Ui {
         [SerializeField]
         protected TextMeshProUGUI text;
 
-        protected TElementValue textValue;
-
         protected TextMeshProFontValue fontValue;
 
         protected EnumerationValue<FontStyles> fontStyle;

@@ -21,7 +21,7 @@ namespace Lanvivia.Ui {
             // Font, style, colour and size are applied first; the text follows.
             base.Refresh();
 
-            string asText = textData.FormatText(ats.Value);
+            string asText = textData.FormatText(textValue.Value);
 
             // Case change uses the current culture. A mode outside the three cases throws rather
             // than showing unformatted text.
@@ -45,7 +45,7 @@ namespace Lanvivia.Ui {
             base.RegisterObservers();
 
             RegisterForObservation(colourValue);
-            RegisterForObservation(ats);
+            RegisterForObservation(textValue);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Lanvivia.Ui {
         /// </summary>
         protected override void UnregisterObservers() {
             UnregisterForObservation(colourValue);
-            UnregisterForObservation(ats);
+            UnregisterForObservation(textValue);
 
             base.UnregisterObservers();
         }

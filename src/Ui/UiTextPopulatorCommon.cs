@@ -17,7 +17,7 @@ namespace Lanvivia.Ui {
         [NullPrefabSerialisation]
         protected TNodeText textData;
 
-        protected TElementValue ats;
+        protected TElementValue textValue;
 
         public override UiDataStorageNode Node { get { return textData; } }
 

@@ -44,7 +44,7 @@ namespace Lanvivia.Ui {
 
             // TElementValue needs a public constructor taking the node's text value and a string;
             // otherwise this fails at runtime.
-            ats = (TElementValue)System.Activator.CreateInstance(typeof(TElementValue), textData.text, text.text);
+            textValue = (TElementValue)System.Activator.CreateInstance(typeof(TElementValue), textData.text, text.text);
 
             colourValue = new ColourValue(textData.colour, text.color);
             fontValue = new FontValue(textData.font, text.font);
