@@ -46,18 +46,18 @@ namespace Lanvivia.Ui
                 throw new System.InvalidOperationException(
                     "UiRenderTextureManager requires an assigned layer called \"RenderTexture\"");
 
-            var camerageObject = new GameObject("RenderTexture Camera");
+            var cameraObject = new GameObject("RenderTexture Camera");
 
             var canvasObject = new GameObject("RenderTexture Canvas");
 
-            scene = SceneManager.CreateScene("uirendertexturescene", true, camerageObject, canvasObject);
+            scene = SceneManager.CreateScene("uirendertexturescene", true, cameraObject, canvasObject);
 
-            renderCamera = camerageObject.AddComponent<Camera>();
+            renderCamera = cameraObject.AddComponent<Camera>();
             renderCanvas = canvasObject.AddComponent<Canvas>();
 
             canvasObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
 
-            camerageObject.layer = renderLayer;
+            cameraObject.layer = renderLayer;
 
             // Disabled, so it draws only when Render calls it explicitly.
             renderCamera.enabled = false;
