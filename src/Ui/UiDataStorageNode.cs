@@ -171,9 +171,9 @@ namespace Lanvivia.Ui
             /// </summary>
             public TNode Remap<TNode>(TNode originalNode) where TNode : UiDataStorageNode
             {
-                UiDataStorageNode remapedNode;
-                if (originalNode != null && map.TryGetValue(originalNode, out remapedNode))
-                    return (TNode)remapedNode;
+                UiDataStorageNode remappedNode;
+                if (originalNode != null && map.TryGetValue(originalNode, out remappedNode))
+                    return (TNode)remappedNode;
 
                 return originalNode;
             }
@@ -183,10 +183,10 @@ namespace Lanvivia.Ui
             /// </summary>
             public bool TryRemap<TNode>(ref TNode originalNode) where TNode : UiDataStorageNode
             {
-                UiDataStorageNode remapedNode;
-                if (originalNode != null && map.TryGetValue(originalNode, out remapedNode))
+                UiDataStorageNode remappedNode;
+                if (originalNode != null && map.TryGetValue(originalNode, out remappedNode))
                 {
-                    originalNode = (TNode)remapedNode;
+                    originalNode = (TNode)remappedNode;
                     return true;
                 }
 
