@@ -59,7 +59,7 @@ namespace Lanvivia.Ui
             }
         }
 
-        void OnTargetPageAssigned(int currentValue, int value)
+        void OnTargetPageAssigned(int oldValue, int value)
         {
             scrollViewPageSnap.ActivePage = value;
         }
