@@ -478,7 +478,7 @@ namespace Lanvivia.Ui
 
             public override void RemapReference(ReferenceMap referenceMap)
             {
-                referenceMap.TryRemap<UiDataStorageNodeTextureValue>(ref referenceValue);
+                referenceMap.TryRemap(ref referenceValue);
             }
         }
 
@@ -495,7 +495,7 @@ namespace Lanvivia.Ui
 
             public override void RemapReference(ReferenceMap referenceMap)
             {
-                referenceMap.TryRemap<UiDataStorageNodeMaterialValue>(ref referenceValue);
+                referenceMap.TryRemap(ref referenceValue);
             }
         }
 
