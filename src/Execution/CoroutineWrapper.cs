@@ -57,11 +57,11 @@ namespace Lanvivia.Execution
 					}
 					else
 					{
-						IEnumerator currentEnumerator2 = currentObject as IEnumerator;
+						IEnumerator nestedEnumerator = currentObject as IEnumerator;
 
-						if (currentEnumerator2 != null)
+						if (nestedEnumerator != null)
 						{
-							currentEnumerators.Push(currentEnumerator2);
+							currentEnumerators.Push(nestedEnumerator);
 						}
 						else
 						{
