@@ -245,9 +245,9 @@ namespace Lanvivia.Helper
 				return CreateStringForParameters(type, parameterValuesByName);
 			}
 
-			var builder2 = new StringBuilder();
-			AppendEnumerable(builder2, enumerable);
-			return builder2.ToString();
+			var enumerableBuilder = new StringBuilder();
+			AppendEnumerable(enumerableBuilder, enumerable);
+			return enumerableBuilder.ToString();
 		}
 
 		public static string GetStringForSerialisableData(object value)
