@@ -393,12 +393,12 @@ namespace Lanvivia.Helper
 
 		#region Attributes
 
-		private static Dictionary<Type, TypeImplementationHandler> customAttrbuteTypeImplementationHandlersByType = new Dictionary<Type, TypeImplementationHandler>();
+		private static Dictionary<Type, TypeImplementationHandler> customAttributeTypeImplementationHandlersByType = new Dictionary<Type, TypeImplementationHandler>();
 
 		public static TypeImplementationHandler AcquireCustomAttributeClassHandler(Type customAttributeType)
 		{
 			TypeImplementationHandler handler;
-			var foundHandler = customAttrbuteTypeImplementationHandlersByType.TryGetValue(customAttributeType, out handler);
+			var foundHandler = customAttributeTypeImplementationHandlersByType.TryGetValue(customAttributeType, out handler);
 
 			if (foundHandler)
 			{
@@ -406,7 +406,7 @@ namespace Lanvivia.Helper
 			}
 
 			handler = TypeImplementationHandler.CreateForCustomAttribute(customAttributeType);
-			customAttrbuteTypeImplementationHandlersByType.Add(customAttributeType, handler);
+			customAttributeTypeImplementationHandlersByType.Add(customAttributeType, handler);
 
 			return handler;
 		}
