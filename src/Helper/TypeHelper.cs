@@ -318,8 +318,7 @@ namespace Lanvivia.Helper
 			// InnerException.
 			try
 			{
-				TData constructorResult = Activator.CreateInstance<TData>();
-				return constructorResult;
+				return Activator.CreateInstance<TData>();
 			}
 			catch (TargetInvocationException targetInvocationException)
 			{
@@ -343,8 +342,7 @@ namespace Lanvivia.Helper
 			{
 				Binder binder = null;
 				CultureInfo culture = null;
-				object constructorResult = Activator.CreateInstance(dataType, bindingFlags, binder, arguments, culture);
-				return constructorResult;
+				return Activator.CreateInstance(dataType, bindingFlags, binder, arguments, culture);
 			}
 			catch (TargetInvocationException targetInvocationException)
 			{
