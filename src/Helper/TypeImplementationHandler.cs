@@ -105,8 +105,7 @@ namespace Lanvivia.Helper
 
 		public IEnumerable<Type> FilterTypes(Func<Type,bool> predicate)
 		{
-			var filteredTypes = allTypes.Where(predicate);
-			return filteredTypes;
+			return allTypes.Where(predicate);
 		}
 
 		public static TypeImplementationHandler CreateForConcreteImplementations(Type typeToImplement, bool includeGenerics)
@@ -124,8 +123,7 @@ namespace Lanvivia.Helper
 			Predicate<Type> predicate = delegate(Type currentType)
 			{
 				var attributes = currentType.GetCustomAttributes(attributeType, true);
-				var index = attributes.Length;
-				return index > 0;
+				return attributes.Length > 0;
 			};
 
 			return new TypeImplementationHandler(attributeType, predicate);
