@@ -107,7 +107,6 @@ namespace Lanvivia.Hierarchy
                 // EndManagerAcquisition. Its activation is the one created in
                 // BeginManagerAcquisition.
                 if (foundTransfer) {
-                    GameObject gameObject = manager.gameObject;
                     transferedManagerMap.Remove(type);
 
                     activation = activationMap[manager];
