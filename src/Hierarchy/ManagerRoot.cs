@@ -195,11 +195,11 @@ namespace Lanvivia.Hierarchy
         /// </summary>
         public IEnumerable<TInterface> GetManagerImplementerList<TInterface>() where TInterface : class
         {
-            IEnumerable rawArray;
+            IEnumerable cachedList;
             List<TInterface> interfaceList;
 
-            if (implementerManagerMap.TryGetValue(typeof(TInterface), out rawArray)) {
-                interfaceList = (List<TInterface>)rawArray;
+            if (implementerManagerMap.TryGetValue(typeof(TInterface), out cachedList)) {
+                interfaceList = (List<TInterface>)cachedList;
             } else {
                 interfaceList = new List<TInterface>();
 
