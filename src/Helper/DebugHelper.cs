@@ -5,7 +5,7 @@ namespace Lanvivia.Helper
 	public static class DebugHelper
 	{
 		/// <summary>
-		/// How a debug line is drawn: its colour and how long it stays, in frames.
+		/// How a debug line is drawn: its colour and how long it stays, in seconds.
 		/// </summary>
 		public class LineAttributes
 		{
