@@ -245,9 +245,9 @@ namespace Lanvivia.Helper
 				return CreateStringForParameters(type, parameterValuesByName);
 			}
 
-			var builder2 = new StringBuilder();
-			AppendEnumerable(builder2, enumerable);
-			return builder2.ToString();
+			var enumerableBuilder = new StringBuilder();
+			AppendEnumerable(enumerableBuilder, enumerable);
+			return enumerableBuilder.ToString();
 		}
 
 		public static string GetStringForSerialisableData(object value)
@@ -318,8 +318,7 @@ namespace Lanvivia.Helper
 			// InnerException.
 			try
 			{
-				TData constructorResult = Activator.CreateInstance<TData>();
-				return constructorResult;
+				return Activator.CreateInstance<TData>();
 			}
 			catch (TargetInvocationException targetInvocationException)
 			{
@@ -343,8 +342,7 @@ namespace Lanvivia.Helper
 			{
 				Binder binder = null;
 				CultureInfo culture = null;
-				object constructorResult = Activator.CreateInstance(dataType, bindingFlags, binder, arguments, culture);
-				return constructorResult;
+				return Activator.CreateInstance(dataType, bindingFlags, binder, arguments, culture);
 			}
 			catch (TargetInvocationException targetInvocationException)
 			{
@@ -393,12 +391,12 @@ namespace Lanvivia.Helper
 
 		#region Attributes
 
-		private static Dictionary<Type, TypeImplementationHandler> customAttrbuteTypeImplementationHandlersByType = new Dictionary<Type, TypeImplementationHandler>();
+		private static Dictionary<Type, TypeImplementationHandler> customAttributeTypeImplementationHandlersByType = new Dictionary<Type, TypeImplementationHandler>();
 
 		public static TypeImplementationHandler AcquireCustomAttributeClassHandler(Type customAttributeType)
 		{
 			TypeImplementationHandler handler;
-			var foundHandler = customAttrbuteTypeImplementationHandlersByType.TryGetValue(customAttributeType, out handler);
+			var foundHandler = customAttributeTypeImplementationHandlersByType.TryGetValue(customAttributeType, out handler);
 
 			if (foundHandler)
 			{
@@ -406,7 +404,7 @@ namespace Lanvivia.Helper
 			}
 
 			handler = TypeImplementationHandler.CreateForCustomAttribute(customAttributeType);
-			customAttrbuteTypeImplementationHandlersByType.Add(customAttributeType, handler);
+			customAttributeTypeImplementationHandlersByType.Add(customAttributeType, handler);
 
 			return handler;
 		}

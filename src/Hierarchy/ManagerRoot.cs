@@ -107,7 +107,6 @@ namespace Lanvivia.Hierarchy
                 // EndManagerAcquisition. Its activation is the one created in
                 // BeginManagerAcquisition.
                 if (foundTransfer) {
-                    GameObject gameObject = manager.gameObject;
                     transferedManagerMap.Remove(type);
 
                     activation = activationMap[manager];
@@ -196,11 +195,11 @@ namespace Lanvivia.Hierarchy
         /// </summary>
         public IEnumerable<TInterface> GetManagerImplementerList<TInterface>() where TInterface : class
         {
-            IEnumerable rawArray;
+            IEnumerable cachedList;
             List<TInterface> interfaceList;
 
-            if (implementerManagerMap.TryGetValue(typeof(TInterface), out rawArray)) {
-                interfaceList = (List<TInterface>)rawArray;
+            if (implementerManagerMap.TryGetValue(typeof(TInterface), out cachedList)) {
+                interfaceList = (List<TInterface>)cachedList;
             } else {
                 interfaceList = new List<TInterface>();
 
