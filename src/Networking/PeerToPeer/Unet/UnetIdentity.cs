@@ -103,10 +103,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			}
 			
 			// This is the dirty mask written by OnSerialize.
-			int somethingDeletedMeBecauseItIsWrong = (int)reader.ReadPackedUInt32();
+			int dirtyMask = (int)reader.ReadPackedUInt32();
 
 			// Mask is set if the NetworkBehaviour has been flagged as dirty
-			if ((somethingDeletedMeBecauseItIsWrong & 1) != 0)
+			if ((dirtyMask & 1) != 0)
 			{
 				this.internalConnectionId = (int)reader.ReadPackedUInt32();
 			}
