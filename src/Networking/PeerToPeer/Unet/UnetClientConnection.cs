@@ -48,7 +48,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
 		public void UnregisterPrefabForSpawning(GameObject prefab)
 		{
-			this.unetManager.ClientUnegisterPrefabFromSpawning(prefab);
+			this.unetManager.ClientUnregisterPrefabFromSpawning(prefab);
 		}
 
 		public void ResetPrefabsForSpawning()

@@ -34,7 +34,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 				{
 					if (currentPlayerPrefab != null)
 					{
-						this.ClientUnegisterPrefabFromSpawning(currentPlayerPrefab);
+						this.ClientUnregisterPrefabFromSpawning(currentPlayerPrefab);
 					}
 
 					if (value != null)
@@ -429,7 +429,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 			}
 		}
 
-		public void ClientUnegisterPrefabFromSpawning(GameObject prefab)
+		public void ClientUnregisterPrefabFromSpawning(GameObject prefab)
 		{
 			NetworkIdentity attachedIdentity = prefab.GetComponent<NetworkIdentity>();
 			NetworkHash128 assetId = attachedIdentity.assetId;
