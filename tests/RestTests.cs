@@ -106,7 +106,7 @@ namespace Tests
             return JsonDotNetHelper.DeserialiseObject<TData>(json, false, JsonTypeHandling.None);
         }
 
-        public override Lanvivia.Collections.Generic.List<string> ReponseContentTypeList
+        public override Lanvivia.Collections.Generic.List<string> ResponseContentTypeList
         {
             get { return new Lanvivia.Collections.Generic.List<string> { "text/x-item" }; }
         }

@@ -674,7 +674,7 @@ namespace Lanvivia.Networking
             {
                 var restSerialiser = new RestSharpSerialiser(serialiser);
 
-                foreach (var contentType in serialiser.ReponseContentTypeList)
+                foreach (var contentType in serialiser.ResponseContentTypeList)
                 {
                     restClient.AddHandler(contentType, restSerialiser);
                 }
@@ -916,7 +916,7 @@ namespace Lanvivia.Networking
             string DateFormat { get; set; }
 
             string RequestContentType { get; }
-            List<string> ReponseContentTypeList { get; }
+            List<string> ResponseContentTypeList { get; }
         }
 
         public abstract class JsonSerialiserCommon : IJsonSerialiser, ISerialiser
@@ -939,7 +939,7 @@ namespace Lanvivia.Networking
                 }
             }
 
-            public virtual List<string> ReponseContentTypeList
+            public virtual List<string> ResponseContentTypeList
             {
                 get
                 {
