@@ -392,8 +392,8 @@ namespace Lanvivia.Networking
             {
                 private Action<IResponse> completionAction;
 
-                public Response(Action<IResponse> action, IRestResponse restRepsonse, IRequest request)
-                :   base(restRepsonse, request)
+                public Response(Action<IResponse> action, IRestResponse restResponse, IRequest request)
+                :   base(restResponse, request)
                 {
                     if (action == null)
                         throw new InvalidOperationException("Responses with no action are not supported");
@@ -489,8 +489,8 @@ namespace Lanvivia.Networking
             {
                 private Action<IResponse<TData>> completionAction;
 
-                public Response(Action<IResponse<TData>> action, IRestResponse<TData> restRepsonse, IRequest request)
-                :   base(restRepsonse, request)
+                public Response(Action<IResponse<TData>> action, IRestResponse<TData> restResponse, IRequest request)
+                :   base(restResponse, request)
                 {
                     if (action == null)
                         throw new InvalidOperationException("Responses with no action are not supported");
