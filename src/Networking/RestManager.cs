@@ -772,15 +772,15 @@ namespace Lanvivia.Networking
                     get
                     {
                         var parameters = request.Parameters;
-                        var contentList = new Dictionary<string, object>();
+                        var headers = new Dictionary<string, object>();
 
                         foreach (var header in parameters)
                         {
                             if (header.Type == ParameterType.HttpHeader)
-                                contentList.Add(header.Name, header.Value);
+                                headers.Add(header.Name, header.Value);
                         }
 
-                        return contentList;
+                        return headers;
                     }
                 }
 
