@@ -36,13 +36,10 @@ namespace Lanvivia.Networking
             var client = new RestSharpClient(url);
             RegisterManagedObject<RestManager, RestSharpClient>(client);
 
-            var iClient = (IClient)client;
-            var managedObject = (ManagedObject<RestManager>)client;
-
             if (persistDeactivate)
-                PersistManagedObject(managedObject);
+                PersistManagedObject(client);
 
-            return iClient;
+            return client;
         }
 
         private ExecutionManager executionManager;
@@ -687,7 +684,7 @@ namespace Lanvivia.Networking
 
             private static float MillisecondsToSeconds(int milliseconds)
             {
-                return (float)milliseconds / 1000.0f;
+                return milliseconds / 1000.0f;
             }
 
             public float Timeout
