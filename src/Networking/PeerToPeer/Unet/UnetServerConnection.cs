@@ -260,10 +260,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         /// </summary>
         public static UnetServerConnection Create(IInitialiser initialiser, UnetManager networkManager, UnetMessageHandler messageHandler)
         {
-            UnetServerConnection room = ScriptableObject.CreateInstance<UnetServerConnection>();
-            room.Setup(initialiser, networkManager, messageHandler);
+            UnetServerConnection serverConnection = ScriptableObject.CreateInstance<UnetServerConnection>();
+            serverConnection.Setup(initialiser, networkManager, messageHandler);
 
-            return room;
+            return serverConnection;
         }
     }
 }
