@@ -51,10 +51,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         
         public override void Dispose()
         {
-            // Casting to UnityEngine.Object uses Unity's equality, which treats a destroyed
-            // handler as null. Unregistration is therefore skipped for a handler that has already
-            // been destroyed.
-            if ((UnityEngine.Object)messageHandler != null)
+            // The handler is a UnityEngine.Object, so this uses Unity's equality, which treats a
+            // destroyed handler as null. Unregistration is therefore skipped for a handler that has
+            // already been destroyed.
+            if (messageHandler != null)
             {
                 messageHandler.UnregisterServerMessageHandlers();
                 messageHandler = null;
@@ -80,10 +80,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
         private void HandleSingleClientMessage(UnetMessage unetMessage)
         {
-            IPeerToPeerConnectionId connectionId = unetMessage.toConnectionId;
-            // toConnectionId must be a UnetConnectionId; any other implementation throws
-            // InvalidCastException here.
-            int connId = ((UnetConnectionId)connectionId).connectionId;
+            int connId = unetMessage.toConnectionId.connectionId;
 
             NetworkServer.SendToClient(connId, unetMessage.messageId, unetMessage);
         }
