@@ -36,13 +36,10 @@ namespace Lanvivia.Networking
             var client = new RestSharpClient(url);
             RegisterManagedObject<RestManager, RestSharpClient>(client);
 
-            var iClient = (IClient)client;
-            var managedObject = (ManagedObject<RestManager>)client;
-
             if (persistDeactivate)
-                PersistManagedObject(managedObject);
+                PersistManagedObject(client);
 
-            return iClient;
+            return client;
         }
 
         private ExecutionManager executionManager;
@@ -392,8 +389,8 @@ namespace Lanvivia.Networking
             {
                 private Action<IResponse> completionAction;
 
-                public Response(Action<IResponse> action, IRestResponse restRepsonse, IRequest request)
-                :   base(restRepsonse, request)
+                public Response(Action<IResponse> action, IRestResponse restResponse, IRequest request)
+                :   base(restResponse, request)
                 {
                     if (action == null)
                         throw new InvalidOperationException("Responses with no action are not supported");
@@ -489,8 +486,8 @@ namespace Lanvivia.Networking
             {
                 private Action<IResponse<TData>> completionAction;
 
-                public Response(Action<IResponse<TData>> action, IRestResponse<TData> restRepsonse, IRequest request)
-                :   base(restRepsonse, request)
+                public Response(Action<IResponse<TData>> action, IRestResponse<TData> restResponse, IRequest request)
+                :   base(restResponse, request)
                 {
                     if (action == null)
                         throw new InvalidOperationException("Responses with no action are not supported");
@@ -674,7 +671,7 @@ namespace Lanvivia.Networking
             {
                 var restSerialiser = new RestSharpSerialiser(serialiser);
 
-                foreach (var contentType in serialiser.ReponseContentTypeList)
+                foreach (var contentType in serialiser.ResponseContentTypeList)
                 {
                     restClient.AddHandler(contentType, restSerialiser);
                 }
@@ -687,7 +684,7 @@ namespace Lanvivia.Networking
 
             private static float MillisecondsToSeconds(int milliseconds)
             {
-                return (float)milliseconds / 1000.0f;
+                return milliseconds / 1000.0f;
             }
 
             public float Timeout
@@ -772,15 +769,15 @@ namespace Lanvivia.Networking
                     get
                     {
                         var parameters = request.Parameters;
-                        var contentList = new Dictionary<string, object>();
+                        var headers = new Dictionary<string, object>();
 
                         foreach (var header in parameters)
                         {
                             if (header.Type == ParameterType.HttpHeader)
-                                contentList.Add(header.Name, header.Value);
+                                headers.Add(header.Name, header.Value);
                         }
 
-                        return contentList;
+                        return headers;
                     }
                 }
 
@@ -916,7 +913,7 @@ namespace Lanvivia.Networking
             string DateFormat { get; set; }
 
             string RequestContentType { get; }
-            List<string> ReponseContentTypeList { get; }
+            List<string> ResponseContentTypeList { get; }
         }
 
         public abstract class JsonSerialiserCommon : IJsonSerialiser, ISerialiser
@@ -939,7 +936,7 @@ namespace Lanvivia.Networking
                 }
             }
 
-            public virtual List<string> ReponseContentTypeList
+            public virtual List<string> ResponseContentTypeList
             {
                 get
                 {

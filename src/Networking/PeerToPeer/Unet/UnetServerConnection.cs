@@ -51,10 +51,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         
         public override void Dispose()
         {
-            // Casting to UnityEngine.Object uses Unity's equality, which treats a destroyed
-            // handler as null. Unregistration is therefore skipped for a handler that has already
-            // been destroyed.
-            if ((UnityEngine.Object)messageHandler != null)
+            // The handler is a UnityEngine.Object, so this uses Unity's equality, which treats a
+            // destroyed handler as null. Unregistration is therefore skipped for a handler that has
+            // already been destroyed.
+            if (messageHandler != null)
             {
                 messageHandler.UnregisterServerMessageHandlers();
                 messageHandler = null;
@@ -80,10 +80,7 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
 
         private void HandleSingleClientMessage(UnetMessage unetMessage)
         {
-            IPeerToPeerConnectionId connectionId = unetMessage.toConnectionId;
-            // toConnectionId must be a UnetConnectionId; any other implementation throws
-            // InvalidCastException here.
-            int connId = ((UnetConnectionId)connectionId).connectionId;
+            int connId = unetMessage.toConnectionId.connectionId;
 
             NetworkServer.SendToClient(connId, unetMessage.messageId, unetMessage);
         }
@@ -260,10 +257,10 @@ namespace Lanvivia.Networking.PeerToPeer.Unet
         /// </summary>
         public static UnetServerConnection Create(IInitialiser initialiser, UnetManager networkManager, UnetMessageHandler messageHandler)
         {
-            UnetServerConnection room = ScriptableObject.CreateInstance<UnetServerConnection>();
-            room.Setup(initialiser, networkManager, messageHandler);
+            UnetServerConnection serverConnection = ScriptableObject.CreateInstance<UnetServerConnection>();
+            serverConnection.Setup(initialiser, networkManager, messageHandler);
 
-            return room;
+            return serverConnection;
         }
     }
 }
