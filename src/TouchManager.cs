@@ -650,9 +650,9 @@ namespace Lanvivia
             {
                 bool       isExceeded        = singleTouch.WasPressureExceeded(this.pressureThreshold);
                 bool       modeCheck         = singleTouch.WasPressureReleased(this.pressureThreshold);
-                bool       doesModeBala      = isExceeded || modeCheck;
+                bool       isPressureTouch      = isExceeded || modeCheck;
                 
-                if(doesModeBala)
+                if(isPressureTouch)
                 {
                     NotificationSinglePressureTouch.Mode mode = isExceeded ? NotificationSinglePressureTouch.Mode.Exceeded : NotificationSinglePressureTouch.Mode.Released;
                     touchedObjectsInfo = touchedObjectsInfo ?? this.CheckForTouchableObjectHit(singleTouch);
