@@ -649,8 +649,8 @@ namespace Lanvivia
             if(Input.touchPressureSupported)
             {
                 bool       isExceeded        = singleTouch.WasPressureExceeded(this.pressureThreshold);
-                bool       modeCheck         = singleTouch.WasPressureReleased(this.pressureThreshold);
-                bool       isPressureTouch      = isExceeded || modeCheck;
+                bool       isReleased        = singleTouch.WasPressureReleased(this.pressureThreshold);
+                bool       isPressureTouch   = isExceeded || isReleased;
                 
                 if(isPressureTouch)
                 {
