@@ -940,7 +940,7 @@ namespace Lanvivia
                             if (doubleTapped == false)
                             {
                                 //check for a touch listening behaviour extension
-                                ITouchableBehaviour ToucheableScript = linkedBehaviour as ITouchableBehaviour;
+                                ITouchableBehaviour touchableScript = linkedBehaviour as ITouchableBehaviour;
                                 ITouchableBehaviourExtended ExtendedToucheableScript = linkedBehaviour as ITouchableBehaviourExtended;
                                 // The extended interface wins over the plain one. The notification
                                 // is used only when the behaviour implements neither.
@@ -948,9 +948,9 @@ namespace Lanvivia
                                 {
                                     ExtendedToucheableScript.OnTouched(new TouchableBehaviourData(touch, hitInfo, checkPhaseIfPressureTouch));
                                 }
-                                else if (linkedBehaviour != null && ToucheableScript != null)
+                                else if (linkedBehaviour != null && touchableScript != null)
                                 {
-                                    ToucheableScript.OnTouched();
+                                    touchableScript.OnTouched();
                                 }
                                 else
                                 {
