@@ -941,12 +941,12 @@ namespace Lanvivia
                             {
                                 //check for a touch listening behaviour extension
                                 ITouchableBehaviour touchableScript = linkedBehaviour as ITouchableBehaviour;
-                                ITouchableBehaviourExtended ExtendedToucheableScript = linkedBehaviour as ITouchableBehaviourExtended;
+                                ITouchableBehaviourExtended extendedTouchableScript = linkedBehaviour as ITouchableBehaviourExtended;
                                 // The extended interface wins over the plain one. The notification
                                 // is used only when the behaviour implements neither.
-                                if (linkedBehaviour != null && ExtendedToucheableScript != null)
+                                if (linkedBehaviour != null && extendedTouchableScript != null)
                                 {
-                                    ExtendedToucheableScript.OnTouched(new TouchableBehaviourData(touch, hitInfo, checkPhaseIfPressureTouch));
+                                    extendedTouchableScript.OnTouched(new TouchableBehaviourData(touch, hitInfo, checkPhaseIfPressureTouch));
                                 }
                                 else if (linkedBehaviour != null && touchableScript != null)
                                 {
