@@ -924,7 +924,7 @@ namespace Lanvivia
                             validSingleTapAndLift             &&
                             isValidTouchPhaseHit)
                         {
-                            bool doubleTapped = false;
+                            bool awaitingSecondTap = false;
 
                             // A tap arriving more than 0.4 s after the stored time only records
                             // the time and is swallowed. For example, with 10.0 stored, a tap at
@@ -934,10 +934,10 @@ namespace Lanvivia
                                 Time.time - TouchManager.doubleTapTimeThreshold > touchableObject.LastValidInteractionTime)
                             {
                                 touchableObject.SetLastValidInteractionTime(Time.time);
-                                doubleTapped = true;
+                                awaitingSecondTap = true;
                             }
 
-                            if (doubleTapped == false)
+                            if (awaitingSecondTap == false)
                             {
                                 //check for a touch listening behaviour extension
                                 ITouchableBehaviour touchableScript = linkedBehaviour as ITouchableBehaviour;
