@@ -363,9 +363,9 @@ namespace Lanvivia
             var uiHandlerManagers = Initialiser.GetManagerImplementerList<IInputHandlerManager >();
             if (uiHandlerManagers != null)
             {
-                foreach (IInputHandlerManager eventSystemManager in uiHandlerManagers)
+                foreach (IInputHandlerManager inputHandlerManager in uiHandlerManagers)
                 {
-                    if (eventSystemManager.IsHandlingInput(pointerId))
+                    if (inputHandlerManager.IsHandlingInput(pointerId))
                     {
                         return true;
                     }
