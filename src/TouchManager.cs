@@ -594,7 +594,7 @@ namespace Lanvivia
                     {
                         // The record keeps the start and the latest moved point from the first
                         // 0.3 s of the touch.
-                        if (this.swipeData.swipeTimer < 0.3f)
+                        if (this.swipeData.swipeTimer < InputSwipeData.SwipeDuration)
                         {
                             if (this.swipeData.touchPositions.Count > 1)
                             {
@@ -618,9 +618,9 @@ namespace Lanvivia
                         // A swipe needs a lift within 0.3 s and at least one Moved sample. The
                         // start point and the latest moved point are compared. For example,
                         // (100,100) to (120,100) is 20 > 15, so it fires.
-                        if (this.swipeData.swipeTimer < 0.3f && this.swipeData.touchPositions.Count > 1)
+                        if (this.swipeData.swipeTimer < InputSwipeData.SwipeDuration && this.swipeData.touchPositions.Count > 1)
                         {
-                            if (Vector2.Distance(this.swipeData.touchPositions[0], this.swipeData.touchPositions[1]) > 15f)
+                            if (Vector2.Distance(this.swipeData.touchPositions[0], this.swipeData.touchPositions[1]) > InputSwipeData.SwipeDistance)
                             {                                        
                                 this.Trigger(new NotificationInputSwipe(swipeData));
                             }
