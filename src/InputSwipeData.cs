@@ -12,11 +12,11 @@ namespace Lanvivia
 		//an index is used for the timer, but also a way to differentiate how long the touch has been active
 		public float swipeTimer = 0;
 		//sometimes we need to pass custom swipe data in, so lets just do it easily
-		private Direction definedDiration = Direction.Unknown;
+		private Direction definedDirection = Direction.Unknown;
 
 		public InputSwipeData(Direction direction)
 		{
-			this.definedDiration = direction;
+			this.definedDirection = direction;
 		}
 		
 		public InputSwipeData()
@@ -33,9 +33,9 @@ namespace Lanvivia
 			get 
 			{
 				//if the direction was set manually, not be a pixel movement distance, then return it
-				if (definedDiration != Direction.Unknown)
+				if (definedDirection != Direction.Unknown)
 				{
-					return definedDiration;
+					return definedDirection;
 				}
 				else
 				{
