@@ -129,7 +129,7 @@ namespace Lanvivia
                     // Care needs to be taken to add links before AddColliderLink is called if you require this to be cleared, because we need to use the colliders[] to add them to our empty list
                     colliders = null; // Don't need to reference a monobehaviour type in the inspector anymore
                 }
-                return colliderList as Collections.Generic.List<Collider>;
+                return colliderList;
             }
         }
 
