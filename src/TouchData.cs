@@ -114,9 +114,8 @@ namespace Lanvivia
                 // Began resets the lifespan state: the UI flags, the start position and the
                 // movement latch. A reused TouchData starts clean only through this phase.
                 case TouchPhase.Began:
-                    var isUi = isOverUi;
-                    HasAlwaysBeenOverUi = isUi;
-                    DidBeginOverUi = isUi;
+                    HasAlwaysBeenOverUi = isOverUi;
+                    DidBeginOverUi = isOverUi;
                     startPosition = positionUnaffectedByOffset;
                     HasBeenIntentionallyMovedDuringLifespan = false;
                     break;
