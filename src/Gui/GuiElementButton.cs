@@ -38,9 +38,9 @@ namespace Lanvivia.Gui
 
 		public static GuiElementButton Create(IGuiElementGroup group, GuiFormat format, Action onPressed)
 		{
-			var label = new GuiElementButton(format, onPressed);
-			group.AddElement(label);
-			return label;
+			var button = new GuiElementButton(format, onPressed);
+			group.AddElement(button);
+			return button;
 		}
 	}
 }
