@@ -71,9 +71,8 @@ namespace Lanvivia.Gui
 			Vector2 labelSize       = style.CalcSize(label);
 			Vector2 paddedSize      = padding.CalculatePaddedSize(labelSize);
 			Rect    positionRect    = positioning.position;
-			Rect    boundsRect      = new Rect(positionRect.x, positionRect.y, paddedSize.x, paddedSize.y);
 			
-			return boundsRect;
+			return new Rect(positionRect.x, positionRect.y, paddedSize.x, paddedSize.y);
 		}
 
 		public bool Render(Rect position)
