@@ -31,8 +31,7 @@ namespace Lanvivia
 		{
 			Vector2 differenceVector = (touch2Position - touch1Position).normalized;
 			float radians = Mathf.Atan2(differenceVector.y, differenceVector.x);
-			float angleRotate = radians * Mathf.Rad2Deg;
-			return angleRotate;
+			return radians * Mathf.Rad2Deg;
 		}
 
 		private static float GetTouchPanRotate(Vector2 touch1Position, Vector2 touch2Position)
