@@ -54,14 +54,14 @@ namespace Lanvivia.Gui
 
 		public static GuiAlignment FixedSize(float size)
 		{
-            var temp = new Vector2(size, size);
-            return new GuiAlignment(temp, temp);
+            var fixedSize = new Vector2(size, size);
+            return new GuiAlignment(fixedSize, fixedSize);
         }
 
 		public static GuiAlignment FixedSize(float horizontalSize, float verticalSize)
 		{
-            var temp = new Vector2(horizontalSize, verticalSize);
-            return new GuiAlignment(temp, temp);
+            var fixedSize = new Vector2(horizontalSize, verticalSize);
+            return new GuiAlignment(fixedSize, fixedSize);
         }
 
         public static GuiAlignment FixedSize(Vector2 size)
