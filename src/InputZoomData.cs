@@ -5,7 +5,7 @@ namespace Lanvivia
 	public class InputZoomData
 	{
 		//previous distance between the two touches
-		private float	PreviousZoomValue;
+		private float	previousZoomValue;
 
 		private const float handheldDamping = 0.5f;
 
@@ -13,7 +13,7 @@ namespace Lanvivia
 		{
 			LifespanDeltaZoom = 0f;
 			// Seeded before the first update so the first DeltaZoom is zero.
-			PreviousZoomValue = GetTouchMagnitude(touch1Position, touch2Position);
+			previousZoomValue = GetTouchMagnitude(touch1Position, touch2Position);
 			UpdateZoom(touch1Position, touch2Position, null, null);
 		}
 
@@ -41,10 +41,10 @@ namespace Lanvivia
 			float currentTouchMagnitude = GetTouchMagnitude(touch1Position, touch2Position);
 			ZoomCentre = (touch1Position + touch2Position) * 0.5f;
 			// Positive when the fingers spread: 100 pixels apart then 130 gives +30.
-			DeltaZoom = currentTouchMagnitude - PreviousZoomValue;
+			DeltaZoom = currentTouchMagnitude - previousZoomValue;
 
 			//Update the magnitude, to the current, so the following frame will yield a valid movement
-			PreviousZoomValue = currentTouchMagnitude;
+			previousZoomValue = currentTouchMagnitude;
 			TiltData = currentTiltData;
 			RotateData = currentRotateData;
 
