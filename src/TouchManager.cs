@@ -363,9 +363,9 @@ namespace Lanvivia
             var uiHandlerManagers = Initialiser.GetManagerImplementerList<IInputHandlerManager >();
             if (uiHandlerManagers != null)
             {
-                foreach (IInputHandlerManager eventSystemManager in uiHandlerManagers)
+                foreach (IInputHandlerManager inputHandlerManager in uiHandlerManagers)
                 {
-                    if (eventSystemManager.IsHandlingInput(pointerId))
+                    if (inputHandlerManager.IsHandlingInput(pointerId))
                     {
                         return true;
                     }
@@ -594,7 +594,7 @@ namespace Lanvivia
                     {
                         // The record keeps the start and the latest moved point from the first
                         // 0.3 s of the touch.
-                        if (this.swipeData.swipeTimer < 0.3f)
+                        if (this.swipeData.swipeTimer < InputSwipeData.SwipeDuration)
                         {
                             if (this.swipeData.touchPositions.Count > 1)
                             {
@@ -618,9 +618,9 @@ namespace Lanvivia
                         // A swipe needs a lift within 0.3 s and at least one Moved sample. The
                         // start point and the latest moved point are compared. For example,
                         // (100,100) to (120,100) is 20 > 15, so it fires.
-                        if (this.swipeData.swipeTimer < 0.3f && this.swipeData.touchPositions.Count > 1)
+                        if (this.swipeData.swipeTimer < InputSwipeData.SwipeDuration && this.swipeData.touchPositions.Count > 1)
                         {
-                            if (Vector2.Distance(this.swipeData.touchPositions[0], this.swipeData.touchPositions[1]) > 15f)
+                            if (Vector2.Distance(this.swipeData.touchPositions[0], this.swipeData.touchPositions[1]) > InputSwipeData.SwipeDistance)
                             {                                        
                                 this.Trigger(new NotificationInputSwipe(swipeData));
                             }
@@ -649,10 +649,10 @@ namespace Lanvivia
             if(Input.touchPressureSupported)
             {
                 bool       isExceeded        = singleTouch.WasPressureExceeded(this.pressureThreshold);
-                bool       modeCheck         = singleTouch.WasPressureReleased(this.pressureThreshold);
-                bool       doesModeBala      = isExceeded || modeCheck;
+                bool       isReleased        = singleTouch.WasPressureReleased(this.pressureThreshold);
+                bool       isPressureTouch   = isExceeded || isReleased;
                 
-                if(doesModeBala)
+                if(isPressureTouch)
                 {
                     NotificationSinglePressureTouch.Mode mode = isExceeded ? NotificationSinglePressureTouch.Mode.Exceeded : NotificationSinglePressureTouch.Mode.Released;
                     touchedObjectsInfo = touchedObjectsInfo ?? this.CheckForTouchableObjectHit(singleTouch);
@@ -924,7 +924,7 @@ namespace Lanvivia
                             validSingleTapAndLift             &&
                             isValidTouchPhaseHit)
                         {
-                            bool doubleTapped = false;
+                            bool awaitingSecondTap = false;
 
                             // A tap arriving more than 0.4 s after the stored time only records
                             // the time and is swallowed. For example, with 10.0 stored, a tap at
@@ -934,23 +934,23 @@ namespace Lanvivia
                                 Time.time - TouchManager.doubleTapTimeThreshold > touchableObject.LastValidInteractionTime)
                             {
                                 touchableObject.SetLastValidInteractionTime(Time.time);
-                                doubleTapped = true;
+                                awaitingSecondTap = true;
                             }
 
-                            if (doubleTapped == false)
+                            if (awaitingSecondTap == false)
                             {
                                 //check for a touch listening behaviour extension
-                                ITouchableBehaviour ToucheableScript = linkedBehaviour as ITouchableBehaviour;
-                                ITouchableBehaviourExtended ExtendedToucheableScript = linkedBehaviour as ITouchableBehaviourExtended;
+                                ITouchableBehaviour touchableScript = linkedBehaviour as ITouchableBehaviour;
+                                ITouchableBehaviourExtended extendedTouchableScript = linkedBehaviour as ITouchableBehaviourExtended;
                                 // The extended interface wins over the plain one. The notification
                                 // is used only when the behaviour implements neither.
-                                if (linkedBehaviour != null && ExtendedToucheableScript != null)
+                                if (linkedBehaviour != null && extendedTouchableScript != null)
                                 {
-                                    ExtendedToucheableScript.OnTouched(new TouchableBehaviourData(touch, hitInfo, checkPhaseIfPressureTouch));
+                                    extendedTouchableScript.OnTouched(new TouchableBehaviourData(touch, hitInfo, checkPhaseIfPressureTouch));
                                 }
-                                else if (linkedBehaviour != null && ToucheableScript != null)
+                                else if (linkedBehaviour != null && touchableScript != null)
                                 {
-                                    ToucheableScript.OnTouched();
+                                    touchableScript.OnTouched();
                                 }
                                 else
                                 {
