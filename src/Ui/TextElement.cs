@@ -236,8 +236,8 @@ namespace Lanvivia.Ui
 
                 // Each font is tried at its own Font.fontSize, not at the component's size; a
                 // negative result means every character fits.
-                var result2 = CompareFontToExtents(generator, font, fontSize, newText, extents);
-                if (result2 < 0)
+                var comparison = CompareFontToExtents(generator, font, fontSize, newText, extents);
+                if (comparison < 0)
                 {
                     return font; // Found the appropriate font, return now.
                 }
