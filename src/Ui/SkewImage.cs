@@ -79,9 +79,9 @@ namespace Lanvivia.Ui
                 // The fill amount is put back after the size is read, so the image keeps its fill.
                 var cachedFillAmount = fillAmount;
                 fillAmount = 1f;
-                var d = new Vector2(rectTransform.rect.width, rectTransform.rect.height);
+                var dimensions = new Vector2(rectTransform.rect.width, rectTransform.rect.height);
                 fillAmount = cachedFillAmount;
-                return d;
+                return dimensions;
             }
 
             return new Vector2(rectTransform.rect.width, rectTransform.rect.height);
