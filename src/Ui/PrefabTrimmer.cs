@@ -28,11 +28,11 @@ namespace Lanvivia.Ui
 
             // First we find all the game objects (and their components, along with specific UiPoplulator instances)
             // that will destroyed. 
-            foreach (var destroyInternal in destroyObjectList)
+            foreach (var destroyObject in destroyObjectList)
             {
                 // Only GameObject entries are scanned. Other Object entries are destroyed at the
                 // end without any dereferencing.
-                GameObject gameObject = destroyInternal as GameObject;
+                GameObject gameObject = destroyObject as GameObject;
 
                 // Skips an entry whose object was already collected, such as a child listed after
                 // its parent.
@@ -86,11 +86,11 @@ namespace Lanvivia.Ui
             }
 
             // Now it's deleted time, kids.
-            foreach (var destroyInternal in destroyObjectList)
+            foreach (var destroyObject in destroyObjectList)
             {
                 // Runs after every reference has been removed. Object.Destroy defers the actual
                 // removal until after the current update loop.
-                Object.Destroy(destroyInternal);
+                Object.Destroy(destroyObject);
             }
         }
     }
