@@ -41,12 +41,12 @@ namespace Lanvivia.Ui
                     // Grab all the transforms, along with their game objects and all their components.
                     var transforms = gameObject.GetComponentsInChildren<Transform>(true);
 
-                    foreach (var transformInternal in transforms)
+                    foreach (var childTransform in transforms)
                     {
-                        gameObjects.Add(transformInternal.gameObject);
+                        gameObjects.Add(childTransform.gameObject);
 
                         var components =
-                            transformInternal.GetComponents<Component>();
+                            childTransform.GetComponents<Component>();
 
                         ownedComponents.UnionWith(components);
 
