@@ -66,10 +66,10 @@ namespace Lanvivia.Ui
 
             // Now we find and remove any populator references that refer to any of the UiPopulators found above.
             // This removes their dependence on the UiPopulators that we are going to delete.
-            foreach (var cellDereferenceInternal in cellDereferenceList)
+            foreach (var cellPopulator in cellDereferenceList)
             {
                 // Cell populators drop references to populators that are about to be destroyed.
-                cellDereferenceInternal.Dereference(referencedPopulators);
+                cellPopulator.Dereference(referencedPopulators);
             }
 
             // Now we find and remove any populator references that refer to game objects, or components attached to game objects
