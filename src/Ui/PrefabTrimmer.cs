@@ -75,11 +75,11 @@ namespace Lanvivia.Ui
             // Now we find and remove any populator references that refer to game objects, or components attached to game objects
             // from the gameObjects and ownedComponents set above. This removes their dependence on the game objects and components
             // that we are going to destroy.
-            foreach (var selectorDereferenceInternal in
+            foreach (var selectorPopulator in
                 selectorDereferenceList)
             {
                 // Selector populators drop references to any collected object or component.
-                selectorDereferenceInternal.Dereference(
+                selectorPopulator.Dereference(
                     gameObjects,
                     ownedComponents
                 );
