@@ -82,12 +82,12 @@ namespace Lanvivia.Ui
             this.canvasGroupList.Clear();
 
             for (
-                Transform parentInternal = transform;
-                parentInternal != null;
-                parentInternal = parentInternal.parent
+                Transform currentTransform = transform;
+                currentTransform != null;
+                currentTransform = currentTransform.parent
             )
             {
-                this.canvasGroupList.AddRange(parentInternal.GetComponents<CanvasGroup>());
+                this.canvasGroupList.AddRange(currentTransform.GetComponents<CanvasGroup>());
             }
         }
     }
