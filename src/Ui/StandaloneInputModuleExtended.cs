@@ -211,24 +211,24 @@ namespace Lanvivia.Ui
                     // The pressed and released out flags are required by GetTouchPointerEventData
                     // but not used here.
                     var pressed = false;
-                    var usedThrowAwayData2 = false;
+                    var released = false;
                     switch (touch.phase)
                     {
                         case TouchPhase.Began:
                         {
-                            OnTouchDown(GetTouchPointerEventData(touch, out pressed, out usedThrowAwayData2));
+                            OnTouchDown(GetTouchPointerEventData(touch, out pressed, out released));
                             break;
                         }
                         case TouchPhase.Canceled:
                         {
                             // A cancelled touch takes the same up path, so it can still raise a
                             // tap if it ended over the same object.
-                            OnTouchUp(GetTouchPointerEventData(touch, out pressed, out usedThrowAwayData2));
+                            OnTouchUp(GetTouchPointerEventData(touch, out pressed, out released));
                             break;
                         }
                         case TouchPhase.Ended:
                         {
-                            OnTouchUp(GetTouchPointerEventData(touch, out pressed, out usedThrowAwayData2));
+                            OnTouchUp(GetTouchPointerEventData(touch, out pressed, out released));
                             break;
                         }
                     }
