@@ -152,10 +152,10 @@ namespace Lanvivia.Ui
             }
 
             //Account for screen resolution.
-            var finalScreenResolutionMultipler = scaleScreenSizeCurve
+            var finalScreenResolutionMultiplier = scaleScreenSizeCurve
                 .Evaluate(PhysicalScreenSizeInInches);
 
-            SetScaleFactor(finalScreenResolutionMultipler * scaleFactor);
+            SetScaleFactor(finalScreenResolutionMultiplier * scaleFactor);
             SetReferencePixelsPerUnit(m_ReferencePixelsPerUnit);
         }
 
