@@ -139,7 +139,7 @@ namespace Lanvivia.Ui
 				var viewportRectangle = scrollRect.viewport.rect;
 				var largestRectangleArea = 0f;
 
-				var targetPage = 0;
+				var closestPage = 0;
 
 				for (int pageIndex = 0; pageIndex < PageCount; pageIndex++)
 				{
@@ -153,13 +153,13 @@ namespace Lanvivia.Ui
 
 						if (rectangleArea > largestRectangleArea)
 						{
-							targetPage = pageIndex;
+							closestPage = pageIndex;
 							largestRectangleArea = rectangleArea;
 						}
 					}
 				}
 
-				return targetPage;
+				return closestPage;
 			}
 		}
 
