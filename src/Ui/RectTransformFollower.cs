@@ -25,9 +25,6 @@ namespace Lanvivia.Ui
 
         public Rect rectangle;
 
-        private Rect sourceRectangle;
-        private Rect destinationRectangle;
-
         protected virtual void Update()
         {
             var currentRectangle = rectTransform.GetScreenRectangle(canvas);
