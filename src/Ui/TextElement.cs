@@ -271,7 +271,6 @@ namespace Lanvivia.Ui
             }
 
             // Store previous values
-            var prevFont = font;
             // Read before the searches below, which write into font and fontSize.
             var prevFontSize = fontSize;
 
