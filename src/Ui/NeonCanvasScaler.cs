@@ -168,7 +168,7 @@ namespace Lanvivia.Ui
             // The keys map the min size to its multiplier, the reference size to 1 and the max
             // size to its multiplier. For example, with 4 to 0.8, 6 to 1.0 and 10 to 1.3, a 5-inch
             // screen falls between 0.8 and 1.0.
-            var scaleCurve = new AnimationCurve(
+            return new AnimationCurve(
                     new Keyframe(
                         defaultScale.minScreenSize,
                         defaultScale.scaleMultiplierForMinScreenSize
@@ -179,8 +179,6 @@ namespace Lanvivia.Ui
                         defaultScale.scaleMultiplierForMaxScreenSize
                     )
                 );
-
-            return scaleCurve;
         }
 
         private void SetDefaultScaleValues()
