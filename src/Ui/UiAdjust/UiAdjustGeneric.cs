@@ -18,7 +18,6 @@ namespace Lanvivia.Ui.UiAdjust {
 
         private TAdjust unadjustedValue;
 
-        [SerializeField]
         protected abstract Lanvivia.Collections.Generic.IEnumerable<AdjustInfo> AdjustInfos { get; }
 
         protected abstract void CacheUiComponent();
