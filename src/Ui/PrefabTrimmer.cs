@@ -28,11 +28,11 @@ namespace Lanvivia.Ui
 
             // First we find all the game objects (and their components, along with specific UiPoplulator instances)
             // that will destroyed. 
-            foreach (var destroyInternal in destroyObjectList)
+            foreach (var destroyObject in destroyObjectList)
             {
                 // Only GameObject entries are scanned. Other Object entries are destroyed at the
                 // end without any dereferencing.
-                GameObject gameObject = destroyInternal as GameObject;
+                GameObject gameObject = destroyObject as GameObject;
 
                 // Skips an entry whose object was already collected, such as a child listed after
                 // its parent.
@@ -41,12 +41,12 @@ namespace Lanvivia.Ui
                     // Grab all the transforms, along with their game objects and all their components.
                     var transforms = gameObject.GetComponentsInChildren<Transform>(true);
 
-                    foreach (var transformInternal in transforms)
+                    foreach (var childTransform in transforms)
                     {
-                        gameObjects.Add(transformInternal.gameObject);
+                        gameObjects.Add(childTransform.gameObject);
 
                         var components =
-                            transformInternal.GetComponents<Component>();
+                            childTransform.GetComponents<Component>();
 
                         ownedComponents.UnionWith(components);
 
@@ -66,31 +66,31 @@ namespace Lanvivia.Ui
 
             // Now we find and remove any populator references that refer to any of the UiPopulators found above.
             // This removes their dependence on the UiPopulators that we are going to delete.
-            foreach (var cellDereferenceInternal in cellDereferenceList)
+            foreach (var cellPopulator in cellDereferenceList)
             {
                 // Cell populators drop references to populators that are about to be destroyed.
-                cellDereferenceInternal.Dereference(referencedPopulators);
+                cellPopulator.Dereference(referencedPopulators);
             }
 
             // Now we find and remove any populator references that refer to game objects, or components attached to game objects
             // from the gameObjects and ownedComponents set above. This removes their dependence on the game objects and components
             // that we are going to destroy.
-            foreach (var selectorDereferenceInternal in
+            foreach (var selectorPopulator in
                 selectorDereferenceList)
             {
                 // Selector populators drop references to any collected object or component.
-                selectorDereferenceInternal.Dereference(
+                selectorPopulator.Dereference(
                     gameObjects,
                     ownedComponents
                 );
             }
 
             // Now it's deleted time, kids.
-            foreach (var destroyInternal in destroyObjectList)
+            foreach (var destroyObject in destroyObjectList)
             {
                 // Runs after every reference has been removed. Object.Destroy defers the actual
                 // removal until after the current update loop.
-                Object.Destroy(destroyInternal);
+                Object.Destroy(destroyObject);
             }
         }
     }
