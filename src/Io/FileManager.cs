@@ -23,13 +23,13 @@ namespace Lanvivia.Io {
     /// </summary>
     public class FileManager : Manager {
 
-        private ExecutionManager executionManger;
+        private ExecutionManager executionManager;
 
         public FileManager() : base() {}
 
         protected override void OnRegister() {
             base.OnRegister();
-            executionManger = Initialiser.AcquireManager<ExecutionManager>();
+            executionManager = Initialiser.AcquireManager<ExecutionManager>();
         }
 
         protected override void OnDeactivate() {
@@ -88,7 +88,7 @@ namespace Lanvivia.Io {
                     // Cancelled or Released operations are not queued, so their callbacks are not
                     // run from here.
                     if (operation.State != OperationState.Cancelled && operation.State != OperationState.Released) {
-                        executionManger.EnqueueExecution(operation);
+                        executionManager.EnqueueExecution(operation);
                     }
                 }
             });
@@ -115,7 +115,7 @@ namespace Lanvivia.Io {
                     operation.HandleException(exception);
                 } finally {
                     if (operation.State != OperationState.Cancelled && operation.State != OperationState.Released) {
-                        executionManger.EnqueueExecution(operation);
+                        executionManager.EnqueueExecution(operation);
                     }
                 }
             });
@@ -127,11 +127,11 @@ namespace Lanvivia.Io {
         /// delivered after a cancel.
         /// </summary>
         private void CancelExecution(Operation operation) {
-            executionManger.RemoveExecution(operation);
+            executionManager.RemoveExecution(operation);
         }
 
         private void CancelExecution<TData>(Operation<TData> operation) {
-            executionManger.RemoveExecution(operation);
+            executionManager.RemoveExecution(operation);
         }
 
         #endregion
@@ -173,7 +173,7 @@ namespace Lanvivia.Io {
                     operation.HandleException(exception);
                 } finally {
                     if (operation.State != OperationState.Cancelled && operation.State != OperationState.Released) {
-                        executionManger.EnqueueExecution(operation);
+                        executionManager.EnqueueExecution(operation);
                     }
                 }
             });
@@ -205,7 +205,7 @@ namespace Lanvivia.Io {
                     operation.HandleException(exception);
                 } finally {
                     if (operation.State != OperationState.Cancelled && operation.State != OperationState.Released) {
-                        executionManger.EnqueueExecution(operation);
+                        executionManager.EnqueueExecution(operation);
                     }
                 }
             });
