@@ -32,7 +32,7 @@ namespace Lanvivia.Timing
         /// new sample wins if its offset is under the old one plus about 0.069 s.
         /// </summary>
         const double MaximumDriftRate = 6.944444444444444e-05;
-        const double MaximumAcquistionDuration = 30;
+        const double MaximumAcquisitionDuration = 30;
 
         public double SteadyDifference { get; private set; }
 
@@ -55,7 +55,7 @@ namespace Lanvivia.Timing
 
                 // Round trips longer than 30 s do not update the estimate, but the resync below
                 // still runs.
-                if( duration <= MaximumAcquistionDuration) { // valid
+                if( duration <= MaximumAcquisitionDuration) { // valid
                     // Half the round trip is taken as the one-way delay. Example: start 10 s, end
                     // 10.4 s and remote 5000 s give offset 0.2 s and SteadyDifference 4989.8 s.
                     double offset = duration / 2;
