@@ -63,9 +63,9 @@ namespace Lanvivia.Timing
                     double lastAcquisitionDelta = now - minimumAcquisitionOffsetSteadyTime;
 
                     double theoreticalDriftFromLastRead = MaximumDriftRate * lastAcquisitionDelta;
-                    double maximumAcquisiitonOffset = minimumAcquisitionOffset + theoreticalDriftFromLastRead;
+                    double maximumAcquisitionOffset = minimumAcquisitionOffset + theoreticalDriftFromLastRead;
 
-                    if( offset < maximumAcquisiitonOffset ) { // better latency
+                    if( offset < maximumAcquisitionOffset ) { // better latency
                         double safeRemoteTime = acquiredRemoteTime + offset;
 
                         SteadyDifference = safeRemoteTime - now;
