@@ -8,7 +8,7 @@ namespace Lanvivia.Timing
     {
         public interface IAcquisition
         {
-            void Complete( double endTime );
+            void Complete( double acquiredTime );
         }
 
         private class AcquisitionHandle : IAcquisition
