@@ -188,8 +188,8 @@ namespace Lanvivia.Timing
 
         public int CompareTo(object obj)
         {
-            TimeSpan otherTimepsan = ((MonotonicTime)obj).timespan;
-            return this.timespan.CompareTo(otherTimepsan);
+            TimeSpan otherTimespan = ((MonotonicTime)obj).timespan;
+            return this.timespan.CompareTo(otherTimespan);
         }
 
         public override string ToString ()
