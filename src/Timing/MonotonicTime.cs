@@ -46,15 +46,13 @@ namespace Lanvivia.Timing
         public MonotonicTime Add( TimeSpan duration )
         {
             TimeSpan returnedTimespan = this.timespan.Add(duration);
-            MonotonicTime monotonicTime = new MonotonicTime(returnedTimespan);
-            return monotonicTime;
+            return new MonotonicTime(returnedTimespan);
         }
 
         public MonotonicTime Subtract( TimeSpan duration )
         {
             TimeSpan returnedTimespan = this.timespan.Subtract(duration);
-            MonotonicTime monotonicTime= new MonotonicTime(returnedTimespan);
-            return monotonicTime;
+            return new MonotonicTime(returnedTimespan);
         }
 
         /// <summary>
@@ -80,8 +78,7 @@ namespace Lanvivia.Timing
             // Converts onto the SteadyTime scale before wrapping.
             double unixTimeSeconds = SteadyTime.FromUnixTime(unixTime);
             TimeSpan timespan = TimeSpan.FromSeconds(unixTimeSeconds);
-            MonotonicTime monotonicTime = new MonotonicTime(timespan);
-            return monotonicTime;
+            return new MonotonicTime(timespan);
         }
 
         public UnixTime ToUnix()
@@ -130,8 +127,7 @@ namespace Lanvivia.Timing
         public static MonotonicTime now { get {
             double nowSeconds = SteadyTime.Now;
             TimeSpan nowTimespan = System.TimeSpan.FromSeconds(nowSeconds);
-            MonotonicTime now = new MonotonicTime(nowTimespan);
-            return now;
+            return new MonotonicTime(nowTimespan);
         } }
 
         public static TimeSpan operator -(MonotonicTime time1, MonotonicTime time2)
