@@ -62,8 +62,7 @@ namespace Lanvivia.Timing.Timer
         public virtual TimeSpan timeRemaining { get {
             MonotonicTime now = MonotonicTime.now;
             // Negative once the expiry has passed.
-            TimeSpan timeSinceStart = expiryTime.TimeSince(now);
-            return timeSinceStart;
+            return expiryTime.TimeSince(now);
         } }
 
         [SerialiseIgnoreAttribute]
