@@ -103,9 +103,7 @@ namespace Lanvivia.Timing
 
         private bool RemoveTimer(ITimer timer)
         {
-            bool success = this.timersByExpiryTime.Remove(timer);
-
-            return success;
+            return this.timersByExpiryTime.Remove(timer);
         }
 
         public void StartTimer<TTimer>(TTimer timer) where TTimer : BaseTimer<TTimer>
