@@ -79,12 +79,6 @@ namespace Lanvivia.AudioManagement
 		private static Lanvivia.Collections.Generic.Dictionary<AudioCategory, MuteReasons> internalMuteReasonsByCategory = null;
 
 
-		private static bool isPlaying
-		{
-			get { return true; }
-		}
-		
-		
 		/// <summary>
 		/// Built on first access, which reads the saved preferences. Only the "PlayerPreferences"
 		/// reason is restored; every other reason starts cleared on each run.
@@ -129,7 +123,7 @@ namespace Lanvivia.AudioManagement
 			// Initialise category as muted based on player preferences.
 			MuteReasons muteReasons = new MuteReasons();
 			
-			if (isPlaying)
+			if (Application.isPlaying)
 			{
 				string playerPrefKey = GetKeyForCategory(category);
 
