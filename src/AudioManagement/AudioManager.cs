@@ -514,9 +514,9 @@ namespace Lanvivia.AudioManagement
 		{
 			// FindMatchingGroups can return groups whose path merely contains the name, so an
 			// exact name match is required. For example, "Master" also matches "MasterSfx".
-			AudioMixerGroup[] matchingMixerGroupGroups = mixer.FindMatchingGroups(mixerGroupName);
+			AudioMixerGroup[] matchingMixerGroups = mixer.FindMatchingGroups(mixerGroupName);
 				
-			foreach (AudioMixerGroup eachMixerGroup in matchingMixerGroupGroups)
+			foreach (AudioMixerGroup eachMixerGroup in matchingMixerGroups)
 			{
 				if (eachMixerGroup.name == mixerGroupName)
 				{
