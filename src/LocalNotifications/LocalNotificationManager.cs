@@ -81,7 +81,7 @@ namespace Lanvivia.LocalNotifications
 		{
 			if (!hasFullyInitialised)
 			{
-				var mobileNotificationServicesType = new Collections.Generic.List<ILocalNotificationServices>();
+				var implementations = new Collections.Generic.List<ILocalNotificationServices>();
 
 				// Only the assembly that declares ILocalNotificationServices is scanned. Every
 				// concrete implementation is created through its parameterless constructor.
@@ -89,15 +89,15 @@ namespace Lanvivia.LocalNotifications
 				foreach (var type in allTypesInAssembly)
 				{
 					if (typeof(ILocalNotificationServices).IsAssignableFrom(type) && !type.IsAbstract)
-						mobileNotificationServicesType.Add((ILocalNotificationServices)Activator.CreateInstance(type));
+						implementations.Add((ILocalNotificationServices)Activator.CreateInstance(type));
 				}
 
 				// hasFullyInitialised stays false here, so each later call scans again and the
 				// schedule and cancel methods do nothing.
-				if (mobileNotificationServicesType.Count == 0)
+				if (implementations.Count == 0)
 					return;
 				
-				if (mobileNotificationServicesType.Count > 0)
+				if (implementations.Count > 0)
 				{
 					// On the very first run the event is always raised and flagged as first time.
 					// After that it is raised only when the state differs from the stored one.
@@ -118,12 +118,12 @@ namespace Lanvivia.LocalNotifications
 						}
 					};
 
-					localNotificationServices = mobileNotificationServicesType[0];
+					localNotificationServices = implementations[0];
 					
 					localNotificationServices.Initialise(this, onInitialised);
 
 					// This is thrown after the first implementation has already been initialised.
-					if (mobileNotificationServicesType.Count > 1)
+					if (implementations.Count > 1)
 						throw new ApplicationException("More than one implementation of ILocalNotificationServices found. Only one implementation of ILocalNotificationServices should be available per platform");
 				}
 
