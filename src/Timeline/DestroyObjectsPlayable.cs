@@ -23,7 +23,7 @@ namespace Lanvivia.Timeline
 				{
 					// Unity's bool conversion skips nulls and objects already destroyed. Slots are
 					// cleared so a replay does nothing more.
-					if (!!objectsToDestroy[i])
+					if (objectsToDestroy[i])
 					{
 						HierarchyHelper.Destroy(objectsToDestroy[i]);
 						objectsToDestroy[i] = null;
