@@ -38,9 +38,9 @@ namespace Lanvivia.Timeline
                 var resolver = graph.GetResolver();
                 for (int i = 0; i < animatorStates.Count; ++i)
                 {
-                    var asset = animatorStates[i];
+                    var stateReference = animatorStates[i];
                     // An unbound reference resolves to null, and the behaviour skips that entry.
-                    states[i].animator = asset.animator.Resolve(resolver);
+                    states[i].animator = stateReference.animator.Resolve(resolver);
                     states[i].layer = animatorStates[i].layer;
                     states[i].stateName = animatorStates[i].stateName;
                     states[i].setAndDisable = animatorStates[i].setAndDisable;
