@@ -104,15 +104,15 @@ namespace Lanvivia.Io
         public static PathType[] GetFiles(PathType path)
         {
             string directoryPathString = Lanvivia.Io.Path.BasePath.Manipulator.GetAsString(path);
-            string[] directoriesStrings = System.IO.Directory.GetFiles(directoryPathString);
-            return CreatePathsFromStrings(directoriesStrings);
+            string[] filesStrings = System.IO.Directory.GetFiles(directoryPathString);
+            return CreatePathsFromStrings(filesStrings);
         }
 
         public static PathType[] GetFiles(PathType path, string searchPattern, SearchOption searchOption = SearchOption.TopDirectoryOnly)
         {
             string directoryPathString = Lanvivia.Io.Path.BasePath.Manipulator.GetAsString(path);
-            string[] directoriesStrings = System.IO.Directory.GetFiles(directoryPathString, searchPattern, ConvertSearchOption(searchOption));
-            return CreatePathsFromStrings(directoriesStrings);
+            string[] filesStrings = System.IO.Directory.GetFiles(directoryPathString, searchPattern, ConvertSearchOption(searchOption));
+            return CreatePathsFromStrings(filesStrings);
         }
     }    
 }
