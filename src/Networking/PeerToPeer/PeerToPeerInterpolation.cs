@@ -220,10 +220,10 @@ namespace Lanvivia.Networking.PeerToPeer
         public override void Setup(IInitialiser initialiser, bool isClient, bool isServer)
         {
             // This value is used as milliseconds: 100 ms gives a 75 ms correction window.
-            var correctionSeconds = sendIntervalInMs * 0.75f;
+            var correctionMilliseconds = sendIntervalInMs * 0.75f;
             
             base.Setup(initialiser, isClient, isServer);
-            errorCorrectionDuration = TimeSpan.FromMilliseconds(correctionSeconds);
+            errorCorrectionDuration = TimeSpan.FromMilliseconds(correctionMilliseconds);
         }
 
         // Reset
