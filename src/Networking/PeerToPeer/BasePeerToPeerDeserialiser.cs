@@ -68,9 +68,9 @@ namespace Lanvivia.Networking.PeerToPeer
 
         private object DeserialiseObjectAsInterface(Type interfaceType)
         {
-            uint enumIndex = DeserialiseAsUint();
+            uint typeId = DeserialiseAsUint();
             TypeImplementationHandler handler = TypeHelper.AcquireConcreteClassHandler(interfaceType);
-            Type implementationType = handler.GetType(enumIndex);
+            Type implementationType = handler.GetType(typeId);
 
             return InvokeDeserialisationConstructor(implementationType);
         }
