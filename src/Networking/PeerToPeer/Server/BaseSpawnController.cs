@@ -225,9 +225,9 @@ namespace Lanvivia.Networking.PeerToPeer.Server
         /// </summary>
         private void SpawnMachine(IPeerToPeerConnectionId authorityId, GameObject prefab, IPeerToPeerMachineId machineId)
         {
-            BasePeerToPeerBehaviour gameObject = InstantiateMachine(authorityId, prefab, machineId);
+            BasePeerToPeerBehaviour machineBehaviour = InstantiateMachine(authorityId, prefab, machineId);
 
-            GameObject machineGameObject = gameObject.gameObject;
+            GameObject machineGameObject = machineBehaviour.gameObject;
 
             instancesByMachineId.Add(machineId, machineGameObject);
         }
