@@ -15,8 +15,8 @@ namespace Lanvivia.Networking.PeerToPeer {
         void SerialiseObjectAsEnum(object enumToSerialise) {
             // Convert.ToUInt32 throws OverflowException for an enum whose underlying value is
             // negative or above uint.MaxValue.
-            var u = Convert.ToUInt32(enumToSerialise);
-            Serialise(u);
+            var enumValue = Convert.ToUInt32(enumToSerialise);
+            Serialise(enumValue);
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace Lanvivia.Networking.PeerToPeer {
             // Enums have to be cast as uint otherwise they will be silently casted as their
             // underlying value and we just wont be able to get the correct derserialised value.
             if (primitiveType.IsEnum) {
-                var u = Convert.ToUInt32(primitiveToSerialise);
-                Serialise(u);
+                var enumValue = Convert.ToUInt32(primitiveToSerialise);
+                Serialise(enumValue);
             }
             else {
                 SerialiseAsPrimitiveType(primitiveToSerialise);
