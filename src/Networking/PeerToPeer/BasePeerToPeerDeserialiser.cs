@@ -172,15 +172,15 @@ namespace Lanvivia.Networking.PeerToPeer
             return serialisableInterface;
         }
 
-        public void DeserialiseInterface<TPrimitive>(out TPrimitive[] arrayToDeserialise)
-            where TPrimitive : IPeerToPeerDeserialisation
+        public void DeserialiseInterface<TInterface>(out TInterface[] arrayToDeserialise)
+            where TInterface : IPeerToPeerDeserialisation
         {
             uint numElements = Deserialise<uint>();
-            List<TPrimitive> elements = new List<TPrimitive>();
+            List<TInterface> elements = new List<TInterface>();
 
             for (uint ctr = 0; ctr < numElements; ++ctr)
             {
-                TPrimitive element;
+                TInterface element;
                 DeserialiseInterface(out element);
                 elements.Add(element);
             }

@@ -42,7 +42,7 @@ namespace Lanvivia.Networking.PeerToPeer
 
         TInterface DeserialiseInterface<TInterface>() where TInterface : IPeerToPeerDeserialisation;
 
-        void DeserialiseInterface<TPrimitive>(out TPrimitive[] arrayToDeserialise) where TPrimitive : IPeerToPeerDeserialisation;
+        void DeserialiseInterface<TInterface>(out TInterface[] arrayToDeserialise) where TInterface : IPeerToPeerDeserialisation;
 
         object DeserialiseObjectOfType(Type serialisationType);
 
