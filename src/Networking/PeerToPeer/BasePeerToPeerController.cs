@@ -71,9 +71,9 @@ namespace Lanvivia.Networking.PeerToPeer
         public static TController Create<TController>(IInitialiser initialiser, Action<BasePeerToPeerController> onInitialised)
             where TController : BasePeerToPeerController
         {
-            TController caller = ScriptableObject.CreateInstance<TController>();
-            caller.Setup(initialiser, onInitialised);
-            return caller;
+            TController controller = ScriptableObject.CreateInstance<TController>();
+            controller.Setup(initialiser, onInitialised);
+            return controller;
         }
         #endregion
     }

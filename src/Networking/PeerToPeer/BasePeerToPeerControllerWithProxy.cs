@@ -74,17 +74,17 @@ namespace Lanvivia.Networking.PeerToPeer
         public static TController Create<TController>(IInitialiser initialiser, TProxy proxy, Action<BasePeerToPeerControllerWithProxy<TProxy>> onInitialised)
             where TController : BasePeerToPeerControllerWithProxy<TProxy>
         {
-            TController caller = ScriptableObject.CreateInstance<TController>();
-            caller.Setup(initialiser, proxy, onInitialised);
-            return caller;
+            TController controller = ScriptableObject.CreateInstance<TController>();
+            controller.Setup(initialiser, proxy, onInitialised);
+            return controller;
         }
 
         /// <remarks>Uses reflection to create the controller from its class name.</remarks>
         public static BasePeerToPeerControllerWithProxy<TProxy> Create(string className, IInitialiser initialiser, TProxy proxy, Action<BasePeerToPeerControllerWithProxy<TProxy>> onInitialised)
         {
-            var caller = (BasePeerToPeerControllerWithProxy<TProxy>)ScriptableObject.CreateInstance(className);
-            caller.Setup(initialiser, proxy, onInitialised);
-            return caller;
+            var controller = (BasePeerToPeerControllerWithProxy<TProxy>)ScriptableObject.CreateInstance(className);
+            controller.Setup(initialiser, proxy, onInitialised);
+            return controller;
         }
         #endregion
     }
