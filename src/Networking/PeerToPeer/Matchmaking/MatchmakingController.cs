@@ -40,12 +40,12 @@ namespace Lanvivia.Networking.PeerToPeer.Matchmaking
 
         public void BeginFindingMatch(FindMatchRequest request, IAsynchronousOperation<FindMatchReponse> callbacks)
         {
-            ((IPeerToPeerMatchmaking)matchmaker).BeginFindingMatch(request, callbacks);
+            matchmaker.BeginFindingMatch(request, callbacks);
         }
 
         public void BeginCreatingMatch(CreateMatchRequest request, IAsynchronousOperation<CreateMatchResponse> callbacks)
         {
-            ((IPeerToPeerMatchmaking)matchmaker).BeginCreatingMatch(request, callbacks);
+            matchmaker.BeginCreatingMatch(request, callbacks);
         }
 
         public static MatchmakingController Create(IInitialiser initialiser, IPeerToPeerMatchmaker matchmaker)
