@@ -242,7 +242,7 @@ namespace Lanvivia.Networking.PeerToPeer
             serverController = ServerController.Create(Initialiser, serverConnection);
             // spawnController is passed as it is at this moment. One acquired after the server
             // starts does not get this call.
-            global::Lanvivia.Networking.PeerToPeer.Server.BaseSpawnController.Manipulation.SetConnection(spawnController, this, serverConnection);
+            BaseSpawnController.Manipulation.SetConnection(spawnController, this, serverConnection);
 
             // These three listeners are removed in OnServerStopped, so they exist only while a
             // server runs.
