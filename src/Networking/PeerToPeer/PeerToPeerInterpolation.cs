@@ -76,8 +76,7 @@ namespace Lanvivia.Networking.PeerToPeer
             get { return transform.position; }
             set
             {
-                var localHasAuthority = hasAuthority;
-                if (!localHasAuthority)
+                if (!hasAuthority)
                 {
                     var message = String.Format(
                         "Cannot set position for a non-authoritative behaviour (netId={0}).",
@@ -97,14 +96,11 @@ namespace Lanvivia.Networking.PeerToPeer
                 // With no subscriber this throws NullReferenceException. With several subscribers,
                 // the last one's result is used. A getter must be attached before position
                 // synchronisation is initialised.
-                var velocity = velocityGetter.Invoke();
-
-                return velocity;
+                return velocityGetter.Invoke();
             }
             set
             {
-                var localHasAuthority = hasAuthority;
-                if (!localHasAuthority)
+                if (!hasAuthority)
                 {
                     var message = String.Format(
                         "Cannot set velocity for a non-authoritative behaviour (netId={0}).",
@@ -120,8 +116,7 @@ namespace Lanvivia.Networking.PeerToPeer
             get { return transform.rotation; }
             set
             {
-                var localHasAuthority = hasAuthority;
-                if (!localHasAuthority)
+                if (!hasAuthority)
                 {
                     var message = String.Format(
                         "Cannot set rotation for a non-authoritative behaviour (netId={0}).",
@@ -137,8 +132,7 @@ namespace Lanvivia.Networking.PeerToPeer
             get { return transform.localScale; }
             set
             {
-                var localHasAuthority = hasAuthority;
-                if (!localHasAuthority)
+                if (!hasAuthority)
                 {
                     var message = String.Format(
                         "Cannot set scale for a non-authoritative behaviour (netId={0}).",
@@ -556,9 +550,7 @@ namespace Lanvivia.Networking.PeerToPeer
         }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var result = base.OnSerialize(writer, forceAll);
-
-            return result;
+            return base.OnSerialize(writer, forceAll);
         }
         public override void OnDeserialize(NetworkReader reader, bool initialState)
         {
