@@ -42,9 +42,7 @@ namespace Lanvivia.Networking.PeerToPeer
         }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var result = base.OnSerialize(writer, forceAll);
-
-            return result;
+            return base.OnSerialize(writer, forceAll);
         }
         public override void OnDeserialize(NetworkReader reader, bool initialState)
         {
