@@ -18,8 +18,7 @@ namespace Lanvivia.Networking.PeerToPeer
             TProxy proxy = this.proxy;
             IPeerToPeerInstanceId netId = proxy.netId;
 
-            bool result = notification.IsIntendedFor(netId);
-            return result;
+            return notification.IsIntendedFor(netId);
         }
 
         protected bool IsMyMessage(BasePeerToPeerMessageWithPeerToPeerId message)
@@ -27,8 +26,7 @@ namespace Lanvivia.Networking.PeerToPeer
             TProxy proxy = this.proxy;
             IPeerToPeerInstanceId netId = proxy.netId;
 
-            bool result = message.IsIntendedFor(netId);
-            return result;
+            return message.IsIntendedFor(netId);
         }
     }
 }
