@@ -17,8 +17,7 @@ namespace Lanvivia.Networking.PeerToPeer
             TProxy proxy = this.proxy;
             IPeerToPeerInstanceId netId = proxy.netId;
 
-            bool result = notification.IsIntendedFor(netId);
-            return result;
+            return notification.IsIntendedFor(netId);
         }
 
         protected bool IsMyMessage(BasePeerToPeerMessageWithPeerToPeerId message)
@@ -26,8 +25,7 @@ namespace Lanvivia.Networking.PeerToPeer
             TProxy proxy = this.proxy;
             IPeerToPeerInstanceId netId = proxy.netId;
 
-            bool result = message.IsIntendedFor(netId);
-            return result;
+            return message.IsIntendedFor(netId);
         }
     }
 }
