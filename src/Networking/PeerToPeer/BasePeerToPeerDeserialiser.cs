@@ -27,9 +27,7 @@ namespace Lanvivia.Networking.PeerToPeer
             try
             {
                 object[] arguments = new object[] { this };
-                object instance = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-
-                newObject = instance;
+                newObject = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             }
             catch
             {
