@@ -103,12 +103,12 @@ namespace Lanvivia.Networking.PeerToPeer {
             }
 
             // Pop off the sign bit of the last component.
-            var v = value & 1;
+            var isLastNegative = value & 1;
 
             // The components are normalised, so the last one is computed by: Math.sqrt(1 - sum of the others squared)
             components[lastComponentIndex] = Mathf.Sqrt(1 - sumOfSquared);
             // The last component's sign bit is the top bit, set first during compression.
-            if (v != 0) {
+            if (isLastNegative != 0) {
                 components[lastComponentIndex] = -components[lastComponentIndex];
             }
         }
