@@ -27,9 +27,7 @@ namespace Lanvivia.Networking.PeerToPeer
             try
             {
                 object[] arguments = new object[] { this };
-                object instance = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-
-                newObject = instance;
+                newObject = TypeHelper.InvokeConstructor(type, arguments, BindingFlags.CreateInstance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             }
             catch
             {
@@ -68,9 +66,9 @@ namespace Lanvivia.Networking.PeerToPeer
 
         private object DeserialiseObjectAsInterface(Type interfaceType)
         {
-            uint enumIndex = DeserialiseAsUint();
+            uint typeId = DeserialiseAsUint();
             TypeImplementationHandler handler = TypeHelper.AcquireConcreteClassHandler(interfaceType);
-            Type implementationType = handler.GetType(enumIndex);
+            Type implementationType = handler.GetType(typeId);
 
             return InvokeDeserialisationConstructor(implementationType);
         }
@@ -172,15 +170,15 @@ namespace Lanvivia.Networking.PeerToPeer
             return serialisableInterface;
         }
 
-        public void DeserialiseInterface<TPrimitive>(out TPrimitive[] arrayToDeserialise)
-            where TPrimitive : IPeerToPeerDeserialisation
+        public void DeserialiseInterface<TInterface>(out TInterface[] arrayToDeserialise)
+            where TInterface : IPeerToPeerDeserialisation
         {
             uint numElements = Deserialise<uint>();
-            List<TPrimitive> elements = new List<TPrimitive>();
+            List<TInterface> elements = new List<TInterface>();
 
             for (uint ctr = 0; ctr < numElements; ++ctr)
             {
-                TPrimitive element;
+                TInterface element;
                 DeserialiseInterface(out element);
                 elements.Add(element);
             }
