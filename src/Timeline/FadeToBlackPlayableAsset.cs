@@ -39,13 +39,13 @@ namespace Lanvivia.Timeline
             // fadeType is Custom.
             fadeCurve = GetAnimationCurve();
 
-            ScriptPlayable<FadeToBlackPlayable> playableAsset = ScriptPlayable<FadeToBlackPlayable>.Create(graph);
-            FadeToBlackPlayable fadeableAssetBehaviour = playableAsset.GetBehaviour();
+            ScriptPlayable<FadeToBlackPlayable> playable = ScriptPlayable<FadeToBlackPlayable>.Create(graph);
+            FadeToBlackPlayable fadeableAssetBehaviour = playable.GetBehaviour();
 
             IExposedPropertyTable exposedPropertyTable = graph.GetResolver();
             fadeableAssetBehaviour.Setup(fadeCurve, fadeUi.Resolve(exposedPropertyTable), sourceColor, destinationColor, resetColor);
 
-            return playableAsset;
+            return playable;
         }
 
         /// <summary>

@@ -24,15 +24,15 @@ namespace Lanvivia.Timeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            ScriptPlayable<FadeTypewritePlayable> playableAsset = ScriptPlayable<FadeTypewritePlayable>.Create(graph);
-            FadeTypewritePlayable typingAssetBehaviour = playableAsset.GetBehaviour();
+            ScriptPlayable<FadeTypewritePlayable> playable = ScriptPlayable<FadeTypewritePlayable>.Create(graph);
+            FadeTypewritePlayable typingAssetBehaviour = playable.GetBehaviour();
 
             IExposedPropertyTable exposedPropertyTable = graph.GetResolver();
             // Uses localisedText, not text or sampleText. SetLocalisedText must run before the
             // graph is built, or the clip shows nothing.
             typingAssetBehaviour.Setup(textUi.Resolve(exposedPropertyTable), localisedText, parameters);
 
-            return playableAsset;
+            return playable;
         }
 
         public void SetLocalisedText(string text)

@@ -12,7 +12,7 @@ namespace Lanvivia.Timeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            ScriptPlayable<LegacyAnimationPlayable> playableAsset = ScriptPlayable<LegacyAnimationPlayable>.Create(graph);
+            ScriptPlayable<LegacyAnimationPlayable> playable = ScriptPlayable<LegacyAnimationPlayable>.Create(graph);
 
             UnityEngine.Animation animation = legacyAnimation.Resolve(graph.GetResolver());
             // Without a bound Animation or a name, the playable is still returned but has no pack,
@@ -22,10 +22,10 @@ namespace Lanvivia.Timeline
                 LegacyAnimationPlayable.LegacyAnimationPack animationPack = new LegacyAnimationPlayable.LegacyAnimationPack();
                 animationPack.legacyAnimation = animation;
                 animationPack.animationName = animationName;
-                playableAsset.GetBehaviour().Setup(animationPack);
+                playable.GetBehaviour().Setup(animationPack);
             }
 
-            return playableAsset;
+            return playable;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Lanvivia.Timeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            ScriptPlayable<NotificationTriggerPlayable> playableAsset = ScriptPlayable<NotificationTriggerPlayable>.Create(graph);
+            ScriptPlayable<NotificationTriggerPlayable> playable = ScriptPlayable<NotificationTriggerPlayable>.Create(graph);
 
             SceneInitialiser sceneInitialiser = initialiser.Resolve(graph.GetResolver());
             if (sceneInitialiser != null)
@@ -32,10 +32,10 @@ namespace Lanvivia.Timeline
                 // NotificationTimelineStart, so renaming a member breaks the lookup. The type
                 // needs a constructor that takes the timeline name string.
                 INotification notificationInstance = (INotification)Activator.CreateInstance(Type.GetType("Notification" + notification), timelineName);
-                playableAsset.GetBehaviour().Setup(sceneInitialiser, notificationInstance);
+                playable.GetBehaviour().Setup(sceneInitialiser, notificationInstance);
             }
 
-            return playableAsset;
+            return playable;
         }
     }
 }

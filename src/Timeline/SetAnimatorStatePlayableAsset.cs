@@ -30,7 +30,7 @@ namespace Lanvivia.Timeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            ScriptPlayable<SetAnimatorStatePlayable> playableAsset = ScriptPlayable<SetAnimatorStatePlayable>.Create(graph);
+            ScriptPlayable<SetAnimatorStatePlayable> playable = ScriptPlayable<SetAnimatorStatePlayable>.Create(graph);
 
             if (animatorStates != null && animatorStates.Count > 0)
             {
@@ -46,10 +46,10 @@ namespace Lanvivia.Timeline
                     states[i].setAndDisable = animatorStates[i].setAndDisable;
                 }
 
-                playableAsset.GetBehaviour().Setup(states);
+                playable.GetBehaviour().Setup(states);
             }
 
-            return playableAsset;
+            return playable;
         }
 
         public void OnBeforeSerialize()
