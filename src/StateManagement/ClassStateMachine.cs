@@ -153,7 +153,7 @@ namespace Lanvivia.StateManagement
 		{
 			if(typeImplementationHandler == null)
 			{
-				throw new System.InvalidOperationException("Cannot handle state-change message - you need to call CacheStateIds() first.");
+				throw new System.InvalidOperationException("Cannot handle state-change message - you need to call RegisterForPeerToPeerStateChangeMessages() first.");
 			}
 
 			uint stateId = message.stateId;
@@ -197,7 +197,7 @@ namespace Lanvivia.StateManagement
 		{
 			if(typeImplementationHandler == null)
 			{
-				throw new System.InvalidOperationException("Cannot send state-change message - you need to call CacheStateIds() first.");
+				throw new System.InvalidOperationException("Cannot send state-change message - you need to call RegisterForPeerToPeerStateChangeMessages() first.");
 			}
 
 			System.Type type = newState.GetType();
@@ -223,7 +223,7 @@ namespace Lanvivia.StateManagement
 		{
 			if(typeImplementationHandler == null)
 			{
-				throw new System.InvalidOperationException("Cannot send state-change message - you need to call CacheStateIds() first.");
+				throw new System.InvalidOperationException("Cannot send state-change message - you need to call RegisterForPeerToPeerStateChangeMessages() first.");
 			}
 
 			System.Type type = newState.GetType();
