@@ -552,9 +552,7 @@ namespace Lanvivia.AudioManagement
 		private AudioMixerGroup GetMasterMixerGroup(AudioCategory category)
 		{
 			string masterMixerGroupName = GetMasterMixerGroupName(category);
-			AudioMixerGroup mixerGroup = GetMixerGroup(MasterMixerName, masterMixerGroupName);
-
-			return mixerGroup;
+			return GetMixerGroup(MasterMixerName, masterMixerGroupName);
 		}
 
 
