@@ -75,10 +75,10 @@ namespace Lanvivia
 				// With the fixed values this gives en-gb-en-gb_india; an empty script would drop
 				// its segment.
 				var stringBuilder = new System.Text.StringBuilder(Language);
-				string lscript = ScriptCode;
-				if (!String.IsNullOrEmpty(lscript))
+				string scriptCode = ScriptCode;
+				if (!String.IsNullOrEmpty(scriptCode))
 				{
-					stringBuilder.Append("-" + lscript);
+					stringBuilder.Append("-" + scriptCode);
 				}
 				
 				stringBuilder.Append("_" + Region);
@@ -96,10 +96,10 @@ namespace Lanvivia
 			get
 			{
 				var stringBuilder = new System.Text.StringBuilder(Language);
-				string lscript = ScriptCode;
-				if (!String.IsNullOrEmpty(lscript))
+				string scriptCode = ScriptCode;
+				if (!String.IsNullOrEmpty(scriptCode))
 				{
-					stringBuilder.Append("-" + lscript);
+					stringBuilder.Append("-" + scriptCode);
 				}
 				// Differs from Identifier only in the separator before the region:
 				// en-gb-en-gb-india.
